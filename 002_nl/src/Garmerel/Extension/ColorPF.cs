@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Garmerel.Extension
+{
+    public static class ColorPF
+    {
+        public static string ToHex(Color color)
+        {
+            // Color32 gives 0–255 channels; alpha is dropped, so opaque red gives "#FF0000".
+            Color32 color32 = color;
+            string hex = "#" + color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
+            return hex;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Garmerel.Log.Node
+{
+    public class ConsoleNode : HUDNode
+    {
+        /// <summary>
+        /// Adds no behaviour beyond the base HUDNode toggle handling.
+        /// </summary>
+        public override void OnToggle(bool isOn)
+        {
+            base.OnToggle(isOn);
+        }
+    }
+}

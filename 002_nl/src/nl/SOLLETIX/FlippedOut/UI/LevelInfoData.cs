@@ -1,0 +1,41 @@
+using LitJson;
+using System;
+
+namespace nl.SOLLETIX.FlippedOut.UI
+{
+    public class LevelInfoData : UIData
+    {
+        public string Name;
+        public string CreatedBy;
+        public string ID;
+        public int Likes = 0;
+        public int PlayCount = 0;
+        public float CompletionRate = 0f;
+        public DateTime UploadDate;
+
+        /// <summary>
+        /// Builds level info from a JSON object that must contain id, name, creator, playCount,
+        /// likes and completionCount.
+        /// </summary>
+        public static LevelInfoData FromJSON(string a_sJson)
+        {
+            JsonData jsonData = JsonMapper.ToObject(a_sJson);
+            LevelInfoData data = new LevelInfoData();
+            // ToJson writes strings with surrounding quotes, so all double quotes are stripped,
+            // including any inside the value.
+            string id = jsonData["id"].ToJson().Replace("\"", string.Empty);
+            data.ID = id;
+            data.Name = jsonData["name"].ToJson().Replace("\"", string.Empty);
+            data.CreatedBy = jsonData["creator"].ToJson().Replace("\"", string.Empty);
+            data.PlayCount = (int)jsonData["playCount"];
+            data.Likes = (int)jsonData["likes"];
+            int complCount = (int)jsonData["completionCount"];
+            // Zero plays leaves the rate at its default 0 and avoids dividing by zero. Example: 3
+            // completions out of 12 plays gives 25.
+            if (data.PlayCount != 0)
+                data.CompletionRate = (float)complCount / ((float)data.PlayCount) * 100f;
+
+            return data;
+        }
+    }
+}
