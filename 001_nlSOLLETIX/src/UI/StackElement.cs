@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using nl.SOLLETIX.Managers;
-using nl.SOLLETIX.Utilities;
 
 namespace nl.SOLLETIX.UI
 {
