@@ -4,6 +4,7 @@ using nl.SOLLETIX.UI;
 using System;
 using nl.SOLLETIX.FlippedOut.UI;
 using nl.SOLLETIX.Utils.Enums;
+using nl.SOLLETIX.Managers;
 
 /// <summary>
 /// Walk drives the walk animation; Flip is toggled off on death and back on at reset.
@@ -438,7 +439,7 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
                 if (nl.SOLLETIX.Utils.Behaviours.SingletonBehaviour<nl.SOLLETIX.FlippedOut.Game.GameController>.Instance.IsTestLevel)
                 {
                     StartCoroutine(ResetAfterDelay(0.7f));
-                    AnalyticsCenter.LogScreenChange("Game Play", "Level_Editor");
+                    AnalyticsManager.LogScreenChange("Game Play", "Level_Editor");
                 }
                 else
                 {
@@ -449,7 +450,7 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
                         nl.SOLLETIX.Utils.Behaviours.SingletonBehaviour<nl.SOLLETIX.FlippedOut.UI.GameUIController>.Instance.ActionContinue();
 
                     nl.SOLLETIX.Utils.Behaviours.SingletonBehaviour<nl.SOLLETIX.FlippedOut.Game.GameController>.Instance.pn_GameOver.GetComponent<StackElement>().ActionPush();
-                    AnalyticsCenter.LogScreenChange("Game Play", "Main_Scene");
+                    AnalyticsManager.LogScreenChange("Game Play", "Main_Scene");
                     StartCoroutine(ResetAfterDelay(1.2f));
                 }
             });

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using nl.SOLLETIX.Utils.Behaviours;
 using UnityEngine;
@@ -184,6 +186,16 @@ namespace nl.SOLLETIX.Managers
                 FirebaseAnalytics.LogEvent(a_event, a_parameters);
 #endif
             }
+        }
+
+        /// <summary>
+        /// Logs an event with its parameters given as names and values.
+        /// </summary>
+        /// <param name="a_event">The name of the event</param>
+        /// <param name="a_parameters">The parameters' names and values</param>
+        public static void LogEvent(string a_event, Dictionary<string, string> a_parameters)
+        {
+            LogEvent(a_event, a_parameters.Select(a_pair => new Parameter(a_pair.Key, a_pair.Value)).ToArray());
         }
 
         /// <summary>

@@ -11,5 +11,9 @@ namespace nl.SOLLETIX.Managers
         /// </summary>
         REMOTE = 0,
         LOCAL = 1,
+        /// <summary>
+        /// The game's own files (levels): stored locally, under persistentDataPath.
+        /// </summary>
+        Asset = LOCAL,
     }
 }

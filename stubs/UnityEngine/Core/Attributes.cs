@@ -31,3 +31,9 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
+
+namespace UnityEngine.Assertions
+{
+    /// <summary>Unity's assertion class; the scripts import the namespace and call none of it.</summary>
+    public static class Assert { }
+}

@@ -11,6 +11,7 @@ using nl.SOLLETIX.Utils.Enums;
 using UnityEngine;
 using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.Utils;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.API
 {
@@ -696,8 +697,8 @@ namespace nl.SOLLETIX.FlippedOut.API
             // Restores normal time in case logout happens while the game is paused.
             Time.timeScale = 1;
             SingletonBehaviour<SceneLoader>.Instance.LoadScene("Home");
-            AnalyticsCenter.LogScreenChange("Login", "Home");
-            AnalyticsCenter.LogEvent("USER_LOGOUT");
+            AnalyticsManager.LogScreenChange("Login", "Home");
+            AnalyticsManager.LogEvent("USER_LOGOUT");
         }
         #endregion
 

@@ -5,7 +5,6 @@ using nl.SOLLETIX.FlippedOut.UI.Parallax;
 using nl.SOLLETIX.Managers;
 using nl.SOLLETIX.Utils.Behaviours;
 using nl.SOLLETIX.Utils.Containers;
-using nl.SOLLETIX.Utils.Objects;
 using System;
 using System.Collections.Generic;
 using System.Linq;

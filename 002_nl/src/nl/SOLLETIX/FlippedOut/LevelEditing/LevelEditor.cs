@@ -289,8 +289,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             Grid = Grid.LoadGrid(level, "Grid_Editor");
             ReCreateWaypointsGroups();
-            editorUI.ActionChangeBackground(level.Background);
-            editorUI.ActionChangeBackground(level.Midground, 1);
+            editorUI.ActionChangeBackground(level.Background, 0, false);
+            editorUI.ActionChangeBackground(level.Midground, 1, false);
 
             undoManager = new UndoManager(Grid, undoListMaxSize);
 

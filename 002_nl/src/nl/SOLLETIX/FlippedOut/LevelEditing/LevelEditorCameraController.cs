@@ -1,4 +1,3 @@
-using DTT.Utils.Extensions;
 using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.FlippedOut.UI.Parallax;
 using nl.SOLLETIX.FlippedOut.LevelObjects;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using nl.SOLLETIX.Utils.Behaviours;
 using System;
 using nl.SOLLETIX.FlippedOut.General;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.LevelEditing
 {
@@ -84,7 +85,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             };
 
             LevelEditor.CurrentLevel = null;
-            AnalyticsCenter.LogEvent("LEVEL_EDITOR_SESSION_CONCLUDED", parameters);
+            AnalyticsManager.LogEvent("LEVEL_EDITOR_SESSION_CONCLUDED", parameters);
             // Resetting here keeps a later quit from reporting the same counts a second time.
             ResetLevelEditorSession();
         }

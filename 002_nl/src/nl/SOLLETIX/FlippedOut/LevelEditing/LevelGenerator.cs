@@ -14,7 +14,6 @@ using nl.SOLLETIX.FlippedOut.LevelObjects;
 
 using nl.SOLLETIX.FlippedOut.Scenes;
 
-using nl.SOLLETIX.FlippedOut.Contoller;
 
 using nl.SOLLETIX.Utils.Behaviours;
 
@@ -251,7 +250,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             // Only free play and campaign levels from ID 9 onward are generated. Other levels keep
             // their authored layout.
-            if (lvlHolder.LevelType == LevelHolder.LEVEL_TYPE.FREEPLAY ||
+            if (lvlHolder.LevelType == LevelHolder.LEVEL_TYPE.RANDOM ||
                 (lvlHolder.LevelType == LevelHolder.LEVEL_TYPE.CAMPAIGN && lvlHolder.levelID >= 9))
             {
                 foreach (GameObject curGameObject in spawnedObjects.Keys)

@@ -5,6 +5,7 @@ using nl.SOLLETIX.Utils.Behaviours;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.LevelEditing
 {
@@ -49,7 +50,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 			if (nameInput == null)
 				nameInput = GetComponent<NameInput>();
 
-			nameInput.State = IsLevelNameValid(newLevelName.text) ? NameInput.NameInputState.Correct : NameInput.NameInputState.Incorrect;
+			nameInput.State = IsLevelNameValid(newLevelName.text) ? 0 : 1;
 		}
 
 		public bool IsLevelNameValid(string levelName)
@@ -74,12 +75,12 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
 		public void Open()
 		{
-			AnalyticsCenter.LogScreenChange("Editor Rename Play", "Level_Editor");
+			AnalyticsManager.LogScreenChange("Editor Rename Play", "Level_Editor");
 		}
 
 		public void Close()
 		{
-			AnalyticsCenter.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
+			AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
 		}
 
 		#endregion Methods

@@ -49,7 +49,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             {
                 //If object is boundToACell free it
                 if (attachedCellPos != null)
-                    lo = grid.FreeObjectFromCell(currentCellPos);
+                    lo = grid.FreeObjectFromCell(currentCellPos, General.ContentLayer.Blocks);
 
                 //if the object is freed
                 if (lo != null)

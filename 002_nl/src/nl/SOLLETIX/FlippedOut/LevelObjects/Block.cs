@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using nl.SOLLETIX.FlippedOut.General;
-using nl.SOLLETIX.Utils.General;
 using UnityEngine;
 
 namespace nl.SOLLETIX.FlippedOut.LevelObjects

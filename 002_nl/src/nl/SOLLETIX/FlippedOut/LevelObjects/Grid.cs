@@ -363,7 +363,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 if (LevelHolder.Instance)
                 {
                     // Decorations in UGC and campaign levels are marked to unparent.
-                    if (LevelHolder.Instance.LevelType == LevelHolder.LEVEL_TYPE.UGC ||
+                    if (LevelHolder.Instance.LevelType == LevelHolder.LEVEL_TYPE.COMMUNITY ||
                         LevelHolder.Instance.LevelType == LevelHolder.LEVEL_TYPE.CAMPAIGN)
                     {
                         if (block.GetComponent<UnparentDecoration>())

@@ -4,7 +4,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects {
     using Modifiers;
     using nl.SOLLETIX.Utils.Behaviours;
     using nl.SOLLETIX.Utils.Enums;
-    using nl.SOLLETIX.Utils.Extensions;
     using nl.SOLLETIX.FlippedOut.Game;
 
     /// <summary>

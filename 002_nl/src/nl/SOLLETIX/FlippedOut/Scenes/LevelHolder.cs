@@ -28,6 +28,7 @@ namespace nl.SOLLETIX.FlippedOut.Scenes {
         }
 
         protected override void Awake() {
+            base.Awake();
             DontDestroyOnLoad( this.gameObject );
             StartCoroutine( EGenerate() );
         }

@@ -6,6 +6,7 @@ using nl.SOLLETIX.UI;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using nl.SOLLETIX.Managers;
 
 
 namespace nl.SOLLETIX.FlippedOut.UI
@@ -354,7 +355,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
             {
                 yield return new WaitForSeconds(5f);
                 homeUI.pn_Feedback.SetActive(true);
-                AnalyticsCenter.LogScreenChange("Feedback", "Home");
+                AnalyticsManager.LogScreenChange("Feedback", "Home");
             }
 
             yield return null;

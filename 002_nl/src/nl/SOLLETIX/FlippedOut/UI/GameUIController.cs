@@ -17,6 +17,7 @@ using UnityEngine.UI;
 using UnityEngine.Serialization;
 using nl.SOLLETIX.FlippedOut.UI.LevelEditing;
 using System;
+using AnalyticsManager = nl.SOLLETIX.Managers.AnalyticsManager;
 
 namespace nl.SOLLETIX.FlippedOut.UI
 {
@@ -203,27 +204,27 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			{
 				if (SceneManager.GetActiveScene().name == "Level_Editor")
 				{
-					AnalyticsCenter.LogScreenChange("Upload Confirmation Edit", "Level_Editor");
+					AnalyticsManager.LogScreenChange("Upload Confirmation Edit", "Level_Editor");
 				}
 				else
 				{
-					AnalyticsCenter.LogScreenChange("Upload Confirmation Play", "Main_Scene");
+					AnalyticsManager.LogScreenChange("Upload Confirmation Play", "Main_Scene");
 				}
 				
 				string eventName = "USER_LEVEL_PUBLISHED";
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Session_Count", LevelEditorSession.SessionCount.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 
 			}
 			else
 			{
 				if (SceneManager.GetActiveScene().name == "Level_Editor")
 				{
-					AnalyticsCenter.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
+					AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
 				}
 				else
-					AnalyticsCenter.LogScreenChange("Editor play Level End Screen", "Main_Scene");
+					AnalyticsManager.LogScreenChange("Editor play Level End Screen", "Main_Scene");
 			}
 
 			pn_UploadConfirmation.gameObject.SetActive(active);
@@ -258,7 +259,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			// and ActionBack each set timeScale back to 1.
 			Time.timeScale = 0f;
 
-			AnalyticsCenter.LogScreenChange("Pause","Main_Scene");
+			AnalyticsManager.LogScreenChange("Pause","Main_Scene");
 
 			if (GameController.IsProgressionLevel)
 			{
@@ -323,7 +324,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			lastRank = 1;
 			noMoreHighscores = false;
 			DeleteView();
-			AnalyticsCenter.LogScreenChange("Game Play","Main_Scene");
+			AnalyticsManager.LogScreenChange("Game Play","Main_Scene");
 
 			// Split into game (custom, random or progression) and editor (custom) 
 			if (CurrentUserInfo.currentLevelID != null)
@@ -331,7 +332,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 				string eventName = "USER_LEVEL_PLAY";
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.COMMUNITY.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 			}
 			else if(GameController.IsProgressionLevel)
 			{
@@ -339,21 +340,21 @@ namespace nl.SOLLETIX.FlippedOut.UI
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.CAMPAIGN.ToString());
 				levelStats.Add("Campaign_Level_Index", GameController.CurrentLevel.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 			}
 			else if(GameController.IsRandomLevel)
 			{
 				string eventName = "USER_LEVEL_PLAY";
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.RANDOM.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 			}
 			else if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Main_Scene")
 			{
 				string eventName = "USER_LEVEL_PLAY";
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.CUSTOM.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 			}
 
 			// Time is set to zero again after LoadLevel, so any time that builds up during loading
@@ -385,7 +386,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			disabledSounds = new List<Transform>();
 			Time.timeScale = 1f;
 
-			AnalyticsCenter.LogScreenChange("Game Play","Main_Scene");
+			AnalyticsManager.LogScreenChange("Game Play","Main_Scene");
 		}
 
 		public void ActionBack(bool a_IncreasePlayCount)
@@ -400,7 +401,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			if (SingletonBehaviour<GameController>.Instance.IsTestLevel)
 			{			
 				LevelTesting testing = FindObjectOfType<LevelTesting>();
-				AnalyticsCenter.LogScreenChange("Editor Edit","Level_Editor");
+				AnalyticsManager.LogScreenChange("Editor Edit","Level_Editor");
 				if (testing != null)
 				{
 					testing.Back();
@@ -413,7 +414,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					UpdateLevelCompleted(false);
 				}
 				
-				AnalyticsCenter.LogScreenChange("Menu", "Home");
+				AnalyticsManager.LogScreenChange("Menu", "Home");
 
 				// The community level ID is cleared before leaving. Later play-count and highscore
 				// calls check it for null.
@@ -451,11 +452,11 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					{
 						if (SceneManager.GetActiveScene().name == "Level_Editor")
 						{
-							AnalyticsCenter.LogScreenChange("Upload Confirmed Edit", "Level_Editor");
+							AnalyticsManager.LogScreenChange("Upload Confirmed Edit", "Level_Editor");
 						}
 						else
 						{
-							AnalyticsCenter.LogScreenChange("Upload Confirmed Play", "Main_Scene");
+							AnalyticsManager.LogScreenChange("Upload Confirmed Play", "Main_Scene");
 						}
 
 						UploadedActive();
@@ -464,11 +465,11 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					{
 						if (SceneManager.GetActiveScene().name == "Level_Editor")
 						{
-							AnalyticsCenter.LogScreenChange("Upload Failed Edit", "Level_Editor");
+							AnalyticsManager.LogScreenChange("Upload Failed Edit", "Level_Editor");
 						}
 						else
 						{
-							AnalyticsCenter.LogScreenChange("Upload Failed Play", "Main_Scene");
+							AnalyticsManager.LogScreenChange("Upload Failed Play", "Main_Scene");
 						}
 
 						FailedUploadedActive();
@@ -509,12 +510,12 @@ namespace nl.SOLLETIX.FlippedOut.UI
 				UpdateLevelCompletedTime();
 				UpdateLevelCompleted(true);
 
-				AnalyticsCenter.LogScreenChange("Community Level End Screen", "Main_Scene");
+				AnalyticsManager.LogScreenChange("Community Level End Screen", "Main_Scene");
 
 				string eventName = "USER_LEVEL_COMPLETED";
 				Dictionary<string, string> levelStats = new Dictionary<string, string>();
 				levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.COMMUNITY.ToString());
-				AnalyticsCenter.LogEvent(eventName, levelStats);
+				AnalyticsManager.LogEvent(eventName, levelStats);
 			}
 			else
 			{
@@ -527,21 +528,21 @@ namespace nl.SOLLETIX.FlippedOut.UI
 
 				if (GameController.IsProgressionLevel)
 				{
-					AnalyticsCenter.LogScreenChange("Progression Level End Screen", "Main_Scene");
+					AnalyticsManager.LogScreenChange("Progression Level End Screen", "Main_Scene");
 					txt_FinishLevelName.text = levelName;
 					string eventName = "USER_LEVEL_COMPLETED";
 					Dictionary<string, string> levelStats = new Dictionary<string, string>();
 					levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.CAMPAIGN.ToString());
 					levelStats.Add("Campaign_Level_Index", GameController.CurrentLevel.ToString());
-					AnalyticsCenter.LogEvent(eventName, levelStats);
+					AnalyticsManager.LogEvent(eventName, levelStats);
 				}
 				else if(GameController.IsRandomLevel)
 				{
-					AnalyticsCenter.LogScreenChange("Random Level End Screen", "Main_Scene");
+					AnalyticsManager.LogScreenChange("Random Level End Screen", "Main_Scene");
 					string eventName = "USER_LEVEL_COMPLETED";
 					Dictionary<string, string> levelStats = new Dictionary<string, string>();
 					levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.RANDOM.ToString());
-					AnalyticsCenter.LogEvent(eventName, levelStats);
+					AnalyticsManager.LogEvent(eventName, levelStats);
 				}
 				else
 				{
@@ -570,15 +571,15 @@ namespace nl.SOLLETIX.FlippedOut.UI
 
 					if (scene.name == "Level_Editor")
 					{
-						AnalyticsCenter.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
+						AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
 					}
 					else if (scene.name == "Main_Scene")
 					{
-						AnalyticsCenter.LogScreenChange("Editor play Level End Screen", "Main_Scene");
+						AnalyticsManager.LogScreenChange("Editor play Level End Screen", "Main_Scene");
 						string eventName = "USER_LEVEL_COMPLETED";
 						Dictionary<string, string> levelStats = new Dictionary<string, string>();
 						levelStats.Add("Level_Type", LevelHolder.LEVEL_TYPE.CUSTOM.ToString());
-						AnalyticsCenter.LogEvent(eventName, levelStats);
+						AnalyticsManager.LogEvent(eventName, levelStats);
 					}
 				}
 
@@ -640,7 +641,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 							likeDict.Add("Rating", "Disliked");
 						}
 
-						AnalyticsCenter.LogEvent("USER_RATED_LEVEL", likeDict);
+						AnalyticsManager.LogEvent("USER_RATED_LEVEL", likeDict);
 					}
 					else
 						Popup.ShowErrorPopup("Network-Error", "There was an error while leaving a reaction.", "Close");

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using nl.SOLLETIX.Managers;
 using static nl.SOLLETIX.FlippedOut.LevelEditing.LevelEditor;
 
 namespace nl.SOLLETIX.FlippedOut.UI
@@ -186,14 +187,14 @@ namespace nl.SOLLETIX.FlippedOut.UI
 
         void PlayLevel()
         {
-            AnalyticsCenter.LogScreenChange("Editor Play", "Main_Scene");
-            AnalyticsCenter.LogEvent("USER_LEVEL_PLAY", new Dictionary<string, string> { { "Level_Type", LevelHolder.LEVEL_TYPE.CUSTOM.ToString() } });
+            AnalyticsManager.LogScreenChange("Editor Play", "Main_Scene");
+            AnalyticsManager.LogEvent("USER_LEVEL_PLAY", new Dictionary<string, string> { { "Level_Type", LevelHolder.LEVEL_TYPE.CUSTOM.ToString() } });
             SingletonBehaviour<LevelEditor>.Instance.PlayLevel(CurrentLevel);
         }
 
         void EditLevel()
         {
-            AnalyticsCenter.LogScreenChange("Editor Edit", "Level_Editor");
+            AnalyticsManager.LogScreenChange("Editor Edit", "Level_Editor");
             SingletonBehaviour<SceneLoader>.Instance.LoadScene("Level_Editor");
         }
 

@@ -3,7 +3,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects.Modifiers {
     using UnityEngine;
     using nl.SOLLETIX.Utils.Behaviours;
     using nl.SOLLETIX.Utils.Enums;
-    using nl.SOLLETIX.Utils.Extensions;
     using nl.SOLLETIX.FlippedOut.Game;
 
     /// <summary>

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using AnalyticsManager = nl.SOLLETIX.Managers.AnalyticsManager;
 
 namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 {
@@ -101,7 +102,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 				// Ranks follow on across pages: with lastRank 11 and three entries they become 11,
 				// 12 and 13, and lastRank becomes 14.
 				data[i].rank = i + lastRank;
-				list.AddElement(data[i]);
+				list.AddElement(data[i], new Action[0]);
 			}
 			lastRank += data.Length;
 		}
@@ -199,8 +200,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 						}
 						DisplayLoadingWheel(false, true);
 						#region  ANALYTICS
-						AnalyticsCenter.LogScreenChange("Community Play", "Main_Scene");
-						AnalyticsCenter.LogEvent("USER_LEVEL_PLAY", new Dictionary<string, string>() { { "Level_Type", LevelHolder.LEVEL_TYPE.COMMUNITY.ToString() } });
+						AnalyticsManager.LogScreenChange("Community Play", "Main_Scene");
+						AnalyticsManager.LogEvent("USER_LEVEL_PLAY", new Dictionary<string, string>() { { "Level_Type", LevelHolder.LEVEL_TYPE.COMMUNITY.ToString() } });
 						#endregion
 						StartCoroutine(levelsBoard.AnimateLevelStart());
 					}

@@ -330,7 +330,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             // BackClicked moves it back up by the same amount.
             MoveBackground(new Vector3(0, -2, 0));
 
-            AnalyticsCenter.LogScreenChange("Play", "Home");
+            AnalyticsManager.LogScreenChange("Play", "Home");
         }
 		#endregion
 
@@ -377,7 +377,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 
             MoveBackground(new Vector3(0, 2, 0));
 
-            AnalyticsCenter.LogScreenChange("Menu", "Home");
+            AnalyticsManager.LogScreenChange("Menu", "Home");
         }
 
         #region Helper Methods
@@ -414,15 +414,15 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 				btn_savedLevels.interactable = true;
 				levelCanvas.enabled = true;
 
-				AnalyticsCenter.LogScreenChange("Create Level", "Home");
+				AnalyticsManager.LogScreenChange("Create Level", "Home");
             }
             else if (state == MenuState.PLAY)
             {
                 mainUIElements[(int)UIElements.CENTRE].SetActive(false);
                 AnimateButtons(UIElements.LEFT);
 
-                AnalyticsCenter.LogScreenChange("Random Play", "Main_Scene");
-                AnalyticsCenter.LogEvent("USER_LEVEL_PLAY", 
+                AnalyticsManager.LogScreenChange("Random Play", "Main_Scene");
+                AnalyticsManager.LogEvent("USER_LEVEL_PLAY", 
                     new Dictionary<string, string> 
                     {
                         {"Level_Type", LevelHolder.LEVEL_TYPE.RANDOM.ToString()}
@@ -470,7 +470,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 
 				state = MenuState.COMMUNITY;
 
-				AnalyticsCenter.LogScreenChange("Community Board", "Home");
+				AnalyticsManager.LogScreenChange("Community Board", "Home");
             }
             else if (state == MenuState.PLAY)// Start campaign level
 			{
@@ -478,8 +478,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
                 Destroy(img_RightIcon.gameObject);
                 AnimateButtons(UIElements.RIGHT);
 
-                AnalyticsCenter.LogScreenChange("Predetermined Play", "Main_Scene");
-                AnalyticsCenter.LogEvent("USER_LEVEL_PLAY",
+                AnalyticsManager.LogScreenChange("Predetermined Play", "Main_Scene");
+                AnalyticsManager.LogEvent("USER_LEVEL_PLAY",
                     new Dictionary<string, string> 
                     {
                         {"Level_Type", LevelHolder.LEVEL_TYPE.CAMPAIGN.ToString()},
@@ -542,7 +542,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             // animating in.
             yield return new WaitForSeconds(5);
             pn_Feedback.SetActive(true);
-            AnalyticsCenter.LogScreenChange("Feedback", "Home");
+            AnalyticsManager.LogScreenChange("Feedback", "Home");
         }
         #endregion
 
@@ -563,7 +563,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             MoveBackground(new Vector3(-5, 0, 0));
             state = MenuState.HOME;
 
-			AnalyticsCenter.LogScreenChange("Menu", "Home");
+			AnalyticsManager.LogScreenChange("Menu", "Home");
         }
         #endregion
 
@@ -646,7 +646,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             MoveBackground(new Vector3(5, 0, 0));
             state = MenuState.HOME;
 
-			AnalyticsCenter.LogScreenChange("Menu", "Home");
+			AnalyticsManager.LogScreenChange("Menu", "Home");
 		}
 		#endregion
 
@@ -692,7 +692,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             ScaleBackground(Vector3.one * 0.8f, 0.5f, LeanTweenType.easeOutBack);
             StartCoroutine(PopButtonsOut());
 
-			AnalyticsCenter.LogScreenChange("Settings", "Home");
+			AnalyticsManager.LogScreenChange("Settings", "Home");
         }
 
 		public void SettingsClosed()
@@ -703,7 +703,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 			ScaleBackground(Vector3.one, 0.5f, LeanTweenType.easeInOutSine);
 			StartCoroutine(PopButtonsBackIn());
 
-			AnalyticsCenter.LogScreenChange("Menu", "Home");
+			AnalyticsManager.LogScreenChange("Menu", "Home");
 
             Input.multiTouchEnabled = true;
         }
@@ -744,8 +744,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             // version changes.
             PlayerPrefs.SetInt(Application.version, 1);
 
-            AnalyticsCenter.LogScreenChange("Menu", "Home");
-            AnalyticsCenter.LogEvent("FEEDBACK_POP_UP_CLOSED", 
+            AnalyticsManager.LogScreenChange("Menu", "Home");
+            AnalyticsManager.LogEvent("FEEDBACK_POP_UP_CLOSED", 
                 new Dictionary<string, string> 
                 {
                     {"Feedback_Choice", "Review"}
@@ -758,8 +758,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
             pn_Feedback.SetActive(false);
             PlayerPrefs.SetInt(Application.version, 1);
 
-            AnalyticsCenter.LogScreenChange("Menu", "Home");
-            AnalyticsCenter.LogEvent("FEEDBACK_POP_UP_CLOSED",
+            AnalyticsManager.LogScreenChange("Menu", "Home");
+            AnalyticsManager.LogEvent("FEEDBACK_POP_UP_CLOSED",
                 new Dictionary<string, string>
                 {
                     {"Feedback_Choice", "Feedback"}
@@ -774,7 +774,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
         {
             pn_Feedback.SetActive(false);
 
-            AnalyticsCenter.LogEvent("FEEDBACK_POP_UP_CLOSED",
+            AnalyticsManager.LogEvent("FEEDBACK_POP_UP_CLOSED",
                 new Dictionary<string, string>
                 {
                     {"Feedback_Choice", "Dismiss"}
@@ -793,7 +793,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 				CurrentUserInfo.user.b_loggedIn = false;
 			}
 			CurrentUserInfo.user = null;
-			APIManager.Instance.accessToken = null;
+			nl.SOLLETIX.FlippedOut.API.APIManager.Instance.accessToken = null;
 			PlayerPrefs.SetString("Username", string.Empty);
 			PlayerPrefs.SetString("Password", string.Empty);
 			// Restores normal time in case the game was paused.

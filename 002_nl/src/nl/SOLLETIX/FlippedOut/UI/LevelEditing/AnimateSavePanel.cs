@@ -4,7 +4,6 @@ using nl.SOLLETIX.FlippedOut.LevelEditing;
 using nl.SOLLETIX.FlippedOut.LevelObjects;
 using nl.SOLLETIX.FlippedOut.Scenes;
 using nl.SOLLETIX.FlippedOut.UI.Popups.Controller;
-using nl.SOLLETIX.Localization.Data.Text;
 using nl.SOLLETIX.Utils.Behaviours;
 using System;
 using UnityEngine;

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using nl.SOLLETIX.FlippedOut.LevelEditing;
 using nl.SOLLETIX.FlippedOut.LevelObjects;
 using nl.SOLLETIX.FlippedOut.UI.Popups.Controller;
-using nl.SOLLETIX.Localization.Data.Text;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 {
@@ -131,9 +131,9 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             LevelEditor.CurrentLevel = levelData;
 
             #region Firebase
-            AnalyticsCenter.LogScreenChange("Editor Edit", "Level_Editor");
+            AnalyticsManager.LogScreenChange("Editor Edit", "Level_Editor");
 
-            AnalyticsCenter.LogEvent("USER_CREATE_LEVEL");
+            AnalyticsManager.LogEvent("USER_CREATE_LEVEL");
             #endregion
 
             // The save runs asynchronously and the scene load below does not wait for it; a failed
@@ -163,7 +163,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             // typing from scratch.
             nameInput.if_NameInput.text = LevelEditor.CurrentLevel.LevelName;
             #region Firebase
-            AnalyticsCenter.LogScreenChange("Editor Rename", "Level_Editor");
+            AnalyticsManager.LogScreenChange("Editor Rename", "Level_Editor");
             #endregion
         }
 

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 {
@@ -76,7 +77,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 				// The three actions are handed over in this order. Only the first also sets the
 				// home menu state to SAVED, and neither selection passes play, so no level starts
 				// here.
-				list.AddElement(levelInfo, LevelElementType.SAVED,
+				list.AddElement(levelInfo, new object[] { LevelElementType.SAVED,
 					new Action[]
 					{
 						new Action(() =>
@@ -90,7 +91,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 						}),
 						new Action(() =>
 						{
-							AnalyticsCenter.LogScreenChange("Delete Level", "Home");
+							AnalyticsManager.LogScreenChange("Delete Level", "Home");
 							Popup.ShowYesNoPopup("Delete level", "Are you sure you want to delete '" + entry.Key.LevelName + "'?", "Yes", "No",
 								() =>
 								{
@@ -101,11 +102,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 									PlayerPrefs.DeleteKey(levelInfo.Name);
 									PlayerPrefs.DeleteKey(Consts.GetSessionKey(int.Parse(levelInfo.ID)));
 									RefreshLevels();
-									AnalyticsCenter.LogScreenChange("Create Level", "Home");
-									AnalyticsCenter.LogEvent("USER_LEVEL_DELETE");
+									AnalyticsManager.LogScreenChange("Create Level", "Home");
+									AnalyticsManager.LogEvent("USER_LEVEL_DELETE");
 								}, null);
 						})
-					});
+					} });
 			}
 		}
 

@@ -10,6 +10,7 @@ using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.Utils.Containers;
 using nl.SOLLETIX.UI;
 using nl.SOLLETIX.Utils.Behaviours;
+using nl.SOLLETIX.Managers;
 
 namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 {
@@ -356,7 +357,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             {
                 //Used for reopening the grid after theme changes.
                 showGrid = PlayerPrefs.GetInt("editor_grid") == 0 ? false : true;
-                AnalyticsCenter.LogScreenChange("Editor Background Options", "Level_Editor");
+                AnalyticsManager.LogScreenChange("Editor Background Options", "Level_Editor");
                 // Child 0 slides down and child 1 slides left by 400 while the panel opens; the
                 // closing branch moves them back by the same amounts.
                 LeanTween.move(transform.GetChild(0).gameObject, transform.GetChild(0).position + Vector3.down * 400, 0.3f).setEaseInSine();
@@ -364,7 +365,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             }
             else
             {
-                AnalyticsCenter.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
+                AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
                 LeanTween.move(transform.GetChild(0).gameObject, transform.GetChild(0).position + Vector3.up * 400, 0.3f).setEaseOutSine();
                 LeanTween.move(transform.GetChild(1).gameObject, transform.GetChild(1).position + Vector3.right * 400, 0.3f).setEaseOutSine();
             }
@@ -387,7 +388,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             {
                 showGrid = PlayerPrefs.GetInt("editor_grid") == 0 ? false : true;
 
-                AnalyticsCenter.LogScreenChange("Editor Level Options", "Level_Editor");
+                AnalyticsManager.LogScreenChange("Editor Level Options", "Level_Editor");
 
                 // The sliders start from the current grid size, so applying without touching them
                 // resizes to the same dimensions.
@@ -403,7 +404,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             }
             else
             {
-                AnalyticsCenter.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
+                AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
                 SingletonBehaviour<LevelTesting>.Instance.Session.levelOptionsApplied = true;
                 Scrollbar scrol = pn_warpSettings.transform.GetComponentInChildren<Scrollbar>();
                 if (scrol)
@@ -479,7 +480,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             cameraEditor.SaveSizeState();
             cameraEditor.ResetToMax();
             cameraEditor.RedoBackgroundSize();
-            AnalyticsCenter.LogScreenChange("Editor Edit", "Level_Editor");
+            AnalyticsManager.LogScreenChange("Editor Edit", "Level_Editor");
             // Testing starts only in the save callback, after the level has been saved.
             SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, callBack =>
             {
@@ -632,7 +633,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             {
                 ToggleBlur();
             }
-            AnalyticsCenter.LogScreenChange("Editor Edit", "Level_Editor");
+            AnalyticsManager.LogScreenChange("Editor Edit", "Level_Editor");
         }
 
         public void SetCameraScrollable(bool value)
@@ -742,7 +743,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
                 SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, null);
             }
 
-            AnalyticsCenter.LogScreenChange("Create Level", "Home");
+            AnalyticsManager.LogScreenChange("Create Level", "Home");
             ReturnToHome();
 
             // The session is concluded after the home scene load has been requested.

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using nl.SOLLETIX.Utils;
 using nl.SOLLETIX.FlippedOut.API;
 using UnityEngine.SceneManagement;
+using AnalyticsManager = nl.SOLLETIX.Managers.AnalyticsManager;
 using static nl.SOLLETIX.FlippedOut.API.APIManager;
 
 namespace nl.SOLLETIX.FlippedOut.UI.Profile
@@ -58,7 +59,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                         if (response.Data)
                         {
                             //log event for analytics
-                            AnalyticsCenter.LogEvent("USER_REGISTER");
+                            AnalyticsManager.LogEvent("USER_REGISTER");
                             //log in after registration
                             Login(false);
                             return;
@@ -70,7 +71,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                             {
                                 case 409: //conflict
                                     DisplayError("This user already exists");
-                                    AnalyticsCenter.LogEvent("USER_INPUTFIELD_NAME_TAKEN");
+                                    AnalyticsManager.LogEvent("USER_INPUTFIELD_NAME_TAKEN");
                                     break;
                                 case 503: //no internet
                                     DisplayError("No internet: check your connection");
@@ -101,7 +102,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                 pn_Main.SetActive(true);
                 txt_ErrorBox.gameObject.SetActive(true);
                 DisplayError("Please fill the input fields");
-                AnalyticsCenter.LogEvent("USER_INPUTFIELDS_EMPTY");
+                AnalyticsManager.LogEvent("USER_INPUTFIELDS_EMPTY");
                 return false;
             }
 
@@ -111,7 +112,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                 pn_Main.SetActive(true);
                 txt_ErrorBox.gameObject.SetActive(true);
                 DisplayError("Please provide a username");
-                AnalyticsCenter.LogEvent("USER_INPUTFIELD_USERNAME_EMPTY");
+                AnalyticsManager.LogEvent("USER_INPUTFIELD_USERNAME_EMPTY");
                 return false;
             }
             if (txt_LoginPasswordInputField.text.Length == 0)
@@ -120,7 +121,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                 pn_Main.SetActive(true);
                 txt_ErrorBox.gameObject.SetActive(true);
                 DisplayError("Please provide a password");
-                AnalyticsCenter.LogEvent("USER_INPUTFIELD_PASSWORD_EMPTY");
+                AnalyticsManager.LogEvent("USER_INPUTFIELD_PASSWORD_EMPTY");
                 return false;
             }
             if (txt_LoginPasswordInputField.text.Length < 6)
@@ -129,7 +130,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                 pn_Main.SetActive(true);
                 txt_ErrorBox.gameObject.SetActive(true);
                 DisplayError("Password must contain least 6 characters");
-                AnalyticsCenter.LogEvent("USER_INPUTFIELD_PASSWORD_TOO_SHORT");
+                AnalyticsManager.LogEvent("USER_INPUTFIELD_PASSWORD_TOO_SHORT");
                 return false;
             }
             if (txt_LoginUsernameInputField.text.Length < 6)
@@ -138,7 +139,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                 pn_Main.SetActive(true);
                 txt_ErrorBox.gameObject.SetActive(true);
                 DisplayError("Username must contain least 6 characters");
-                AnalyticsCenter.LogEvent("USER_INPUTFIELD_USERNAME_TOO_SHORT");
+                AnalyticsManager.LogEvent("USER_INPUTFIELD_USERNAME_TOO_SHORT");
                 return false;
             }
             if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -185,7 +186,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                     {
                         if (response.HasData)
                         {
-                            if(raiseEvent) { AnalyticsCenter.LogEvent("USER_LOGIN"); }
+                            if(raiseEvent) { AnalyticsManager.LogEvent("USER_LOGIN"); }
 
                             CurrentUserInfo.user = response.Data;
                             CurrentUserInfo.localUserName = response.Data.s_username;
@@ -199,7 +200,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                             PlayerPrefs.SetString("Username", CurrentUserInfo.user.s_username);
                             PlayerPrefs.SetString("Password", CurrentUserInfo.user.s_password);
                             loadingObject.SetActive(false);
-                            AnalyticsCenter.LogScreenChange("Menu", "Home");
+                            AnalyticsManager.LogScreenChange("Menu", "Home");
                             return;
                         }
                     }
@@ -214,7 +215,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
                         {
                             case 400: //Bad request
                                 DisplayError("Incorrect credentials");
-                                AnalyticsCenter.LogEvent("USER_INPUTFIELD_INVALID_CREDENTIALS");
+                                AnalyticsManager.LogEvent("USER_INPUTFIELD_INVALID_CREDENTIALS");
                                 break;
                             case 503:
                                 DisplayError("No internet: check your connection");

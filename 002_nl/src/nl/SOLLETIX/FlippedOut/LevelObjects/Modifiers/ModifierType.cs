@@ -1,0 +1,8 @@
+namespace nl.SOLLETIX.FlippedOut.LevelObjects.Modifiers
+{
+    public enum ModifierType
+    {
+        Waypoint,
+        Trigger
+    }
+}
