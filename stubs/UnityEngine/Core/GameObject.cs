@@ -74,6 +74,7 @@ namespace UnityEngine
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerializedDefaults(c);
             AttachRaw(c);
             Engine.ComponentAdded(c);
             return c;

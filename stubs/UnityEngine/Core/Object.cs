@@ -177,6 +177,30 @@ namespace UnityEngine
             return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && !t.IsAbstract;
         }
 
+        /// <summary>
+        /// Fills null serialized fields as Unity's serializer leaves them on scene objects and prefabs:
+        /// empty strings, arrays and lists, and new instances of [Serializable] classes.
+        /// </summary>
+        public static void InitSerializedDefaults(object target, int depth = 0)
+        {
+            if (target.GetType().Assembly == s_engine || target.GetType().Assembly.GetName().Name == "Plugins" || depth > 4) return;
+            foreach (var f in Fields(target.GetType()))
+            {
+                if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsAbstract
+                    && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object v = Activator.CreateInstance(t);
+                    f.SetValue(target, v);
+                    InitSerializedDefaults(v, depth + 1);
+                }
+            }
+        }
+
         public static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (var f in Fields(src.GetType()))
