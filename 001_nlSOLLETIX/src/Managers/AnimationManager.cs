@@ -19,7 +19,7 @@ namespace nl.SOLLETIX.Managers
         {
             // With checkParents false only this RectTransform is checked. With it true the walk
             // goes up through every parent that also has a RectTransform and stops at the first
-            // one not being tweened by LeanTween.
+            // one being tweened by LeanTween, or at the first parent without a RectTransform.
             if (!checkParents)
             {
                 return LeanTween.isTweening(rTrans);
@@ -31,7 +31,7 @@ namespace nl.SOLLETIX.Managers
             }
 
             //Check if the parent also has a rect transform
-            return rTrans.parent != null && rTrans.parent.GetComponent<RectTransform>() != null && IsAnimated((RectTransform)rTrans.parent);
+            return rTrans.parent != null && rTrans.parent.GetComponent<RectTransform>() != null && IsAnimated((RectTransform)rTrans.parent, true);
         }
 
         /// <summary>

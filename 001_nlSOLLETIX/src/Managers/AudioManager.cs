@@ -248,6 +248,10 @@ namespace nl.SOLLETIX.Managers
                 }
 
             }
+
+            // Volumes set while muted were stored as 0, so they are read again.
+            this.UpdateBGMVolume();
+            this.UpdateSFXVolume();
         }
 
         private void UpdateBGMVolume()

@@ -379,9 +379,9 @@ namespace nl.SOLLETIX.Managers
 
             AudioClipInfos infos = BytesToClipInfos(bytes);
             // SampleLength is the total count of interleaved values while AudioClip.Create expects
-            // samples per channel, so stereo data doubles the length.
+            // samples per channel, so it is divided by the channel count.
             AudioClip clipBeingLoaded =
-                AudioClip.Create("lastLoadedClip", infos.SampleLength, infos.Channels, infos.Frequency, false);
+                AudioClip.Create("lastLoadedClip", infos.SampleLength / infos.Channels, infos.Channels, infos.Frequency, false);
             clipBeingLoaded.SetData(infos.Samples, 0);
             clipBeingLoaded.LoadAudioData();
 

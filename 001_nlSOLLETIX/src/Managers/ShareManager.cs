@@ -40,7 +40,7 @@ namespace nl.SOLLETIX.Managers
         /// <summary>
         /// Folder to store the screenshots
         /// </summary>
-        private const string screenshotFolder = "Screenshots/";
+        private const string screenshotFolder = "/Screenshots/";
         /// <summary>
         /// Flag that indicates whether the falsh-screen is active or not
         /// </summary>
@@ -131,7 +131,7 @@ namespace nl.SOLLETIX.Managers
             StartCoroutine(Flash(0.3f));
             // Polls every frame until the file exists; if it never appears this coroutine never
             // finishes.
-            while (!SingletonBehaviour<FileManager>.Instance.CheckPath(SingletonBehaviour<FileManager>.Instance.GetPathFor(StorageTypes.LOCAL, pathToScreenshot, true)))
+            while (!SingletonBehaviour<FileManager>.Instance.CheckPath(SingletonBehaviour<FileManager>.Instance.GetPathFor(StorageTypes.LOCAL, pathToScreenshot, true), false))
             {
                 yield return null;
             }

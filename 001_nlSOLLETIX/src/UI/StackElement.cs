@@ -427,7 +427,7 @@ namespace nl.SOLLETIX.UI
 		{
 			Push(this);
 			// Only this overload logs a screen change for analytics.
-			AnalyticsManager.LogScreenChange(currentElement.screenName, "");
+			AnalyticsManager.LogScreenChange(currentElement.id, "");
 		}
 
 		// Action used to Push this StackElement to the stack, choosing to show its content
@@ -593,6 +593,7 @@ namespace nl.SOLLETIX.UI
 		/// </summary>
 		public virtual void FinishActiveTransition()
 		{
+			bool wasInTransition = isInTransition;
 			AbortTransition();
 
 			// Uses the same branch condition as InitiateTransition, so the final frame matches the
@@ -610,6 +611,11 @@ namespace nl.SOLLETIX.UI
 				{
 					ToFinalTransitionFrame(anim);
 				}
+			}
+			// Ends as the animations would have: activated or deactivated, with OnTransitionEnd.
+			if (wasInTransition)
+			{
+				PostTransition();
 			}
 		}
 
