@@ -12,7 +12,7 @@ namespace UnityEngine
         static void Write(LogType type, object message, Object context, string stackTrace = "")
         {
             string text = message == null ? "Null" : message.ToString();
-            Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
+            Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text + (type == LogType.Exception ? Environment.NewLine + stackTrace : ""));
             Application.RaiseLog(text, stackTrace, type);
         }
 

@@ -59,11 +59,18 @@ namespace UnityEngine
 
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        // Types whose required components are being added: two components that require each other add once each.
+        static readonly List<(GameObject, Type)> s_requiring = new List<(GameObject, Type)>();
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null && !rt.IsAbstract) AddComponent(rt);
+            s_requiring.Add((this, type));
+            try
+            {
+                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                        if (rt != null && GetComponent(rt) == null && !rt.IsAbstract && !s_requiring.Contains((this, rt))) AddComponent(rt);
+            }
+            finally { s_requiring.Remove((this, type)); }
             if (type == typeof(RectTransform) && !(m_transform is RectTransform))
             {
                 var rt = new RectTransform();
@@ -103,12 +110,13 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var list = new List<Component>();
-            Collect(this, type, includeInactive, list);
+            Collect(this, type, includeInactive, list, true);
             return list.ToArray();
         }
-        static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list)
+        // As Unity: the object called on is always searched; includeInactive decides which children are.
+        static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list, bool root = false)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!root && !includeInactive && !go.activeInHierarchy) return;
             list.AddRange(go.GetComponents(type));
             foreach (var child in go.transform.m_children) Collect(child.gameObject, type, includeInactive, list);
         }

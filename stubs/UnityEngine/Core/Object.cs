@@ -223,7 +223,8 @@ namespace UnityEngine
         {
             if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
             if (v is Object uo) return map.TryGetValue(uo, out var m) ? m : v;
-            if (v.GetType().IsValueType || v is Delegate || depth > 8) return v;
+            if (v is Delegate d) return Rebind(d, map);
+            if (v.GetType().IsValueType || depth > 8) return v;
             if (map.TryGetValue(v, out var done)) return done;
             if (v is Array arr)
             {
@@ -246,6 +247,29 @@ namespace UnityEngine
                 return n;
             }
             return v;
+        }
+
+        /// <summary>
+        /// As Unity remaps a prefab's persistent listeners: a listener that calls an object of the copied
+        /// hierarchy (directly, or through the closure of a lambda) calls its copy.
+        /// </summary>
+        static Delegate Rebind(Delegate d, Dictionary<object, object> map)
+        {
+            object target = Remap(d.Target, map, 0);
+            return ReferenceEquals(target, d.Target) ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
+        }
+
+        static object Remap(object target, Dictionary<object, object> map, int depth)
+        {
+            if (target is Object o) return map.TryGetValue(o, out var m) ? m : target;
+            if (target == null || depth > 4 || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return target;
+            var fields = target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var old = fields.Select(f => f.GetValue(target)).ToArray();
+            var values = old.Select(v => Remap(v, map, depth + 1)).ToArray();
+            if (old.Select((v, i) => ReferenceEquals(values[i], v)).All(same => same)) return target;
+            object copy = Activator.CreateInstance(target.GetType(), true);
+            for (int i = 0; i < fields.Length; i++) fields[i].SetValue(copy, values[i]);
+            return copy;
         }
     }
 }

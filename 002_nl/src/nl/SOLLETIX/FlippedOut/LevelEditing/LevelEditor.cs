@@ -356,6 +356,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         AreLevelLimitsDisplayed = editorUI.AreLevelLimitsDisplayed,
                         Masters = CurrentLevel.Masters
                     };
+                    // The test grid gets its own LevelObjects; sharing the editor's would point them at the test's objects.
+                    data.Objects = data.Objects.Select(o => new KeyValuePair<LevelObject, int[]>(new LevelObject(o.Key.tileString, (int)o.Key.rotation) { flipped = o.Key.flipped }, o.Value)).ToArray();
 
                     LevelHolder holder = FindObjectOfType<LevelHolder>();
                     if (holder != null)
