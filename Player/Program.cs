@@ -12,12 +12,19 @@ namespace Player
 {
     public static class Program
     {
+        /// <summary>When set (the interactive player), frames run at 60 per second of real time, as a device's would.</summary>
+        static bool s_realTime;
+        static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
+        static long s_frames;
+
         public static int Main(string[] args)
         {
             using (var server = Boot())
             {
+                s_realTime = true;
+                HostPhysics.Start(true);
                 SceneManager.LoadScene("Home");
-                Engine.Step();
+                Step();
                 string line;
                 while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
                 {
@@ -57,32 +64,32 @@ namespace Player
                     var button = Find<Button>(buttonName);
                     if (button == null) Console.WriteLine("no active button " + buttonName);
                     else if (button.interactable) button.onClick.Invoke();
-                    Engine.Step();
+                    Step();
                     break;
                 case "type":
                     var field = Find<InputField>(parts[1]);
                     if (field == null) Console.WriteLine("no active input field " + parts[1]);
                     else { field.Type(parts.Length > 2 ? parts[2] : ""); field.DeactivateInputField(); }
-                    Engine.Step();
+                    Step();
                     break;
                 case "key":
                     var key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
                     Input.SetKey(key, true);
-                    Engine.Step();
+                    Step();
                     Input.SetKey(key, false);
-                    Engine.Step();
+                    Step();
                     break;
                 case "tap":
                     var point = new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
                     Input.SetTouches(new Touch { fingerId = 0, position = point, phase = TouchPhase.Began });
-                    Engine.Step();
+                    Step();
                     Input.SetTouches(new Touch { fingerId = 0, position = point, phase = TouchPhase.Ended });
-                    Engine.Step();
+                    Step();
                     Input.SetTouches();
-                    Engine.Step();
+                    Step();
                     break;
                 case "wait":
-                    Engine.Step(int.Parse(parts[1]));
+                    Step(int.Parse(parts[1]));
                     break;
                 case "quit":
                     return false;
@@ -91,6 +98,18 @@ namespace Player
                     break;
             }
             return true;
+        }
+
+        /// <summary>Runs frames, paced to real time in the interactive player.</summary>
+        static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Engine.Step();
+                if (!s_realTime) continue;
+                long due = ++s_frames * 1000 / 60 - s_clock.ElapsedMilliseconds;
+                if (due > 0) System.Threading.Thread.Sleep((int)due);
+            }
         }
 
         /// <summary>The active component of that type on an object of that name.</summary>

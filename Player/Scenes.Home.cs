@@ -95,7 +95,6 @@ namespace Player
             Build.Set(cameraAnimation, "goBackground", backgroundRoot);
             Build.Set(cameraAnimation, "Background", backgroundRoot);
             Build.Set(cameraAnimation, "img_Blur", blur.rectTransform);
-            Build.Set(cameraAnimation, "img_blur", blur.gameObject);
             Build.Set(cameraAnimation, "homeUI", home.ui);
             Build.Set(cameraAnimation, "HomeElements", new[] { home.left, home.centre, home.right });
             Build.Set(cameraAnimation, "ProfileArea", new[] { Rect(home.profile), Rect(home.settings), Rect(home.logout) });
@@ -137,6 +136,8 @@ namespace Player
             var player = UnityEngine.Object.Instantiate(Assets.PlayerPrefab, root);
             player.name = "Player";
             player.transform.position = new Vector3(-13f, 0f, 0);
+            // The intro's player walks under physics, as the scene's own instance does (the prefab is kinematic until a level starts).
+            player.GetComponent<Rigidbody2D>().isKinematic = false;
 
             var cpGo = Build.Object("Checkpoint", root);
             cpGo.tag = "Checkpoint";
