@@ -294,7 +294,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
                 {
                     if (img_Blur)
                     {
-                        img_blur.GetComponent<Image>().material.SetFloat("_Size", value);
+                        img_Blur.GetComponent<Image>().material.SetFloat("_Size", value);
                     }
                 }
             ).setEase(LeanTweenType.easeInOutSine);
