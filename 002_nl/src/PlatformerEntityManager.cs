@@ -94,6 +94,7 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
                     if (Physics2D.OverlapCircle(transform.position, crushingCheckSize, layer) && !LeanTween.isTweening(transform.GetChild(0).gameObject))
                     {
                         Die();
+                        break;
                     }
                 }
             }

@@ -66,6 +66,22 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { base.OnEnable(); s_systems.Add(this); }
         protected override void OnDisable() { s_systems.Remove(this); base.OnDisable(); }
 
+        static readonly List<(GameObject target, EventTriggerType type, PointerEventData data)> s_queued = new List<(GameObject, EventTriggerType, PointerEventData)>();
+
+        /// <summary>
+        /// Stand-in only: delivers the event as Send does, but in the current EventSystem's next Update, where
+        /// Unity's input module sends pointer events (after that frame's FixedUpdate).
+        /// </summary>
+        public static void Queue(GameObject target, EventTriggerType type, PointerEventData data = null) { s_queued.Add((target, type, data)); }
+
+        void Update()
+        {
+            if (this != current) return;
+            var queued = s_queued.ToArray();
+            s_queued.Clear();
+            foreach (var e in queued) Send(e.target, e.type, e.data);
+        }
+
         /// <summary>
         /// Stand-in only: delivers a pointer event to target as the input module would after its raycast hit target.
         /// Nothing happens when target is inactive or a CanvasGroup above it stops raycasts. Enter/Exit go to target

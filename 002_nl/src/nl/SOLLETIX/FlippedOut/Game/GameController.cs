@@ -187,15 +187,18 @@ namespace nl.SOLLETIX.FlippedOut.Game
             {
                 for (int i = 0; i < gameState.triggers.Count; i++)
                 {
-                    // The cell is looked up before the null check, so a destroyed trigger would
-                    // already fail here.
-                    Cell cell = LevelGrid.GetCellAt(gameState.triggers[i].transform.position);
                     if (gameState.triggers[i] == null)
                     {
                         continue;
                     }
 
                     Trigger trigger = gameState.triggers[i];
+                    // A trigger carried off the grid has no cell; it is checked again next time.
+                    Cell cell = LevelGrid.GetCellAt(trigger.transform.position);
+                    if (cell == null)
+                    {
+                        continue;
+                    }
                     if (cell.ContentOnBlockLayer == null)
                     {
                         trigger.gameObject.SetActive(false);
@@ -363,6 +366,8 @@ namespace nl.SOLLETIX.FlippedOut.Game
             }
 
             playerController.GetComponent<Warp>().SetGrid(LevelGrid);
+            // The player is spawned with the level, so keyboard and gamepad input is handed to it here.
+            GetComponent<ControllerInputManager>().SetInputState(playerController.GetComponent<InputState>());
 
             // This is an assignment, not a comparison. A player placed upside down is turned
             // upright here and flipped back once the camera is found.

@@ -423,13 +423,13 @@ namespace nl.SOLLETIX.FlippedOut.UI.Parallax
             Vector2 returnVector = distance;
 
             // Check if another distance is shorter than the one in the backwards direction.
-            float lesserDistance = Mathf.Min(Mathf.Abs(forwardDistance.x), Mathf.Abs(backwardDistance.x));
-            if (lesserDistance < Mathf.Abs(returnVector.x))
+            float lesserDistance = Mathf.Abs(forwardDistance.x) < Mathf.Abs(backwardDistance.x) ? forwardDistance.x : backwardDistance.x;
+            if (Mathf.Abs(lesserDistance) < Mathf.Abs(returnVector.x))
                 returnVector.x = lesserDistance;
 
             // Check if another distance is shorter than the one in the backwards direction.            
-            lesserDistance = Mathf.Min(Mathf.Abs(forwardDistance.y), Mathf.Abs(backwardDistance.y));
-            if (lesserDistance < Mathf.Abs(returnVector.y))
+            lesserDistance = Mathf.Abs(forwardDistance.y) < Mathf.Abs(backwardDistance.y) ? forwardDistance.y : backwardDistance.y;
+            if (Mathf.Abs(lesserDistance) < Mathf.Abs(returnVector.y))
                 returnVector.y = lesserDistance;
 
             return returnVector;
