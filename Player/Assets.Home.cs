@@ -21,6 +21,8 @@ namespace Player
         public static LevelElement LevelRow;
         /// <summary>HighScoreList.Template: a high score row.</summary>
         public static HighscoreElement HighscoreRow;
+        /// <summary>ProfileBoard.pn_UserElement: a followed creator's row.</summary>
+        public static nl.SOLLETIX.FlippedOut.UI.Profile.UserElement UserRow;
         /// <summary>PCGBackground.backgroundPrefab: holds the "PCGBackground Camera" that PCGBackground moves.</summary>
         public static GameObject PcgBackground;
         /// <summary>ChestScript.particleEffect.</summary>
@@ -34,6 +36,7 @@ namespace Player
         {
             LevelRow = CreateLevelRow();
             HighscoreRow = CreateHighscoreRow();
+            UserRow = Build.Prefab("UserElement", true).AddComponent<nl.SOLLETIX.FlippedOut.UI.Profile.UserElement>();
 
             PcgBackground = Build.Prefab("PCGBackground");
             var camera = Build.Object<Camera>("PCGBackground Camera", PcgBackground.transform);

@@ -35,7 +35,8 @@ namespace Player
     /// <summary>
     /// Builds Home. Button names (for `click NAME`): btn_Left, btn_Play, btn_Right, btn_Back,
     /// btn_Settings, btn_Profile, btn_logOut; btn_Login, btn_Register (input fields if_Username,
-    /// if_Password); btn_communityBack, btn_PlayCommunityLevel, btn_BackCommunityLevel;
+    /// if_Password); btn_communityBack, btn_PlayCommunityLevel, btn_BackCommunityLevel, btn_FollowCreator,
+    /// btn_UnfollowCreator;
     /// btn_savedLevels, btn_CreateLevel; btn_SettingsBack, btn_RestoreSettings; btn_Rate,
     /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete.
     /// </summary>
@@ -86,6 +87,7 @@ namespace Player
             var home = HomeMenu(canvas.transform, camera, backgroundRoot.transform, blur.gameObject);
             var profileCreation = LoginPanel(canvas.transform, cameraAnimation, home);
             Community(canvas.transform, home);
+            ProfileView(canvas.transform, home);
             SavedLevels(canvas.transform, home);
             Settings(canvas.transform, home);
 
@@ -113,6 +115,11 @@ namespace Player
             Build.Set(api, "APISuccessLogLevel", LoggingLevel.Critical);
             Assets.CreateSceneLoader();
             Assets.CreateAudioManager();
+            // Analytics: the library's manager keeps itself across scenes, so only the first Home makes it.
+            if (nl.SOLLETIX.Managers.AnalyticsManager.Instance == null)
+            {
+                Build.Set(Build.Object<nl.SOLLETIX.Managers.AnalyticsManager>("AnalyticsManager"), "m_enableAnalytics", true);
+            }
         }
 
         // ---------------------------------------------------------------- the intro
@@ -335,6 +342,8 @@ namespace Player
             scoresLoading.gameObject.SetActive(false);
             Build.Set(select, "loadingObject", scoresLoading.gameObject);
             Build.Set(select, "levelsBoard", board);
+            Build.Button("btn_FollowCreator", o, select.ActionFollowProfile);
+            Build.Button("btn_UnfollowCreator", o, select.ActionUnFollowProfile);
             overview.SetActive(false);
 
             Build.Set(board, "list", levels);
@@ -344,6 +353,16 @@ namespace Player
 
             Build.Set(ui, "pn_Community", boardStack);
             Build.Set(ui, "btn_communityBack", back);
+        }
+
+        /// <summary>The profile view (ProfileBoard) that HomeUI refreshes: the user's name and a row per followed creator.</summary>
+        static void ProfileView(Transform canvas, HomeObjects home)
+        {
+            var board = Build.Object<ProfileBoard>("pn_Profile", canvas, true);
+            Build.Set(board, "txt_UserName", Build.Text("txt_ProfileUserName", board.transform));
+            Build.Set(board, "followingContent", Build.Object("Following", board.transform, true).transform);
+            Build.Set(board, "pn_UserElement", HomePrefabs.UserRow);
+            Build.Set(home.ui, "profile", board);
         }
 
         // ---------------------------------------------------------------- saved levels

@@ -79,7 +79,9 @@ namespace Player
 
             var editorGo = Build.Object("LevelEditor");
             var editor = editorGo.AddComponent<LevelEditor>();
-            editorGo.AddComponent<BlockTypeExceptionWindow>();
+            // A waypoint may not go on the player, the goal or the test start (nor they on a waypoint).
+            Build.Set(editorGo.AddComponent<BlockTypeExceptionWindow>(), "blockExceptions", new System.Collections.Generic.List<BlockTypeException> {
+                new BlockTypeException { Block = Assets.Block("8 Modifier_Waypoint").GetPrefab(), CantPlaceOn = new[] { BlockType.Player, BlockType.Goal, BlockType.PlayTestStart } } });
             Build.Set(editor, "notSelectableTags", new string[0]);
             var testing = editorGo.AddComponent<LevelTesting>();
             Build.Set(testing, "testingPrefab", EditorPrefabs.Testing);
@@ -157,16 +159,17 @@ namespace Player
             Build.Set(ui, "pn_Background", background);
             Build.Set(ui, "backgroundSelectButton", EditorPrefabs.BackgroundSelectButton);
 
-            // Level settings panel: grid size, clamping and level limits.
+            // Level settings panel: grid size, clamping, level limits and clearing the level.
             var settings = Build.Object("pn_warpSettings", go.transform, true);
-            Build.Set(ui, "sldr_GridWidth", Build.Slider("sldr_GridWidth", settings.transform, 10, 50, 21, true));
-            Build.Set(ui, "sldr_GridHeight", Build.Slider("sldr_GridHeight", settings.transform, 10, 50, 16, true));
+            Build.Set(ui, "sldr_GridWidth", GridSlider("sldr_GridWidth", settings.transform, 21, true));
+            Build.Set(ui, "sldr_GridHeight", GridSlider("sldr_GridHeight", settings.transform, 16, false));
             Build.Set(ui, "IsClampXToggle", Build.Object<Toggle>("IsClampXToggle", settings.transform, true));
             Build.Set(ui, "IsClampYToggle", Build.Object<Toggle>("IsClampYToggle", settings.transform, true));
             Build.Set(ui, "LevelLimitsToggle", Build.Object<Toggle>("LevelLimitsToggle", settings.transform, true));
             Build.Object<Scrollbar>("Scrollbar", settings.transform, true);
             Build.Button("btn_ApplyLevelSettings", settings.transform, () => { ui.ActionApplyLevelSetting(); ui.ActionOpenWarpSettingsPanel(); });
             Build.Button("btn_CloseLevelSettings", settings.transform, ui.ActionOpenWarpSettingsPanel);
+            Build.Button("btn_ClearLevel", settings.transform, () => nl.SOLLETIX.FlippedOut.LevelEditing.LevelEditor.Instance.ClearLevel());
             settings.SetActive(false);
             Build.Set(ui, "pn_warpSettings", settings);
 
@@ -183,6 +186,15 @@ namespace Player
 
             Build.Set(ui, "cameraEditor", cameraController);
             return ui;
+        }
+
+        /// <summary>A grid size slider with its label (SliderUIDisplay: "Width : 21 blocks").</summary>
+        static Slider GridSlider(string name, Transform parent, float value, bool width)
+        {
+            var slider = Build.Slider(name, parent, 10, 50, value, true);
+            Build.Text("txt_Size", slider.transform);
+            Build.Set(slider.gameObject.AddComponent<SliderUIDisplay>(), "isWidthSlider", width);
+            return slider;
         }
 
         /// <summary>A choices group of the background panel: Scroll View/Content at child 0, then a preview image.</summary>

@@ -233,12 +233,13 @@ public class ControllerOptions : MonoBehaviour
     {
         bool overlap = false;
         // Pushes the two buttons one pixel apart each step along the line joining them until the
-        // test fails; equal positions give a zero direction, and the loop cannot move them apart.
+        // test fails; buttons on the same spot are pushed apart along x.
         while (CheckForOverlap(buttons[button1].position, buttons[button2].position))
         {
             Vector3 vectorBetween = buttons[button2].position - buttons[button1].position;
             Vector3.Normalize(vectorBetween);
             Vector3 distance = vectorBetween.normalized;
+            if (distance == Vector3.zero) distance = Vector3.right;
             buttons[button1].position -= distance;
             buttons[button2].position += distance;
             overlap = true;

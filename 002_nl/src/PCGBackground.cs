@@ -36,6 +36,7 @@ public class PCGBackground : SingletonBehaviour<PCGBackground>
     void MoveCamera()
     {
         List<Vector3> path = new List<Vector3>();
+        time = 0;
         // pathCount must be at least 1, because path[0] is read after the loop.
         for (int i = 0; i < pathCount; ++i)
         {

@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         static int s_building;
+        static long s_created;
         static string s_pendingScene;
 
         /// <summary>True once Application.Quit was called: the host ends its loop.</summary>
@@ -34,15 +35,20 @@ namespace UnityEngine
         public static bool HasScene(string name) { return s_sceneBuilders.ContainsKey(name); }
 
         /// <summary>Objects created inside this scope get Awake/OnEnable only when it ends, as a loaded scene's do.</summary>
-        public static IDisposable Building() { s_building++; return new Scope(); }
+        public static IDisposable Building() { s_building++; return new Scope { m_since = s_created }; }
         sealed class Scope : IDisposable
         {
             bool m_done;
+            internal long m_since;
             public void Dispose()
             {
                 if (m_done) return;
                 m_done = true;
-                if (--s_building == 0) foreach (var go in SceneObjects().Where(g => g.transform.parent == null).ToArray()) Sync(go);
+                // Only what was made in the scope wakes (as Unity wakes an Instantiate's clone, not the rest
+                // of a scene still being woken): the topmost objects created since the scope began.
+                if (--s_building == 0)
+                    foreach (var go in SceneObjects().Where(g => g.m_created > m_since && (g.transform.parent == null || g.transform.parent.gameObject.m_created <= m_since)).ToArray())
+                        Sync(go);
             }
         }
 
@@ -136,7 +142,7 @@ namespace UnityEngine
         }
 
         // ---- objects ----
-        internal static void Register(GameObject go) { s_objects.Add(go); }
+        internal static void Register(GameObject go) { go.m_created = ++s_created; s_objects.Add(go); }
         internal static IEnumerable<GameObject> SceneObjects()
         {
             return s_objects.Where(g => !g.m_destroyed && !g.IsAsset);

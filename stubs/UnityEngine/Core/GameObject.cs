@@ -16,6 +16,7 @@ namespace UnityEngine
         internal bool m_dontDestroy;
         internal bool m_isAsset;
         internal bool m_wasActive;
+        internal long m_created;
         Transform m_transform;
         string m_tag = "Untagged";
 

@@ -1,15 +1,18 @@
 // Stand-in for UnityEngine.Vector2 (plain C#, no Unity).
 using System;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
+    /// <summary>A JSON serializer writes its x and y only (as Unity's serializers and Json.NET's Unity converters do).</summary>
+    [DataContract]
     public struct Vector2 : IEquatable<Vector2>
     {
         public const float kEpsilon = 0.00001f;
         public const float kEpsilonNormalSqrt = 1e-15f;
 
-        public float x;
-        public float y;
+        [DataMember] public float x;
+        [DataMember] public float y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 

@@ -388,10 +388,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         }
 
         /// <summary>
-        /// Plays the level with the given level id.
+        /// Plays the level with the given level id. Static: Home's saved levels play without an editor.
         /// </summary>
         /// <param name="data"></param>
-        public void PlayLevel(LevelData data)
+        public static void PlayLevel(LevelData data)
         {
             SingletonBehaviour<LevelLoader>.Instance.LoadLevel(data.ID, (callback) =>
             {
@@ -498,7 +498,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                 {
                                     toMatch = ContentType.Structure; // Because we don't have a toggle for entities, but they are both of the same layer
                                 }
-                                
+                                if (toMatch == thingToToggle)
+                                {
+                                    LevelEditorAnimations.FadeIn(targets[i].MyObject);
+                                }
+                                else
+                                {
+                                    LevelEditorAnimations.FadeOut(targets[i].MyObject);
+                                }
                             }
                         }
                     }
@@ -1140,11 +1147,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             if (currentContentType.Equals(ContentType.Entities))
             {
-                if (objectToAdd.Equals(Block.Blocks["1 Entity_Player"].GetPrefab()))
+                if (objectToAdd.Equals(Block.Blocks["1 Entity_Player"]))
                 {
                     findTemp = GameObject.FindWithTag("Player");
                 }
-                else if (objectToAdd.Equals(Block.Blocks["7 Entity_PlaytestSpawn"].GetPrefab()))
+                else if (objectToAdd.Equals(Block.Blocks["7 Entity_PlaytestSpawn"]))
                 {
                     findTemp = GameObject.FindWithTag("PlayTestStart");
                 }
@@ -1154,9 +1161,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     selectedObject = findTemp;
                     FinishAdd();
                     // Player and playtest-spawn entities are unique. Instead of placing a second
-                    // copy, the existing one is moved to the tapped cell. The move uses the
-                    // Interaction layer override.
-                    OnMoveObject(findTemp.transform.position, gridPosition, ContentType.Interaction);
+                    // copy, the existing one is selected and moved to the tapped cell.
+                    selectedObjects.Add(Grid.GetCellAt(findTemp.transform.position).ContentOnBlockLayer);
+                    lastSortingLayer.AddRange(selectedObjectSprite.Select(r => r.sortingOrder));
+                    OnMoveObject(findTemp.transform.position, gridPosition);
                     // Clearing lastClick ends the gesture, so the following drag and release do
                     // nothing more for this touch.
                     lastClick = null;
@@ -1387,10 +1395,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 return;
             }
 
+            // A flip is recorded as its own undo step right away, not grouped per stroke, from the
+            // cell as it was before the flip.
+            undoManager.AddFlipAction(cell.GetCopy(), gridPosition);
             selectedObject.transform.localScale = new Vector3(-selectedObject.transform.localScale.x, selectedObject.transform.localScale.y, selectedObject.transform.localScale.z);
             target.FlipObject();
-            // A flip is recorded as its own undo step right away, not grouped per stroke.
-            undoManager.AddFlipAction(cell.GetCopy(), gridPosition);
         }
 
         /// <summary>
@@ -1547,6 +1556,25 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 return;
             }
 
+            // In the Interaction tab a waypoint leaves its group before the layer is emptied
+            // below, so the groups never keep a removed waypoint.
+            if((Grid.GetCellAt(gridPosition).ContentOnModifierLayer != null) && (currentContentType == ContentType.Interaction))
+            {
+                GameObject wayPoint = Grid.GetCellAt(gridPosition).ContentOnModifierLayer.MyObject;
+                if (wayPoint.GetComponent<Waypoint>() != null)
+                {
+                    foreach (var layer in WaypointGroups)
+                    {
+                        if (layer.Contains(wayPoint))
+                        {
+                            layer.Remove(wayPoint);
+                            RemoveWaypointFromCellGroup(wayPoint, layer);
+                            break; //break, it was found
+                        }
+                    }
+                }
+            }
+
             // In the Structure and Entities tabs removal targets the block layer. In the other
             // tabs it targets that tab's own layer.
             if (Grid.GetCellAt(gridPosition).ContentOnBlockLayer != null && currentContentType == ContentType.Structure ||
@@ -1602,27 +1630,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 SingletonBehaviour<AudioManager>.Instance.PlayOneShotRemove();
                 Tiling.UpdateBlockSprite(Grid, gridPosition);
             }
-            // In the Interaction tab this runs after the layer was emptied above. It only acts
-            // when the modifier layer still holds content.
-            if((Grid.GetCellAt(gridPosition).ContentOnModifierLayer != null) && (currentContentType == ContentType.Interaction))
-            {
-                GameObject wayPoint = Grid.GetCellAt(gridPosition).ContentOnModifierLayer.MyObject;
-                if (wayPoint.GetComponent<Waypoint>() != null)
-                {
-                    SingletonBehaviour<AudioManager>.Instance.PlayOneShotRemove();
-                    foreach (var layer in WaypointGroups)
-                    {
-                        if (layer.Contains(wayPoint))
-                        {
-                            layer.Remove(wayPoint);
-                            RemoveWaypointFromCellGroup(wayPoint, layer);
-                            break; //break, it was found
-                        }
-                    }
-                }
-                CustomAnimations.PopDisappear(wayPoint);
-            }
-
             SavedLevel = false;
             hasPlayed = false;
         }

@@ -628,8 +628,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         else if (cosmeticObjectLowerCell.ContentOnBlockLayer == null)
                         {
                             rotation = 2;
-                            if (cosmeticObjectUpperCell.ContentOnModifierLayer != null || cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.Collectable ||
-                                cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.Player || cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.PlayTestStart)
+                            if (cosmeticObjectUpperCell.ContentOnModifierLayer != null || cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.Collectable ||
+                                cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.Player || cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.PlayTestStart)
                             {
                                 addCosObject = false;
                             }
@@ -640,8 +640,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                  cosmeticObjectLowerCell.ContentOnBlockLayer.BlockType == BlockType.PlayTestStart)
                         {
                             rotation = 2;
-                            if (cosmeticObjectUpperCell.ContentOnModifierLayer != null || cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.Collectable ||
-                                cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.Player || cosmeticObjectUpperCell.ContentOnBlockLayer.BlockType == BlockType.PlayTestStart)
+                            if (cosmeticObjectUpperCell.ContentOnModifierLayer != null || cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.Collectable ||
+                                cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.Player || cosmeticObjectUpperCell.ContentOnBlockLayer?.BlockType == BlockType.PlayTestStart)
                             {
                                 addCosObject = false;
                             }
@@ -856,7 +856,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                                 actions[i] = 99999;
 
-                                break;
+                                return;
 
 
 
@@ -868,7 +868,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                                 actions[i] = 99999;
 
-                                break;
+                                return;
 
 
 

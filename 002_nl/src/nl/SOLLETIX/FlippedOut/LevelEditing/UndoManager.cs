@@ -296,7 +296,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 SingletonBehaviour<LevelTesting>.Instance.Session.objectsAdded -= objectsoriginallyInCell;
             } else {
-                SingletonBehaviour<LevelTesting>.Instance.Session.objectsRemoved -= objectsoriginallyInCell;
+                SingletonBehaviour<LevelTesting>.Instance.Session.objectsRemoved += objectsoriginallyInCell;
             }
         }
 

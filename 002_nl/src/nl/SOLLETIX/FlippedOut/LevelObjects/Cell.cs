@@ -104,9 +104,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             {
                 if (content[i] != null)
                 {
-                    // The copy keeps only the tile string and rotation, not scene objects, so it
-                    // acts as a snapshot for recreating objects.
-                    cpy.content[i] = new LevelObject(content[i].tileString, (int) content[i].rotation);
+                    // The copy keeps only the tile string, rotation and flip, not scene objects, so
+                    // it acts as a snapshot for recreating objects.
+                    cpy.content[i] = new LevelObject(content[i].tileString, (int) content[i].rotation) { flipped = content[i].flipped };
                 }
             }
 

@@ -69,7 +69,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
             // Levels by others show their creator; the player's own levels show the upload date
             // instead.
             txt_Description.text = type == LevelElementType.OTHER
-                ? levelInfoData.CreatedBy : levelInfoData.UploadDate.ToString("dd-MM-yyyy hh:mm");
+                ? levelInfoData.CreatedBy : levelInfoData.UploadDate.ToString("dd-MM-yyyy HH:mm");
 
             if (txt_Likes != null) { txt_Likes.text = levelInfoData.Likes.ToString(); }
             if (txt_PlayCount != null) { txt_PlayCount.text = levelInfoData.PlayCount.ToString(); }
@@ -136,7 +136,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
                 }
                 catch (ArgumentNullException)
                 {
-                    Popup.ShowErrorPopup("Load failed", $"'{CurrentLevel}' failed to load. The file may be deprecated or corrupted.", null, null);
+                    Popup.ShowErrorPopup("Load failed", $"'{levelInfoData.Name}' failed to load. The file may be deprecated or corrupted.", null, null);
                     return;
                 }
 
@@ -160,7 +160,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
                 }
                 catch (ArgumentNullException)
                 {
-                    Popup.ShowErrorPopup("Load failed", $"'{CurrentLevel}' failed to load. The file may be deprecated or corrupted.", null, null);
+                    Popup.ShowErrorPopup("Load failed", $"'{levelInfoData.Name}' failed to load. The file may be deprecated or corrupted.", null, null);
                     return;
                 }
 
@@ -189,7 +189,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
         {
             AnalyticsManager.LogScreenChange("Editor Play", "Main_Scene");
             AnalyticsManager.LogEvent("USER_LEVEL_PLAY", new Dictionary<string, string> { { "Level_Type", LevelHolder.LEVEL_TYPE.CUSTOM.ToString() } });
-            SingletonBehaviour<LevelEditor>.Instance.PlayLevel(CurrentLevel);
+            LevelEditor.PlayLevel(CurrentLevel);
         }
 
         void EditLevel()

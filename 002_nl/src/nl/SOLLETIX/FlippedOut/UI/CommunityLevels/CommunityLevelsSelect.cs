@@ -129,10 +129,10 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 			{
 				if (response.HasSucceeded)
 				{
-					// The view was cleared while waiting; inRequest stays true here, so further
-					// requests return early until PopulateView is called again.
+					// The view was cleared while waiting: the reply is dropped and the next level may ask.
 					if (!loadMoreHighScores)
 					{
+						inRequest = false;
 						return;
 					}
 					DisplayHighscores(response.Data);
@@ -208,6 +208,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 					else if (response.HasFailed)
 					{
 						DisplayLoadingWheel(false, true);
+						btn_play.interactable = true;
 						Debug.LogError("Error requesting level data for level: " + levelID);
 						Popup.ShowErrorPopup("Network-Error", "There was an error while downloading the Level. A log has been sent for review", "Close", null);
 					}
@@ -243,17 +244,16 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 
 		public void ActionFollowProfile()
 		{
-			// Passes null to PopulateView, so the cast there yields a null currentLevel.
 			CurrentUserInfo.user.Following.Add(currentLevel.CreatedBy);
 			FindObjectOfType<HomeUI>().PopulateView(null);
-			PopulateView(null);
+			PopulateView(currentLevel);
 		}
 
 		public void ActionUnFollowProfile()
 		{
 			CurrentUserInfo.user.Following.Remove(currentLevel.CreatedBy);
 			FindObjectOfType<HomeUI>().PopulateView(null);
-			PopulateView(null);
+			PopulateView(currentLevel);
 		}
 	}
 }

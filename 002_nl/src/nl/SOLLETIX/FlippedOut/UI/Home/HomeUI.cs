@@ -114,7 +114,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
         private Vector3 rightStartingPos;
 
         private float cameraSize;
-        private ProfileBoard profile;
+        [SerializeField] private ProfileBoard profile;
 
 		private MenuState state;
 

@@ -193,14 +193,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             }
             else // otherwise, save the name straight to playing session after opening save data
             {
-                // save level
+                // save level, under the name set above (from the argument or the input field)
                 var saveData = LevelEditor.CurrentLevel;
-                // This assigns the raw levelName argument, so when it was empty the name taken
-                // from the input field is overwritten with an empty string.
-                saveData.LevelName = levelName;
                 SingletonBehaviour<LevelLoader>.Instance.SaveLevel(LevelEditor.CurrentLevel, callback => { });
 
-                SingletonBehaviour<GameUIController>.Instance.UpdateLevelName(levelName);
+                SingletonBehaviour<GameUIController>.Instance.UpdateLevelName(saveData.LevelName);
             }
 
             #region Firebase

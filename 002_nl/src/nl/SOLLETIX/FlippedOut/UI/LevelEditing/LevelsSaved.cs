@@ -75,8 +75,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 				};
 
 				// The three actions are handed over in this order. Only the first also sets the
-				// home menu state to SAVED, and neither selection passes play, so no level starts
-				// here.
+				// home menu state to SAVED, and neither selection passes play: a saved row's Play
+				// button starts the level itself after the first action (LevelElement).
 				list.AddElement(levelInfo, new object[] { LevelElementType.SAVED,
 					new Action[]
 					{
@@ -115,7 +115,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 			LevelEditor.CurrentLevel = levelData;
 
 			if (play)
-				SingletonBehaviour<LevelEditor>.Instance.PlayLevel(levelData);
+				LevelEditor.PlayLevel(levelData);
 		}
 
 		/// <summary>

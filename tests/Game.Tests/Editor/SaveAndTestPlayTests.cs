@@ -1,0 +1,159 @@
+using System.Linq;
+using nl.SOLLETIX.FlippedOut.Game;
+using nl.SOLLETIX.FlippedOut.General;
+using nl.SOLLETIX.FlippedOut.LevelEditing;
+using nl.SOLLETIX.FlippedOut.Scenes;
+using nl.SOLLETIX.FlippedOut.UI;
+using nl.SOLLETIX.FlippedOut.UI.Home;
+using nl.SOLLETIX.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.Editor
+{
+    /// <summary>Saving and renaming the level, test play and back, and leaving the editor.</summary>
+    public class SaveAndTestPlayTests : EditorTestBase
+    {
+        /// <summary>Clears the field and types the text into it.</summary>
+        static void Type(string field, string text)
+        {
+            global::Player.Program.Find<InputField>(field).text = "";
+            global::Player.Program.Run("type " + field + " " + text);
+        }
+
+        void StartTestPlay()
+        {
+            Click("btn_Test");
+            StepUntil(() => GameController.Instance != null && GameController.Instance.ReadyToStart, 600);
+            Engine.Step(10);
+        }
+
+        [Fact]
+        public void RenameDropsForbiddenCharactersAndSaveWritesTheLevelFile()
+        {
+            OpenEditor(Starter((Waypoint, 5, 5), (Waypoint, 6, 5)));
+            Click("btn_EditName");
+            Assert.Equal("Starter", global::Player.Program.Find<InputField>("if_LevelName").text);
+            Type("if_LevelName", "My$ Level#?");
+            Assert.Equal("My Level", global::Player.Program.Find<InputField>("if_LevelName").text);
+            Click("btn_Rename");
+            Click("btn_Save");
+
+            var json = SavedFile(LevelEditor.CurrentLevel.ID);
+            var saved = LevelData.FromJSON(json);
+            Assert.Equal(("My Level", "tester", 21, 16, 9), (saved.LevelName, saved.CreatorName, saved.Width, saved.Height, saved.Objects.Length));
+            Assert.Equal(new[] { new Vector2(5, 5) }, saved.Masters);
+            Assert.Contains("\"tileString\":\"1 Entity_Player\"", json);
+            Assert.True(Session.nameChanged);
+            Assert.True(LevelEditor.SavedLevel);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void RemovingAWaypointInTheModifyTabLeavesItsGroupSoTheLevelStillSaves()
+        {
+            OpenEditor(Starter((Waypoint, 5, 5), (Waypoint, 6, 5), (Waypoint, 7, 5)));
+            Click("btn_Modify");
+            Click("btn_Remove");
+            Tap(5, 5);
+            Engine.Step(40);
+            Click("btn_Save");
+            var saved = LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID));
+            Assert.Equal(new[] { new Vector2(6, 5) }, saved.Masters);
+            Assert.Equal(2, saved.Objects.Count(o => o.Key.tileString == Waypoint));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TestPlaysTheLevelAndBackReturnsToTheEditor()
+        {
+            OpenEditor();
+            StartTestPlay();
+            Assert.Equal(LevelHolder.LEVEL_TYPE.TEST, LevelHolder.Instance.LevelType);
+            Assert.True(GameController.Instance.IsTestLevel);
+            Assert.Null(GameObject.Find("Grid_Editor"));
+            Assert.Null(GameObject.Find("pn_Bottom"));
+            Assert.Equal(1, Session.playTestCount);
+            Assert.Equal(7, LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID)).Objects.Length);
+
+            Click("btn_Pause");
+            Click("btn_Home");
+            StepUntil(() => GameObject.Find("Testing(Clone)") == null && GameObject.Find("Grid_Editor") != null && GameObject.Find("Back(Clone)") != null, 120);
+            Engine.Step(10);
+            Assert.Null(GameObject.Find("Grid_Game"));
+            Assert.NotNull(GameObject.Find("pn_Bottom"));
+            Assert.Same(GameObject.Find("Main Camera").GetComponent<Camera>(), Camera.main);
+            Pick("btn_Layout", Solid);
+            Tap(3, 3);
+            Assert.Equal(Solid, KeyAt(3, 3));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TestWithoutAPlayerAndAGoalShowsTheError()
+        {
+            OpenEditor();
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Click("btn_Test");
+            Engine.Step(10);
+            Assert.True(GameObject.Find("pn_popup_error").GetComponent<StackElement>().IsCurrentScreen);
+            Assert.Null(GameObject.Find("Testing(Clone)"));
+            Click("btn_CloseError");
+            Assert.True(Object.FindObjectOfType<nl.SOLLETIX.FlippedOut.UI.LevelEditing.UILevelEditorMain>().GetComponent<StackElement>().IsCurrentScreen);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TheNameOnTheUploadPanelNeedsTwoCharacters()
+        {
+            OpenEditor();
+            StartTestPlay();
+            Engine.Send(GameObject.FindWithTag("Finish"), "OnTriggerEnter2D", GameObject.FindWithTag("Player").GetComponent<Collider2D>());
+            StepUntil(() => Button("btn_Upload") != null, 300);
+            Click("btn_Upload");
+            Type("if_UploadName", "A");
+            Assert.False(Button("btn_SaveName").interactable);
+            Type("if_UploadName", "Up/");
+            Assert.True(Button("btn_SaveName").interactable);
+            Click("btn_SaveName");
+            Assert.Equal("Up", LevelEditor.CurrentLevel.LevelName);
+            Assert.Equal("Up", LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID)).LevelName);
+            Assert.Empty(Errors);
+        }
+
+        /// <summary>The analytics service, which no scene builder makes: as the game keeps it from its start (on or off).</summary>
+        static void Analytics(bool on)
+        {
+            using (Engine.Building())
+                global::Player.Build.Set(new GameObject("AnalyticsManager").AddComponent<nl.SOLLETIX.Managers.AnalyticsManager>(), "m_enableAnalytics", on);
+        }
+
+        [Fact]
+        public void ExitSavesConcludesTheSessionAndReturnsHome()
+        {
+            Analytics(true);
+            try
+            {
+                OpenEditor();
+                Pick("btn_Layout", Solid);
+                Tap(3, 3);
+                int id = LevelEditor.CurrentLevel.ID;
+                Click("btn_Exit");
+                Assert.Equal(8, LevelData.FromJSON(SavedFile(id)).Objects.Length);
+                Assert.Null(LevelEditor.CurrentLevel);
+                Assert.Contains(Logs, l => l.Contains("LogEvent LEVEL_EDITOR_SESSION_CONCLUDED") && l.Contains("Objects_Added=1") && l.Contains("Session_Count=1"));
+                Assert.Equal(0, Session.objectsAdded);
+                Assert.Equal(HomeUI.MenuState.SAVED, HomeUI.menuStateToLoad);
+                StepUntil(() => SceneManager.GetActiveScene().name == "Home", 300);
+                Assert.Empty(Errors);
+            }
+            finally { Analytics(false); }
+        }
+    }
+}
