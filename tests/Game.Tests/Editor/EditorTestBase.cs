@@ -25,17 +25,8 @@ namespace Game.Tests.Editor
         protected EditorTestBase()
         {
             CurrentUserInfo.localUserName = "tester";
-            LevelEditor.CurrentLevel = null;
             // As Home's start leaves the level options (no campaign or random level chosen).
             nl.SOLLETIX.FlippedOut.Game.GameController.SetLevelOptions(-1, false, false);
-        }
-
-        public override void Dispose()
-        {
-            CurrentUserInfo.localUserName = null;
-            LevelEditor.CurrentLevel = null;
-            nl.SOLLETIX.FlippedOut.UI.Home.HomeUI.menuStateToLoad = nl.SOLLETIX.FlippedOut.UI.Home.HomeUI.MenuState.HOME;
-            base.Dispose();
         }
 
         /// <summary>The starter level that LevelEditorMain.CreateLevel makes, with extra objects.</summary>
@@ -63,16 +54,6 @@ namespace Game.Tests.Editor
         protected static LevelObject At(int x, int y, ContentLayer layer = ContentLayer.Blocks) { return Cell(x, y).CellContent[(int)layer]; }
         protected static string KeyAt(int x, int y, ContentLayer layer = ContentLayer.Blocks) { return At(x, y, layer)?.tileString; }
         protected static LevelEditorSession Session { get { return LevelTesting.Instance.Session; } }
-
-        protected static Button Button(string name) { return global::Player.Program.Find<Button>(name); }
-
-        protected static void Click(string name)
-        {
-            var button = Button(name);
-            Assert.True(button != null && button.interactable, name);
-            button.onClick.Invoke();
-            Engine.Step();
-        }
 
         /// <summary>Picks a tab and the block to add from it.</summary>
         protected static void Pick(string tab, string key)

@@ -22,19 +22,9 @@ namespace Game.Tests.Editor
         /// <summary>A player who signs in at the start (stored credentials) and opens the saved levels with CREATE.</summary>
         void OpenSavedLevels()
         {
-            string name = "e" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            using (var http = new HttpClient())
-            {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", name }, { "password", "secret123" } });
-                Assert.True(http.PostAsync(Server.BaseUrl + "/users", form).Result.IsSuccessStatusCode);
-            }
-            PlayerPrefs.SetString("Username", name);
-            PlayerPrefs.SetString("Password", "secret123");
-            CurrentUserInfo.user = null;
-            CurrentUserInfo.localUserName = null;
-            HomeUI.menuStateToLoad = HomeUI.MenuState.HOME;
-            LoadScene("Home");
-            StepUntil(() => CurrentUserInfo.user != null && Button("btn_Left") != null && Button("btn_Left").interactable, 1200);
+            SignUp("e");
+            ForgetGameState();
+            OpenHome();
             Click("btn_Left");
             Engine.Step(30);
         }

@@ -90,10 +90,10 @@ namespace Game.Tests.Home
         [InlineData(HomeUI.MenuState.PLAY, null, HomeUI.MenuState.PLAY)]
         public void ASignedInReturnReopensTheRememberedView(HomeUI.MenuState remembered, string canvas, HomeUI.MenuState rememberedAfter)
         {
-            StoreSignedUpUser();
+            SignUp("h");
             HomeUI.menuStateToLoad = remembered;
             LoadScene("Home");
-            WaitFor(() => CurrentUserInfo.user != null);
+            Await(() => CurrentUserInfo.user != null);
             Engine.Step(60);
             Assert.Equal(remembered, State);
             if (canvas != null) Assert.True(CanvasOn(canvas));
@@ -108,7 +108,7 @@ namespace Game.Tests.Home
         [InlineData("btn_HideFeedback", null, true)]
         public void FeedbackPanelComesEveryThirdStartUntilAnsweredForThisVersion(string answer, string url, bool asksAgain)
         {
-            StoreSignedUpUser();
+            SignUp("h");
             PlayerPrefs.SetInt("NbStarts", 1);
             Assert.False(Launch());
             Assert.True(Launch());
@@ -141,7 +141,7 @@ namespace Game.Tests.Home
                 CurrentUserInfo.user = null;
             }
             LoadScene("Home");
-            WaitFor(() => CurrentUserInfo.user != null);
+            Await(() => CurrentUserInfo.user != null);
             Engine.Step(240);
             Assert.Null(GameObject.Find("pn_Feedback"));
             Engine.Step(120);

@@ -16,7 +16,7 @@ namespace Game.Tests.Home
         [Fact]
         public void IntroWalksToTheCheckpointWhereLoginOpensAndTheMenuComesIn()
         {
-            StoreSignedUpUser();
+            SignUp("h");
             string name = PlayerPrefs.GetString("Username");
             PlayerPrefs.DeleteKey("Username");
             PlayerPrefs.DeleteKey("Password");
@@ -49,7 +49,7 @@ namespace Game.Tests.Home
             global::Player.Program.Run("type if_Username " + name);
             global::Player.Program.Run("type if_Password secret123");
             Click("btn_Login");
-            WaitFor(() => CurrentUserInfo.user != null);
+            Await(() => CurrentUserInfo.user != null);
             StepUntil(() => Button("btn_Play").interactable, 600);
             Engine.Step(30);
 

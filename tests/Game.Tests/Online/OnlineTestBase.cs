@@ -20,7 +20,6 @@ namespace Game.Tests.Online
     /// </summary>
     public abstract class OnlineTestBase : SceneTestBase
     {
-        protected const string Password = "secret123";
         static readonly HttpClient s_http = new HttpClient();
 
         protected OnlineTestBase() { FreshStart(); }
@@ -34,35 +33,13 @@ namespace Game.Tests.Online
         /// <summary>A fresh start of the game: the statics that outlive scenes are back at their start values.</summary>
         static void FreshStart()
         {
-            CurrentUserInfo.user = null;
-            CurrentUserInfo.localUserName = null;
             CurrentUserInfo.currentLevelID = null;
-            HomeUI.menuStateToLoad = HomeUI.MenuState.HOME;
             nl.SOLLETIX.FlippedOut.Game.GameController.SetLevelOptions(0, false, false);
         }
 
         protected static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        /// <summary>Runs frames until the condition holds, giving the loopback server real time to answer.</summary>
-        protected void Await(Func<bool> condition, double seconds = 20)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition() && DateTime.UtcNow < deadline)
-            {
-                Engine.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.True(condition(), "condition not reached in " + seconds + " s");
-        }
-
-        protected static Button Button(string name) { return global::Player.Program.Find<Button>(name); }
         protected static Text Text(string name) { return global::Player.Program.Find<Text>(name); }
-
-        protected static void Click(string name)
-        {
-            Assert.True(Button(name) != null && Button(name).interactable, name);
-            global::Player.Program.Run("click " + name);
-        }
 
         // ---------------------------------------------------------------- server set-up over HTTP
 
@@ -118,9 +95,7 @@ namespace Game.Tests.Online
         {
             PlayerPrefs.SetString("Username", name);
             PlayerPrefs.SetString("Password", Password);
-            LoadScene("Home");
-            Await(() => CurrentUserInfo.user != null && Button("btn_Right") != null && Button("btn_Right").interactable);
-            Engine.Step(60);
+            OpenHome();
         }
 
         /// <summary>Home's COMMUNITY button: the board loads its first page.</summary>

@@ -25,21 +25,10 @@ namespace Game.Tests.Play
         /// <summary>A signed-in player on Home's play view (PLAY pressed), with campaign progress at keyLevel.</summary>
         protected void OpenPlayMenu(int keyLevel)
         {
-            string name = "p" + System.Guid.NewGuid().ToString("N").Substring(0, 10);
-            using (var http = new HttpClient())
-            {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", name }, { "password", "secret123" } });
-                Assert.True(http.PostAsync(Server.BaseUrl + "/users", form).Result.IsSuccessStatusCode);
-            }
-            PlayerPrefs.SetString("Username", name);
-            PlayerPrefs.SetString("Password", "secret123");
+            SignUp("p");
+            ForgetGameState();
             PlayerPrefs.SetInt("KEY_LEVEL", keyLevel);
-            // A fresh start of the game: no one signed in, Home opens on its home view.
-            nl.SOLLETIX.FlippedOut.UI.CurrentUserInfo.user = null;
-            nl.SOLLETIX.FlippedOut.UI.Home.HomeUI.menuStateToLoad = nl.SOLLETIX.FlippedOut.UI.Home.HomeUI.MenuState.HOME;
-            LoadScene("Home");
-            Engine.Step();
-            StepUntil(() => nl.SOLLETIX.FlippedOut.UI.CurrentUserInfo.user != null && Button("btn_Play").interactable, 1200);
+            OpenHome();
             Click("btn_Play");
             Engine.Step(30);
         }
@@ -95,14 +84,6 @@ namespace Game.Tests.Play
             StepUntil(() => SceneManager.GetActiveScene().name == "Main_Scene" && Game != null && Game.ReadyToStart
                             && Player != null && Player.CheckForEnemyCollisions && !Player.GetComponent<Rigidbody2D>().isKinematic, 1500);
             Engine.Step(10);
-        }
-
-        protected static Button Button(string name) { return global::Player.Program.Find<Button>(name); }
-
-        protected static void Click(string name)
-        {
-            Assert.True(Button(name).interactable, name);
-            global::Player.Program.Run("click " + name);
         }
 
         /// <summary>Presses (pointer enters) or releases (pointer leaves) an on-screen control in the next frame.</summary>

@@ -29,13 +29,7 @@ namespace Game.Tests.Scenes
             global::Player.Program.Run("type if_Password secret123");
             global::Player.Program.Run("click btn_Register");
             // Sign-up and login go to the server over loopback: frames run until the reply is in.
-            var deadline = System.DateTime.UtcNow.AddSeconds(30);
-            while (PlayerPrefs.GetString("Username") != name && System.DateTime.UtcNow < deadline)
-            {
-                Engine.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            Assert.Equal(name, PlayerPrefs.GetString("Username"));
+            Await(() => PlayerPrefs.GetString("Username") == name);
             // The camera flies up to the menu and the buttons pop in.
             StepUntil(() => Button("btn_Play").interactable, 600);
 
@@ -50,11 +44,6 @@ namespace Game.Tests.Scenes
             StepUntil(() => SceneManager.GetActiveScene().name == "PCG_Test", 300);
             Assert.Same(holder, Object.FindObjectOfType<LevelHolder>());
             Assert.Empty(Errors);
-        }
-
-        static Button Button(string name)
-        {
-            return global::Player.Program.Find<Button>(name);
         }
     }
 }
