@@ -141,10 +141,12 @@ namespace Game.Tests.Home
                 CurrentUserInfo.user = null;
             }
             LoadScene("Home");
-            Await(() => CurrentUserInfo.user != null);
-            Engine.Step(240);
+            // The panel's five seconds run from the start, whenever the log-in's reply comes.
+            float started = Time.time;
+            StepUntil(() => Time.time - started >= 4.5f);
             Assert.Null(GameObject.Find("pn_Feedback"));
-            Engine.Step(120);
+            Await(() => CurrentUserInfo.user != null);
+            StepUntil(() => Time.time - started >= 6f);
             return GameObject.Find("pn_Feedback") != null;
         }
     }
