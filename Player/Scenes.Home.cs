@@ -181,7 +181,7 @@ namespace Player
         static HomeObjects HomeMenu(Transform canvas, Camera camera, Transform background, GameObject blur)
         {
             var go = Build.Object("HomeUI", canvas, true);
-            var stack = Stack(go, "Home");
+            var stack = Build.Stack(go, "Home");
             go.AddComponent<HomeUIAnimations>();
             var ui = go.AddComponent<HomeUI>();
             var h = new HomeObjects { ui = ui, stack = stack };
@@ -253,7 +253,7 @@ namespace Player
         static ProfileCreation LoginPanel(Transform canvas, CameraAnimation cameraAnimation, HomeObjects home)
         {
             var go = Build.Object("pn_LoginOrRegister", canvas, true);
-            var stack = Stack(go, "Login");
+            var stack = Build.Stack(go, "Login");
             var profile = go.AddComponent<ProfileCreation>();
 
             var main = Build.Object("pn_Main", go.transform, true);
@@ -295,7 +295,7 @@ namespace Player
             var homeStack = home.stack;
 
             var boardGo = Build.Object("pn_Community", root.transform, true);
-            var boardStack = Stack(boardGo, "Community Board");
+            var boardStack = Build.Stack(boardGo, "Community Board");
             var board = boardGo.AddComponent<CommunityLevelsBoard>();
             var levels = ListView<LevelList>("sr_CommunityLevels", boardGo.transform);
             levels.Template = HomePrefabs.LevelRow;
@@ -320,7 +320,7 @@ namespace Player
             });
 
             var selectGo = Build.Object("pn_CommunityLevelSelect", root.transform, true);
-            Stack(selectGo, "Community Level");
+            Build.Stack(selectGo, "Community Level");
             var select = selectGo.AddComponent<CommunityLevelsSelect>();
             var overview = Build.Image("pn_LevelOverview", selectGo.transform).gameObject;
             Transform o = overview.transform;
@@ -374,7 +374,7 @@ namespace Player
             root.enabled = false;
 
             var panel = Build.Object("pn_SavedLevels", root.transform, true);
-            var savedStack = Stack(panel, "Saved Levels");
+            var savedStack = Build.Stack(panel, "Saved Levels");
             var saved = panel.AddComponent<LevelsSaved>();
             var list = ListView<LevelList>("sr_SavedLevels", panel.transform);
             list.Template = HomePrefabs.LevelRow;
@@ -387,7 +387,7 @@ namespace Player
 
             // LevelEditorMain pops its own StackElement when it starts and fills the saved list.
             var editorGo = Build.Object("pn_LevelEditorMain", panel.transform, true);
-            Stack(editorGo, "Create Level");
+            Build.Stack(editorGo, "Create Level");
             var editorMain = editorGo.AddComponent<LevelEditorMain>();
             Build.Button("btn_CreateLevel", editorGo.transform, editorMain.CreateLevel);
             var error = Build.Text("txt_error", editorGo.transform);
@@ -416,7 +416,7 @@ namespace Player
         {
             var go = Build.Object("pn_Settings", canvas, true);
             go.AddComponent<Image>().sprite = Build.BlankSprite();
-            var stack = Stack(go, "Settings");
+            var stack = Build.Stack(go, "Settings");
             var options = go.AddComponent<ControllerOptions>();
             Transform t = go.transform;
 
@@ -468,17 +468,6 @@ namespace Player
         }
 
         // ---------------------------------------------------------------- helpers
-
-        /// <summary>A StackElement as the inspector gives it: a CanvasGroup beside it and no transition animations.</summary>
-        static StackElement Stack(GameObject go, string screenName)
-        {
-            go.AddComponent<CanvasGroup>();
-            var stack = go.AddComponent<StackElement>();
-            stack.screenName = screenName;
-            Build.Set(stack, "m_showAnimations", new StackElementAnimParams[0]);
-            Build.Set(stack, "m_hideAnimations", new StackElementAnimParams[0]);
-            return stack;
-        }
 
         /// <summary>A scroll view (CustomScrollRect with a viewport and its content) carrying a pooled list.</summary>
         static T ListView<T>(string name, Transform parent) where T : Component

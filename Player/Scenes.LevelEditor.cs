@@ -97,7 +97,7 @@ namespace Player
         static UILevelEditorMain EditorUI(Transform canvas, LevelEditorCameraController cameraController)
         {
             var go = Build.Object("UILevelEditorMain", canvas, true);
-            Stack(go, "Level Editor");
+            Build.Stack(go, "Level Editor");
             var selection = go.AddComponent<ButtonSelection>();
             var ui = go.AddComponent<UILevelEditorMain>();
             Build.Set(ui, "thisStack", go.GetComponent<StackElement>());
@@ -175,12 +175,12 @@ namespace Player
 
             // The error popup (a level needs a player and a goal to be tested) and the not-uploaded panel.
             var error = Build.Object("pn_popup_error", go.transform, true);
-            var errorStack = Stack(error, "Editor Error");
+            var errorStack = Build.Stack(error, "Editor Error");
             Build.Text("txt_Error", error.transform, "A level needs a player and a goal");
             Build.Button("btn_CloseError", error.transform, () => { errorStack.ActionPop(); go.GetComponent<StackElement>().ActionPush(); });
             Build.Set(ui, "pn_popup_error", error);
             var notUploaded = Build.Object("LevelNotUploaded", go.transform, true);
-            Build.Set(ui, "LevelNotUploaded", Stack(notUploaded, "Level Not Uploaded"));
+            Build.Set(ui, "LevelNotUploaded", Build.Stack(notUploaded, "Level Not Uploaded"));
             Build.Button("btn_NotUploadedHome", notUploaded.transform, ui.ReturnToHome);
             Build.Button("btn_CloseNotUploaded", notUploaded.transform, () => notUploaded.GetComponent<StackElement>().ActionPop());
 
@@ -213,7 +213,7 @@ namespace Player
         static void LevelEditorMainPanel(Transform canvas, UILevelEditorMain ui)
         {
             var go = Build.Object("pn_levelEditorMain", canvas, true);
-            Stack(go, "Level Editor Main");
+            Build.Stack(go, "Level Editor Main");
             var main = go.AddComponent<LevelEditorMain>();
             Build.Set(main, "uiLevelEditorMain", ui);
             Build.Set(ui, "pn_levelEditorMain", main);
@@ -241,17 +241,6 @@ namespace Player
                 Build.Text("txt_NameValid", field.transform, "Enter a name").transform,
                 Build.Text("txt_NameInvalid", field.transform, "The name needs at least two characters").transform });
             return nameInput;
-        }
-
-        /// <summary>A StackElement as the inspector gives it: a CanvasGroup beside it and no transition animations.</summary>
-        internal static StackElement Stack(GameObject go, string screenName)
-        {
-            go.AddComponent<CanvasGroup>();
-            var stack = go.AddComponent<StackElement>();
-            stack.screenName = screenName;
-            Build.Set(stack, "m_showAnimations", new StackElementAnimParams[0]);
-            Build.Set(stack, "m_hideAnimations", new StackElementAnimParams[0]);
-            return stack;
         }
     }
 }

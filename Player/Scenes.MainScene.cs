@@ -128,8 +128,6 @@ namespace Player
             var stack = go.AddComponent<StackElement>();
             Build.Set(stack, "m_name", screenName);
             Build.Set(stack, "m_toggleUiInput", false);
-            Build.Set(stack, "m_showAnimations", new StackElementAnimParams[0]);
-            Build.Set(stack, "m_hideAnimations", new StackElementAnimParams[0]);
             go.SetActive(false);
             return go;
         }
