@@ -92,11 +92,12 @@ namespace Game.Tests.Online
             Input.SetKey(KeyCode.Escape, true);
             Level(0).transform.Find("btn_LevelPlay").GetComponent<Button>().onClick.Invoke();
             StepUntil(() => Text("txt_Name") != null && Text("txt_Name").text.Length > 0, 120);
+            var select = Object.FindObjectOfType<nl.SOLLETIX.FlippedOut.UI.CommunityLevels.CommunityLevelsSelect>();
             Input.SetKey(KeyCode.Escape, false);
             Engine.Step();
             Assert.Null(Text("txt_Name"));
-            System.Threading.Thread.Sleep(100);
-            Engine.Step(30);
+            // The late reply comes in and ends the request.
+            Await(() => !(bool)global::Player.Build.Get(select, "inRequest"), 10);
 
             OpenLevel(Level(1));
             Assert.Equal(second.ToUpper(), Text("txt_Name").text);
