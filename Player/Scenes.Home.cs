@@ -182,6 +182,8 @@ namespace Player
         {
             var go = Build.Object("HomeUI", canvas, true);
             var stack = Build.Stack(go, "Home");
+            // The log-in panel stays pushed above the menu once signed in, so the menu keeps its input.
+            Build.Set(stack, "m_toggleUiInput", false);
             go.AddComponent<HomeUIAnimations>();
             var ui = go.AddComponent<HomeUI>();
             var h = new HomeObjects { ui = ui, stack = stack };
@@ -385,9 +387,10 @@ namespace Player
             Build.Set(saved, "sr_scrollRect", list.GetComponent<CustomScrollRect>());
             Build.Set(saved, "list", list);
 
-            // LevelEditorMain pops its own StackElement when it starts and fills the saved list.
+            // LevelEditorMain pops its own StackElement when it starts and fills the saved list; its
+            // create button takes input with the saved levels.
             var editorGo = Build.Object("pn_LevelEditorMain", panel.transform, true);
-            Build.Stack(editorGo, "Create Level");
+            Build.Set(Build.Stack(editorGo, "Create Level"), "m_toggleUiInput", false);
             var editorMain = editorGo.AddComponent<LevelEditorMain>();
             Build.Button("btn_CreateLevel", editorGo.transform, editorMain.CreateLevel);
             var error = Build.Text("txt_error", editorGo.transform);

@@ -176,11 +176,14 @@ namespace Player
             // The error popup (a level needs a player and a goal to be tested) and the not-uploaded panel.
             var error = Build.Object("pn_popup_error", go.transform, true);
             var errorStack = Build.Stack(error, "Editor Error");
+            // The popups take input while the editor below them is deactivated.
+            error.GetComponent<CanvasGroup>().ignoreParentGroups = true;
             Build.Text("txt_Error", error.transform, "A level needs a player and a goal");
             Build.Button("btn_CloseError", error.transform, () => { errorStack.ActionPop(); go.GetComponent<StackElement>().ActionPush(); });
             Build.Set(ui, "pn_popup_error", error);
             var notUploaded = Build.Object("LevelNotUploaded", go.transform, true);
             Build.Set(ui, "LevelNotUploaded", Build.Stack(notUploaded, "Level Not Uploaded"));
+            notUploaded.GetComponent<CanvasGroup>().ignoreParentGroups = true;
             Build.Button("btn_NotUploadedHome", notUploaded.transform, ui.ReturnToHome);
             Build.Button("btn_CloseNotUploaded", notUploaded.transform, () => notUploaded.GetComponent<StackElement>().ActionPop());
 
@@ -213,7 +216,8 @@ namespace Player
         static void LevelEditorMainPanel(Transform canvas, UILevelEditorMain ui)
         {
             var go = Build.Object("pn_levelEditorMain", canvas, true);
-            Build.Stack(go, "Level Editor Main");
+            // LevelEditorMain pops its own StackElement when it starts; the name button and panel keep their input.
+            Build.Set(Build.Stack(go, "Level Editor Main"), "m_toggleUiInput", false);
             var main = go.AddComponent<LevelEditorMain>();
             Build.Set(main, "uiLevelEditorMain", ui);
             Build.Set(ui, "pn_levelEditorMain", main);

@@ -88,13 +88,15 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// Stand-in only: the player types chars on the keyboard. Focuses the field first (nothing is typed if it
-        /// cannot be focused); each char is appended at the end through onValidateInput (or the content type's
-        /// validation) and characterLimit, invoking onValueChanged per char added; '\n' or '\r' is the Return key,
-        /// which ends editing (DeactivateInputField, so onEndEdit). The field stays focused otherwise: call
-        /// DeactivateInputField() to end editing as leaving the field does.
+        /// cannot be focused); as Unity selects a field's text when it gains focus, the first char added to a field
+        /// that was not focused replaces its text. Each char is appended at the end through onValidateInput (or the
+        /// content type's validation) and characterLimit, invoking onValueChanged per char added; '\n' or '\r' is
+        /// the Return key, which ends editing (DeactivateInputField, so onEndEdit). The field stays focused
+        /// otherwise: call DeactivateInputField() to end editing as leaving the field does.
         /// </summary>
         public void Type(string chars)
         {
+            bool selected = !m_AllowInput;
             ActivateInputField();
             if (!m_AllowInput) return;
             foreach (char ch in chars ?? "")
@@ -104,7 +106,9 @@ namespace UnityEngine.UI
                 char c = ch;
                 if (m_OnValidateInput != null) c = m_OnValidateInput(m_Text, m_Text.Length, c);
                 else if (Validation != ContentType.Standard) c = Validate(m_Text, m_Text.Length, c);
-                if (c == 0 || (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit)) continue;
+                if (c == 0) continue;
+                if (selected) { m_Text = ""; selected = false; }
+                if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit) continue;
                 m_Text += c;
                 UpdateLabel();
                 m_OnValueChanged.Invoke(m_Text);

@@ -38,11 +38,11 @@ namespace Game.Tests.Online
             Type("if_Username", "abc");
             Type("if_Password", "abc");
             Assert.Equal("Password must contain least 6 characters", ErrorAfter("btn_Register"));
-            Type("if_Password", "123");
+            Type("if_Password", "abc123");
             Assert.Equal("Username must contain least 6 characters", ErrorAfter("btn_Register"));
 
             string name = Unique("abc");
-            Type("if_Username", name.Substring(3));
+            Type("if_Username", name);
             Click("btn_Register");
             Await(() => CurrentUserInfo.user != null);
             Assert.Equal(name, CurrentUserInfo.user.s_username);
@@ -61,7 +61,7 @@ namespace Game.Tests.Online
             Type("if_Password", Password);
             Assert.Equal("This user already exists", ErrorAfter("btn_Register"));
 
-            Type("if_Password", "x");
+            Type("if_Password", Password + "x");
             Assert.Equal("Incorrect credentials", ErrorAfter("btn_Login"));
             Assert.Null(CurrentUserInfo.user);
             Assert.Equal(string.Empty, PlayerPrefs.GetString("Username"));
