@@ -758,11 +758,16 @@ namespace nl.SOLLETIX.UI
 		}
 
 		/// <summary>
-		/// The base OnEscaped does nothing. Popping on escape is left to the override.
+		/// Calls OnEscaped, then pops this element if it is still the current one, so an override
+		/// that pops it already is not popped twice.
 		/// </summary>
 		protected virtual void OnEscapedNative()
 		{
 			OnEscaped();
+			if (IsCurrentScreen)
+			{
+				Pop();
+			}
 		}
 
 		private void OnResolutionChangedNative()

@@ -214,18 +214,20 @@ namespace Game.Tests.Library
         {
             var home = Element("Home");
             var popup = Element<Popup>("Popup").Set("m_exitIfEscapePressed", true);
+            var settings = Element("Settings").Set("m_exitIfEscapePressed", true);
             StackElement.Push(home);
             StackElement.Push(popup);
+            StackElement.Push(settings);
 
-            for (int i = 0; i < 2; i++)
+            foreach (var expected in new[] { popup, home, home })
             {
                 Input.SetKey(KeyCode.Escape, true);
                 Engine.Step();
                 Input.SetKey(KeyCode.Escape, false);
                 Engine.Step();
-                Assert.Same(home, StackElement.currentElement);
+                Assert.Same(expected, StackElement.currentElement);
             }
-            Assert.True(popup.isHidden);
+            Assert.True(popup.isHidden && settings.isHidden);
         }
     }
 }
