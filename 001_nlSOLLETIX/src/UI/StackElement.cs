@@ -1329,9 +1329,9 @@ namespace nl.SOLLETIX.UI
 			}
 			else
 			{
-				// The angular speed uses the magnitude of the Euler angles of the rotation
-				// difference, divided by transitionTime.
-				speed = (TargetRotate(a_animParams, true) * Quaternion.Inverse(TargetRotate(a_animParams, false))).eulerAngles.magnitude / a_animParams.transitionTime;
+				// The angular speed is the angle between the shown and hidden rotations, divided by
+				// transitionTime.
+				speed = Quaternion.Angle(TargetRotate(a_animParams, true), TargetRotate(a_animParams, false)) / a_animParams.transitionTime;
 			}
 			var transformTarget = GetAnimationTarget(a_animParams);
 			while (!HasReachedTarget(a_animParams))

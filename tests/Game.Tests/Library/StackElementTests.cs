@@ -111,6 +111,7 @@ namespace Game.Tests.Library
             Engine.Step(10);
             Assert.True(panel.isInTransition);
             Assert.InRange(slide.localPosition.x, 1f, 799f);
+            Assert.InRange(turn.localEulerAngles.z, 55f, 70f); // a third of the 90 degrees in a third of the time
             Assert.Equal(-200f, move.localPosition.y);
             Assert.InRange(group.alpha, 0.01f, 0.99f);
             Assert.False(group.blocksRaycasts);
