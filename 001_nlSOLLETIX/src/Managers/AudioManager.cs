@@ -38,9 +38,8 @@ namespace nl.SOLLETIX.Managers
             set
             {
                 this.m_masterVolume = value;
-                // Only the music source is refreshed here. Effects that are already playing keep
-                // their volume until SFXVolume is set.
                 this.UpdateBGMVolume();
+                this.UpdateSFXVolume();
             }
         }
 

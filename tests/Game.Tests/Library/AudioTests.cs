@@ -53,9 +53,9 @@ namespace Game.Tests.Library
             AudioManager.PlayBGM("Audio/theme");
             var jump = AudioManager.PlaySFX("Audio/jump");
 
+            m_manager.SFXVolume = 0.4f;
             m_manager.MasterVolume = 0.5f;
             m_manager.BGMVolume = 0.5f;
-            m_manager.SFXVolume = 0.4f;
             Assert.Equal(0.25f, m_music.volume);
             Assert.Equal(0.2f, jump.volume, 5);
 
