@@ -235,6 +235,7 @@ public class LTDescr
                 list.AddRange(target.GetComponents<Graphic>());
             }
         }
+        if (kind == Kind.Color) list.RemoveAll(c => c is Text); // a colour tween colours images and sprites only
         return list;
     }
 

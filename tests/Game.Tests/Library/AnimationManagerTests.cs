@@ -22,6 +22,7 @@ namespace Game.Tests.Library
             var box = Rect("Box");
             var image = box.gameObject.AddComponent<Image>();
             var label = Rect("Label", box).gameObject.AddComponent<Text>();
+            label.color = Color.black;
 
             AnimationManager.MoveToX(box, 100, 0.5f);
             AnimationManager.MoveY(box, -40, 0.5f);
@@ -34,7 +35,7 @@ namespace Game.Tests.Library
             Assert.Equal(new Vector2(100, -40), box.anchoredPosition);
             Assert.Equal(new Vector2(2, 3), (Vector2)box.localScale);
             Assert.Equal(0.25f, image.color.a);
-            Assert.Equal(0.25f, label.color.a);
+            Assert.Equal(new Color(0, 0, 0, 0.25f), label.color); // a button's label keeps its own colour
 
             AnimationManager.MoveX(box, 50, 0.25f);
             AnimationManager.MoveToY(box, 10, 0.25f);
