@@ -111,6 +111,7 @@ namespace Game.Tests.Library
             Engine.Step(10);
             Assert.True(panel.isInTransition);
             Assert.InRange(slide.localPosition.x, 1f, 799f);
+            Assert.InRange(turn.localEulerAngles.z, 55f, 70f); // a third of the 90 degrees in a third of the time
             Assert.Equal(-200f, move.localPosition.y);
             Assert.InRange(group.alpha, 0.01f, 0.99f);
             Assert.False(group.blocksRaycasts);
@@ -214,18 +215,20 @@ namespace Game.Tests.Library
         {
             var home = Element("Home");
             var popup = Element<Popup>("Popup").Set("m_exitIfEscapePressed", true);
+            var settings = Element("Settings").Set("m_exitIfEscapePressed", true);
             StackElement.Push(home);
             StackElement.Push(popup);
+            StackElement.Push(settings);
 
-            for (int i = 0; i < 2; i++)
+            foreach (var expected in new[] { popup, home, home })
             {
                 Input.SetKey(KeyCode.Escape, true);
                 Engine.Step();
                 Input.SetKey(KeyCode.Escape, false);
                 Engine.Step();
-                Assert.Same(home, StackElement.currentElement);
+                Assert.Same(expected, StackElement.currentElement);
             }
-            Assert.True(popup.isHidden);
+            Assert.True(popup.isHidden && settings.isHidden);
         }
     }
 }
