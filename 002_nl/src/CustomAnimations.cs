@@ -18,15 +18,16 @@ public class CustomAnimations : MonoBehaviour
 
     public static void PopAppear(GameObject go)
     {
+        Vector3 position = go.transform.position;
         LeanTween.alpha(go, 0f, 0f);
         // The object jumps one unit down at once and then springs back to the position it had when
         // this was called.
         LeanTween.move(go, go.transform.position + Vector3.down, 0f);
 
         LeanTween.alpha(go, 1f, .15f);
-        // go.transform.position is read before the zero-length move above applies, so this target
-        // is the original spot, not the lowered one.
-        LeanTween.move(go, go.transform.position, .25f).setEaseOutElastic();
+        // The zero-length move above has already applied, so the target is the position taken
+        // before it, not the lowered one.
+        LeanTween.move(go, position, .25f).setEaseOutElastic();
     }
 
     /// <summary>

@@ -116,6 +116,20 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void ANewlyPlacedBlockEndsInItsCellSoHoldingItMovesIt()
+        {
+            OpenEditor();
+            Pick("btn_Layout", "6 Block_NoGo");
+            Tap(3, 3);
+            Engine.Step(30);
+            Assert.Equal(new Vector3(3, 3), At(3, 3).MyObject.transform.position);
+            Drag(35, (3, 3), (3, 5));
+            Assert.Null(At(3, 3));
+            Assert.Equal("6 Block_NoGo", KeyAt(3, 5));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void HoldingABlockHalfASecondThenDraggingMovesItAQuickDragPaints()
         {
             OpenEditor();
