@@ -130,6 +130,22 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void AfterClearAPlayerIsPlacedAnew()
+        {
+            OpenEditor();
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Pick("btn_Challenge", PlayerKey);
+            Tap(4, 3);
+            Engine.Step(30);
+            Assert.Equal(PlayerKey, KeyAt(4, 3));
+            Assert.Single(GameObject.FindGameObjectsWithTag("Player"));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void HoldingABlockHalfASecondThenDraggingMovesItAQuickDragPaints()
         {
             OpenEditor();

@@ -1207,6 +1207,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         target.GetComponent<SpriteRenderer>()
                     };
             newRend.AddRange(target.GetComponentsInChildren<SpriteRenderer>().ToList());
+            // The root may have no renderer of its own (the player has none).
+            newRend.RemoveAll(rend => !rend);
 
 
             foreach (SpriteRenderer rend in newRend)
