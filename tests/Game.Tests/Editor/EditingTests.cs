@@ -278,6 +278,22 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void ApplyingTheSettingsAfterClearRecreatesThePlayerAndTheGoal()
+        {
+            OpenEditor();
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Click("btn_LevelSettings");
+            Click("btn_ApplyLevelSettings");
+            Engine.Step(30);
+            Assert.Equal((PlayerKey, Goal), (KeyAt(0, 0), KeyAt(0, 1)));
+            Assert.False(UI("pn_warpSettings").gameObject.activeSelf);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void EveryTwentyFirstReleaseSavesTheLevel()
         {
             OpenEditor();

@@ -671,9 +671,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 Grid.CreateLevelObject(new LevelObject("1 Entity_Player", 0), Vector2.zero);
             }
 
-            // This assumes a ChestScript still exists in the scene. If none is found,
-            // FindObjectOfType returns null and this line throws.
-            Cell chest = Grid.GetCellAt(FindObjectOfType<ChestScript>().transform.position);
+            // No ChestScript (after Clear) counts as a lost goal.
+            ChestScript targetedChest = FindObjectOfType<ChestScript>();
+            Cell chest = targetedChest ? Grid.GetCellAt(targetedChest.transform.position) : null;
             if (chest == null)
             {
                 Grid.GetCellAt(new Vector2(0, 1)).EmptyCell();
