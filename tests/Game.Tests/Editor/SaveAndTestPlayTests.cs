@@ -127,6 +127,28 @@ namespace Game.Tests.Editor
             Assert.Empty(Errors);
         }
 
+        [Fact]
+        public void ExitAfterOnlyAResizeOrOnlyABackgroundChangeSavesIt()
+        {
+            OpenEditor();
+            int id = LevelEditor.CurrentLevel.ID;
+            Click("btn_LevelSettings");
+            global::Player.Program.Find<Slider>("sldr_GridWidth").value = 10;
+            Click("btn_ApplyLevelSettings");
+            Click("btn_Exit");
+            Assert.Equal(10, LevelData.FromJSON(SavedFile(id)).Width);
+            StepUntil(() => SceneManager.GetActiveScene().name == "Home", 300);
+
+            OpenEditor(LevelData.FromJSON(SavedFile(id)));
+            Click("btn_Background");
+            Object.FindObjectOfType<nl.SOLLETIX.FlippedOut.UI.LevelEditing.UILevelEditorMain>().transform
+                .Find("pn_Background/Backgrounds/Scroll View/Content").GetChild(2).GetComponent<Button>().onClick.Invoke();
+            Click("btn_CloseBackground");
+            Click("btn_Exit");
+            Assert.Equal(2, LevelData.FromJSON(SavedFile(id)).Background);
+            Assert.Empty(Errors);
+        }
+
         /// <summary>The analytics service, which no scene builder makes: as the game keeps it from its start (on or off).</summary>
         static void Analytics(bool on)
         {

@@ -679,6 +679,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 Grid.GetCellAt(new Vector2(0, 1)).EmptyCell();
                 Grid.CreateLevelObject(new LevelObject("2 Entity_Goal", 0), new Vector2(0, 1));
             }
+            SavedLevel = false;
         }
 
         public void SetBackground(int background, int childIndex)
@@ -693,6 +694,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 selectedMidground = background;
                 SingletonBehaviour<LevelLoader>.Instance.GetParallax().UpdateSpriteForLayer(childIndex, SingletonBehaviour<LevelLoader>.Instance.GetMidgroundImage(background));
             }
+            SavedLevel = false;
         }
 
         /// <summary>
