@@ -225,6 +225,7 @@ namespace Player
             Build.Set(field.gameObject.AddComponent<AnimateSavePanel>(), "enterLevelNamePanel", panel);
             var nameInput = NameInput(field, Build.Button("btn_Rename", panel.transform, () => main.RenameLevel("")));
             Build.Set(main, "nameInput", nameInput);
+            field.onValueChanged.AddListener(text => main.CheckLevelName());
             Build.Button("btn_EditName", go.transform, main.UpdateLevelName);
             Build.Button("btn_Save", panel.transform, () => { ui.SaveClicked(); main.ReloadLevel(); ui.SetCameraScrollable(true); });
             Build.Button("btn_NotSave", panel.transform, ui.NotSaveClicked);

@@ -53,6 +53,21 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void TheEditorsNameNeedsTwoCharacters()
+        {
+            OpenEditor();
+            Click("btn_EditName");
+            Assert.Null(GameObject.Find("txt_NameInvalid"));
+            Type("if_LevelName", "A");
+            Assert.Null(GameObject.Find("txt_NameValid"));
+            Assert.NotNull(GameObject.Find("txt_NameInvalid"));
+            Assert.False(Button("btn_Rename").interactable);
+            Type("if_LevelName", "AB");
+            Assert.True(Button("btn_Rename").interactable);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void RemovingAWaypointInTheModifyTabLeavesItsGroupSoTheLevelStillSaves()
         {
             OpenEditor(Starter((Waypoint, 5, 5), (Waypoint, 6, 5), (Waypoint, 7, 5)));

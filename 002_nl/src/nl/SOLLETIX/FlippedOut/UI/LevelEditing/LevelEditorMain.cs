@@ -208,6 +208,15 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
         }
 
         /// <summary>
+        /// Shows the name field's message for the typed name: an invalid name shows the invalid
+        /// message and disables Rename.
+        /// </summary>
+        public void CheckLevelName()
+        {
+            nameInput.State = LevelNameValidState(nameInput.if_NameInput.text) == 0 ? 0 : 1;
+        }
+
+        /// <summary>
         /// Returns 0 for a valid name, 1 when shorter than two characters, 2 for a disallowed name
         /// and 3 when it starts with a dot.
         /// </summary>
