@@ -79,6 +79,18 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void UndoOfAMoveLeavesTheSessionsCounts()
+        {
+            OpenEditor();
+            Click("btn_Challenge");
+            Drag(0, (9, 8), (5, 3));
+            Undo();
+            Assert.Equal(PlayerKey, KeyAt(9, 8));
+            Assert.Equal((0, 0), (Session.objectsAdded, Session.objectsRemoved));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void UndoKeepsTheLastTwentyEdits()
         {
             OpenEditor();

@@ -153,7 +153,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     // they are.
                     foreach (var keyValuePair in lastUsedAction.Cells)
                     {
-                        RestoreCell(keyValuePair.Key, keyValuePair.Value);
+                        RestoreCell(keyValuePair.Key, keyValuePair.Value, lastUsedAction.ActionType);
                     }
                     break;
                 //When the last action was a remove all
@@ -252,7 +252,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// </summary>
         /// <param name="previousState">The state of the cell</param>
         /// <param name="cellPosition">The position of the cell in the grid</param>
-        private void RestoreCell(Cell previousState, Vector2 cellPosition)
+        /// <param name="actionType">The undone action; only undoing an add or a remove changes the session's counts</param>
+        private void RestoreCell(Cell previousState, Vector2 cellPosition, EditorAction actionType)
         {
             if (previousState == null)
             {
@@ -288,6 +289,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     grid.CreateLevelObject(levelObject, cellPosition);
                     objectsoriginallyInCell--;
                 }
+            }
+
+            if (actionType != EditorAction.Add && actionType != EditorAction.Remove)
+            {
+                return;
             }
 
             // Example: 2 objects before and 1 restored leaves 1, so objectsAdded drops by 1.
