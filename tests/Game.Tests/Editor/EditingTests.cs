@@ -116,6 +116,36 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void ANewlyPlacedBlockEndsInItsCellSoHoldingItMovesIt()
+        {
+            OpenEditor();
+            Pick("btn_Layout", "6 Block_NoGo");
+            Tap(3, 3);
+            Engine.Step(30);
+            Assert.Equal(new Vector3(3, 3), At(3, 3).MyObject.transform.position);
+            Drag(35, (3, 3), (3, 5));
+            Assert.Null(At(3, 3));
+            Assert.Equal("6 Block_NoGo", KeyAt(3, 5));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void AfterClearAPlayerIsPlacedAnew()
+        {
+            OpenEditor();
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Pick("btn_Challenge", PlayerKey);
+            Tap(4, 3);
+            Engine.Step(30);
+            Assert.Equal(PlayerKey, KeyAt(4, 3));
+            Assert.Single(GameObject.FindGameObjectsWithTag("Player"));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void HoldingABlockHalfASecondThenDraggingMovesItAQuickDragPaints()
         {
             OpenEditor();
@@ -244,6 +274,22 @@ namespace Game.Tests.Editor
             Assert.Equal(4, Grid.GetAllObjects().Count);
             Assert.Equal((true, false, true), (LevelEditor.CurrentLevel.IsClampX, LevelEditor.CurrentLevel.IsClampY, LevelEditor.CurrentLevel.AreLevelLimitsDisplayed));
             Assert.True(Session.levelOptionsApplied);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void ApplyingTheSettingsAfterClearRecreatesThePlayerAndTheGoal()
+        {
+            OpenEditor();
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Click("btn_LevelSettings");
+            Click("btn_ApplyLevelSettings");
+            Engine.Step(30);
+            Assert.Equal((PlayerKey, Goal), (KeyAt(0, 0), KeyAt(0, 1)));
+            Assert.False(UI("pn_warpSettings").gameObject.activeSelf);
             Assert.Empty(Errors);
         }
 

@@ -53,6 +53,21 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void TheEditorsNameNeedsTwoCharacters()
+        {
+            OpenEditor();
+            Click("btn_EditName");
+            Assert.Null(GameObject.Find("txt_NameInvalid"));
+            Type("if_LevelName", "A");
+            Assert.Null(GameObject.Find("txt_NameValid"));
+            Assert.NotNull(GameObject.Find("txt_NameInvalid"));
+            Assert.False(Button("btn_Rename").interactable);
+            Type("if_LevelName", "AB");
+            Assert.True(Button("btn_Rename").interactable);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void RemovingAWaypointInTheModifyTabLeavesItsGroupSoTheLevelStillSaves()
         {
             OpenEditor(Starter((Waypoint, 5, 5), (Waypoint, 6, 5), (Waypoint, 7, 5)));
@@ -124,6 +139,28 @@ namespace Game.Tests.Editor
             Click("btn_SaveName");
             Assert.Equal("Up", LevelEditor.CurrentLevel.LevelName);
             Assert.Equal("Up", LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID)).LevelName);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void ExitAfterOnlyAResizeOrOnlyABackgroundChangeSavesIt()
+        {
+            OpenEditor();
+            int id = LevelEditor.CurrentLevel.ID;
+            Click("btn_LevelSettings");
+            global::Player.Program.Find<Slider>("sldr_GridWidth").value = 10;
+            Click("btn_ApplyLevelSettings");
+            Click("btn_Exit");
+            Assert.Equal(10, LevelData.FromJSON(SavedFile(id)).Width);
+            StepUntil(() => SceneManager.GetActiveScene().name == "Home", 300);
+
+            OpenEditor(LevelData.FromJSON(SavedFile(id)));
+            Click("btn_Background");
+            Object.FindObjectOfType<nl.SOLLETIX.FlippedOut.UI.LevelEditing.UILevelEditorMain>().transform
+                .Find("pn_Background/Backgrounds/Scroll View/Content").GetChild(2).GetComponent<Button>().onClick.Invoke();
+            Click("btn_CloseBackground");
+            Click("btn_Exit");
+            Assert.Equal(2, LevelData.FromJSON(SavedFile(id)).Background);
             Assert.Empty(Errors);
         }
 

@@ -671,14 +671,15 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 Grid.CreateLevelObject(new LevelObject("1 Entity_Player", 0), Vector2.zero);
             }
 
-            // This assumes a ChestScript still exists in the scene. If none is found,
-            // FindObjectOfType returns null and this line throws.
-            Cell chest = Grid.GetCellAt(FindObjectOfType<ChestScript>().transform.position);
+            // No ChestScript (after Clear) counts as a lost goal.
+            ChestScript targetedChest = FindObjectOfType<ChestScript>();
+            Cell chest = targetedChest ? Grid.GetCellAt(targetedChest.transform.position) : null;
             if (chest == null)
             {
                 Grid.GetCellAt(new Vector2(0, 1)).EmptyCell();
                 Grid.CreateLevelObject(new LevelObject("2 Entity_Goal", 0), new Vector2(0, 1));
             }
+            SavedLevel = false;
         }
 
         public void SetBackground(int background, int childIndex)
@@ -693,6 +694,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 selectedMidground = background;
                 SingletonBehaviour<LevelLoader>.Instance.GetParallax().UpdateSpriteForLayer(childIndex, SingletonBehaviour<LevelLoader>.Instance.GetMidgroundImage(background));
             }
+            SavedLevel = false;
         }
 
         /// <summary>
@@ -1207,6 +1209,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         target.GetComponent<SpriteRenderer>()
                     };
             newRend.AddRange(target.GetComponentsInChildren<SpriteRenderer>().ToList());
+            // The root may have no renderer of its own (the player has none).
+            newRend.RemoveAll(rend => !rend);
 
 
             foreach (SpriteRenderer rend in newRend)
