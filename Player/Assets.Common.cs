@@ -222,6 +222,10 @@ namespace Player
             RegisterBlock("14 Block_Trampoline", BlockType.Solid, ContentType.Structure, trampoline, R90, TileSet("Trampoline"), true, true);
 
             var falseFloor = BlockPrefab("FalseFloor", "Terrain", true);
+            // FalseFloor acts on its trigger: one a little taller than the block, so that a player standing on it (or under it) touches it.
+            var crumble = falseFloor.AddComponent<BoxCollider2D>();
+            crumble.isTrigger = true;
+            crumble.size = new Vector2(1f, 1.2f);
             var rocks = Build.Prefab("FalseFloorRocks");
             rocks.AddComponent<SpriteRenderer>().sprite = NamedSprite("FalseFloorRocks");
             rocks.AddComponent<FadeOutAndDestroy>().fadeOutTimer = 1f;
