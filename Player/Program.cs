@@ -42,10 +42,10 @@ namespace Player
             return 0;
         }
 
-        /// <summary>Registers assets and scenes and starts the server stand-in; the API base URL setting points at it.</summary>
+        /// <summary>Registers assets and scenes and starts the server stand-in, its store kept in the data folder; the API base URL setting points at it.</summary>
         public static ApiServer.ApiServer Boot()
         {
-            var server = new ApiServer.ApiServer();
+            var server = new ApiServer.ApiServer(0, System.IO.Path.Combine(Application.persistentDataPath, "ApiServer.json"));
             server.Start();
             Environment.SetEnvironmentVariable(Scenes.ApiUrlSetting, server.BaseUrl);
             Assets.Register();

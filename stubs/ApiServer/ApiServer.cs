@@ -1,6 +1,6 @@
-// Plain stand-in of the game's web API server (in memory, loopback): the HTTP side. It listens on
-// 127.0.0.1 only, reads each request (url-encoded form or raw JSON body, bearer token) and writes the
-// JSON reply that ApiStore gives. Nothing is kept on disk.
+// Plain stand-in of the game's web API server (loopback): the HTTP side. It listens on 127.0.0.1
+// only, reads each request (url-encoded form or raw JSON body, bearer token) and writes the JSON reply
+// that ApiStore gives. Given a store file, it reads the store from it at Start and writes it on each change.
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -13,22 +13,25 @@ using System.Web;
 namespace ApiServer
 {
     /// <summary>
-    /// The game's web API server, in memory, on loopback. Point APIManager's base URL at
-    /// <see cref="BaseUrl"/> (the client appends "/" and the route itself).
+    /// The game's web API server, on loopback, its store kept in a file if one is given. Point
+    /// APIManager's base URL at <see cref="BaseUrl"/> (the client appends "/" and the route itself).
     /// </summary>
     public sealed class ApiServer : IDisposable
     {
         private readonly object gate = new object();
-        private readonly ApiStore store = new ApiStore();
+        private readonly string storeFile;
+        private ApiStore store;
         private HttpListener listener;
         private Thread thread;
         private int port;
 
         /// <param name="port">The loopback port to listen on; 0 picks a free one.</param>
-        public ApiServer(int port = 0)
+        /// <param name="storeFile">The file the store is kept in (read at Start, written on each change); null keeps it in memory only.</param>
+        public ApiServer(int port = 0, string storeFile = null)
         {
             if (port < 0 || port > 65535) throw new ArgumentOutOfRangeException(nameof(port));
             this.port = port;
+            this.storeFile = storeFile;
         }
 
         /// <summary>The port listened on (known after Start when 0 was given).</summary>
@@ -45,6 +48,7 @@ namespace ApiServer
             lock (gate)
             {
                 if (listener != null) return;
+                store = ApiStore.Load(storeFile);
                 bool pick = port == 0;
                 for (int attempt = 0; ; attempt++)
                 {
@@ -132,7 +136,11 @@ namespace ApiServer
 
             ApiReply reply;
             lock (gate)
-                reply = store.Handle(request.HttpMethod.ToUpperInvariant(), path, query, body, token);
+            {
+                string method = request.HttpMethod.ToUpperInvariant();
+                reply = store.Handle(method, path, query, body, token);
+                if (storeFile != null && method != "GET" && reply.Status < 400) store.Save(storeFile);
+            }
             Write(context.Response, reply);
         }
 

@@ -1,10 +1,11 @@
-// Plain stand-in of the game's web API server (in memory, loopback): the routes and the stored
-// state (users, access tokens, uploaded levels with their likes, plays, completions and best times).
-// It starts empty and answers only from what was posted. The caller holds a lock around Handle.
+// Plain stand-in of the game's web API server (loopback): the routes and the stored state (users,
+// access tokens, uploaded levels with their likes, plays, completions and best times), kept in a
+// file when one is given. It answers only from what was posted. The caller holds a lock around Handle.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Web;
 using Newtonsoft.Json;
@@ -28,6 +29,7 @@ namespace ApiServer
             new ApiReply(status, new JObject { ["message"] = message });
     }
 
+    [JsonObject(MemberSerialization.Fields)]
     internal sealed class ApiStore
     {
         /// <summary>
@@ -324,6 +326,21 @@ namespace ApiServer
         {
             if (!int.TryParse(id, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n)) return null;
             return levels.FirstOrDefault(l => l.Id == n);
+        }
+
+        #endregion
+
+        #region File
+
+        /// <summary>The store kept in that file; an empty one when there is no file.</summary>
+        public static ApiStore Load(string file) =>
+            file != null && File.Exists(file) ? JsonConvert.DeserializeObject<ApiStore>(File.ReadAllText(file)) : new ApiStore();
+
+        /// <summary>Writes the whole store to the file while its folder is there (a data folder deleted since keeps nothing).</summary>
+        public void Save(string file)
+        {
+            if (Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(file))))
+                File.WriteAllText(file, JsonConvert.SerializeObject(this));
         }
 
         #endregion

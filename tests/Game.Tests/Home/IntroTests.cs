@@ -80,6 +80,37 @@ namespace Game.Tests.Home
             Assert.Empty(Errors);
         }
 
+        [Fact]
+        public void AfterQuittingTheNextStartLogsInWithTheStoredCredentials()
+        {
+            string name = "h" + System.Guid.NewGuid().ToString("N").Substring(0, 10);
+            try
+            {
+                // A first start of the Player: the new player signs up on the intro's panel, then quits.
+                using (global::Player.Program.Boot())
+                {
+                    LoadScene("Home");
+                    Engine.Step(220);
+                    Engine.Send(Object.FindObjectOfType<CollectibleCheckpoint>().gameObject, "OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+                    Engine.Step(9);
+                    global::Player.Program.Run("type if_Username " + name);
+                    global::Player.Program.Run("type if_Password " + Password);
+                    Click("btn_Register");
+                    Await(() => CurrentUserInfo.user != null);
+                    Application.Quit();
+                }
+
+                // The next start with the same data folder: its server has only what it kept.
+                ForgetGameState();
+                Engine.Reset();
+                using (global::Player.Program.Boot())
+                    OpenHome();
+                Assert.Equal(name, CurrentUserInfo.user.s_username);
+                Assert.Empty(Errors);
+            }
+            finally { System.Environment.SetEnvironmentVariable(global::Player.Scenes.ApiUrlSetting, Server.BaseUrl); }
+        }
+
         static int SoundsPlaying(string tag)
         {
             int n = 0;
