@@ -209,7 +209,7 @@ namespace ApiServer
             return new ApiReply(200, data);
         }
 
-        /// <summary>POST /levels: a raw JSON level (LevelData.ToJSON) is stored as a new level.</summary>
+        /// <summary>POST /levels: a raw JSON level (LevelData.ToJSON) is stored as a new level; a signed-in uploader is its creator.</summary>
         private ApiReply Upload(string body, string tokenUser)
         {
             JObject data;
@@ -228,10 +228,9 @@ namespace ApiServer
                 Id = nextLevelId++,
                 Data = data,
                 Name = TextOf(data["name"]),
-                Creator = TextOf(data["creator"]),
+                Creator = tokenUser ?? TextOf(data["creator"]),
                 Uploaded = DateTime.UtcNow
             };
-            if (level.Creator.Length == 0 && tokenUser != null) level.Creator = tokenUser;
             levels.Add(level);
             return new ApiReply(201, new JObject { ["data"] = Header(level) });
         }
