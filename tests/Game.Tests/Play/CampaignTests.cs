@@ -66,6 +66,19 @@ namespace Game.Tests.Play
         }
 
         [Fact]
+        public void FinishingARetriedGeneratedLevelAdvancesProgress()
+        {
+            // Level 15's first layout overlaps, so PCG_Test builds it again from another seed.
+            PlayerPrefs.SetInt("KEY_LEVEL", 15);
+            PlayLevel(LevelHolder.LEVEL_TYPE.CAMPAIGN, 15);
+            Assert.NotEqual(15, LevelHolder.Instance.Level.ID);
+            Assert.Equal(15, GameController.CurrentLevel);
+            Touch(Object.FindObjectOfType<ChestScript>(), Player);
+            StepUntil(() => PlayerPrefs.GetInt("KEY_LEVEL") == 16, 200);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void ReplayingAnEarlierLevelLeavesProgressAlone()
         {
             PlayerPrefs.SetInt("KEY_LEVEL", 3);

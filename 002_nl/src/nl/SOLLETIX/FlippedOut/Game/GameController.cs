@@ -334,7 +334,8 @@ namespace nl.SOLLETIX.FlippedOut.Game
             IsTestLevel = holder.LevelType == LevelHolder.LEVEL_TYPE.TEST;
 
             LevelData levelData = holder.Level;
-            CurrentLevel = holder.Level.ID;
+            // A campaign level is its slot on the campaign, whatever seed built it.
+            CurrentLevel = holder.LevelType == LevelHolder.LEVEL_TYPE.CAMPAIGN ? holder.levelID : holder.Level.ID;
 
             for (int i = transform.childCount - 1; i >= 0; i--)
             {
