@@ -68,7 +68,7 @@ namespace Game.Tests.Online
             Assert.Equal(new[] { "11", scored + "11", "00:11:00" }, new[] { Cell(Score(10), "txt_Rank"), Cell(Score(10), "txt_Name"), Cell(Score(10), "txt_Time") });
             Assert.Equal("12", Cell(Score(11), "txt_Rank"));
 
-            Await(() => !LeanTween.isTweening());
+            Await(() => !BoardAnimating());
             Click("btn_BackCommunityLevel");
             OpenLevel(Level(1));
             Await(() => Text("txt_beTheFirst").text.Length > 0);
@@ -88,7 +88,7 @@ namespace Game.Tests.Online
 
             // The back key goes down as the first overview opens and comes up in the frame after it
             // asked for its high scores: the view is cleared before the reply is in.
-            Await(() => !LeanTween.isTweening());
+            Await(() => !BoardAnimating());
             Input.SetKey(KeyCode.Escape, true);
             Level(0).transform.Find("btn_LevelPlay").GetComponent<Button>().onClick.Invoke();
             StepUntil(() => Text("txt_Name") != null && Text("txt_Name").text.Length > 0, 120);

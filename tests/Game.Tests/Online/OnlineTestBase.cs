@@ -117,10 +117,16 @@ namespace Game.Tests.Online
 
         protected static string Cell(Component row, string text) { return row.transform.Find(text).GetComponent<Text>().text; }
 
+        /// <summary>The community board or its level overview is animating (the menu background's camera tweens all the while).</summary>
+        protected static bool BoardAnimating()
+        {
+            return LeanTween.isTweening(GameObject.Find("pn_Community")) || LeanTween.isTweening(GameObject.Find("pn_LevelOverview"));
+        }
+
         /// <summary>A row's play button: the overview opens and loads its first page of high scores.</summary>
         protected void OpenLevel(LevelElement row)
         {
-            Await(() => !LeanTween.isTweening());
+            Await(() => !BoardAnimating());
             row.transform.Find("btn_LevelPlay").GetComponent<Button>().onClick.Invoke();
             Await(() => Text("txt_Name") != null && Text("txt_Name").text.Length > 0);
         }

@@ -122,8 +122,9 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 
 		private void ShowLevel(LevelInfoData level)
 		{
-			// Ignored while any tween runs, so the overview cannot be opened twice.
-			if (LeanTween.isTweening()) { return; }
+			// Ignored while the board or the overview animates, so the overview cannot be opened
+			// twice (the menu background's camera tweens all the while).
+			if (LeanTween.isTweening(gameObject) || LeanTween.isTweening(levelsSelect.transform.GetChild(0).gameObject)) { return; }
 			StartCoroutine(AnimateLevelOverviewIn(level));
 		}
 

@@ -87,9 +87,9 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 
 		public void Back()
 		{
-			// Ignores the back button while any tween runs, so the exit animation cannot be
-			// started twice.
-			if (LeanTween.isTweening()) { return; }
+			// Ignores the back button while the board or the overview animates, so the exit
+			// animation cannot be started twice.
+			if (LeanTween.isTweening(levelsBoard.gameObject) || LeanTween.isTweening(transform.GetChild(0).gameObject)) { return; }
 			DeleteView();
 			transform.GetChild(0).gameObject.SetActive(false); // The inner object to activate or not
 			StartCoroutine(levelsBoard.AnimateLevelOverviewOut());
