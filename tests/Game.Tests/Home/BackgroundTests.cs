@@ -1,5 +1,6 @@
 using nl.SOLLETIX.FlippedOut.Scenes;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Grid = nl.SOLLETIX.FlippedOut.LevelObjects.Grid;
 
@@ -21,6 +22,19 @@ namespace Game.Tests.Home
                 distance += Vector3.Distance(before, BackgroundCamera.position);
             }
             return distance / frames;
+        }
+
+        [Fact]
+        public void AFirstStartShowsTheBackgroundAndPicksLevel15WithoutFault()
+        {
+            PlayerPrefs.SetInt("KEY_LEVEL", 15);
+            OpenHomeSignedIn();
+            StepUntil(() => GameObject.Find("Grid_Background") != null, 300);
+            Click("btn_Play");
+            Engine.Step(30);
+            Click("btn_Right");
+            StepUntil(() => SceneManager.GetActiveScene().name == "Main_Scene", 1500);
+            Assert.Empty(Errors);
         }
 
         [Fact]

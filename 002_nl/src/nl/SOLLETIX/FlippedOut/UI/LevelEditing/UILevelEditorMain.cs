@@ -696,9 +696,9 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 
             int selectedIndex = 0;
             LevelHolder lvl = FindObjectOfType<LevelHolder>();
-            if (lvl != null)
+            if (lvl != null && lvl.Level != null)
             {
-                // Highlights the level's saved background or midground; without a LevelHolder,
+                // Highlights the level's saved background or midground; without a held level,
                 // option 0 is highlighted.
                 selectedIndex = (parentIndex == 0 ) ? lvl.Level.Background : lvl.Level.Midground;
             }
