@@ -221,6 +221,9 @@ namespace Player
             Build.Set(ui, "img_RightIcon", rightIcon);
             Build.Set(ui, "sldr_Level", slider);
             Build.Set(ui, "txt_Level", levelText);
+            // The text the scene holds, as HomeUI's handler writes it for the slider's level 1
+            // (Start's setting of the slider calls the handler only for a higher level).
+            ui.ChangeSliderText(levelText);
             Build.Set(ui, "spr_Create", Build.BlankSprite());
             Build.Set(ui, "spr_Community", Build.BlankSprite());
             Build.Set(ui, "spr_Random", Build.BlankSprite());
