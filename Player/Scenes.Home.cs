@@ -421,6 +421,9 @@ namespace Player
         {
             var go = Build.Object("pn_Settings", canvas, true);
             go.AddComponent<Image>().sprite = Build.BlankSprite();
+            // A full-screen panel: ControllerOptions places the controls from its centre.
+            Stretch(Rect(go));
+            go.transform.position = new Vector3(W * 0.5f, H * 0.5f);
             var stack = Build.Stack(go, "Settings");
             var options = go.AddComponent<ControllerOptions>();
             Transform t = go.transform;
@@ -429,13 +432,18 @@ namespace Player
             MixerSlider("sldr_Music", t, "MUSIC");
             MixerSlider("sldr_Master", t, "MASTER");
 
+            // On, and the controls where ControllerOptions' defaults put them (a first start stores
+            // the defaults without placing the controls).
             var swap = Build.Object<Toggle>("tgl_SwapButton", t, true);
+            swap.isOn = true;
             var controls = new RectTransform[4];
             string[] names = { "Left", "Right", "Jump", "Flip" };
             for (int i = 0; i < 4; i++)
             {
                 var image = Build.Image("img_" + names[i], t);
                 controls[i] = image.rectTransform;
+                var place = typeof(ControllerOptions).GetField("Default" + names[i] + "ButtonPos", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                controls[i].localPosition = (Vector2)place.GetValue(null);
                 int index = i;
                 var trigger = image.gameObject.AddComponent<EventTrigger>();
                 var entry = new EventTrigger.Entry { eventID = EventTriggerType.Drag };

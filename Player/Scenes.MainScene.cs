@@ -76,6 +76,8 @@ namespace Player
 
             // On-screen controls: each trigger sits in a group whose child 1 is its icon.
             var controls = Build.Object("PlayerControls", go.transform, true);
+            // At the screen's centre, as the settings panel: the saved control positions are from there.
+            controls.transform.localPosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f);
             var left = ControlButton("btn_Left", controls.transform, out var leftGroup);
             var right = ControlButton("btn_Right", controls.transform, out var rightGroup);
             var jump = ControlButton("btn_Jump", controls.transform, out var jumpGroup);

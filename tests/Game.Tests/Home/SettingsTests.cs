@@ -51,14 +51,15 @@ namespace Game.Tests.Home
             Assert.Equal(HomeUI.MenuState.HOME, State);
             Assert.True(Input.multiTouchEnabled);
             Assert.False(GameObject.Find("pn_Settings").GetComponent<StackElement>().IsInStack);
-            Assert.Equal(new Vector2(600, 500), ControllerOptions.LeftButtonPos);
+            // Kept from the screen's centre (960, 540).
+            Assert.Equal(new Vector2(-360, -40), ControllerOptions.LeftButtonPos);
 
             StepUntil(() => Button("btn_Settings").interactable && !LeanTween.isTweening(), 120);
             OpenSettings();
             DragTo("img_Left", 700, 500);
             Click("btn_SettingsBack");
             Assert.Equal(HomeUI.MenuState.HOME, State);
-            Assert.Equal(new Vector2(700, 500), ControllerOptions.LeftButtonPos);
+            Assert.Equal(new Vector2(-260, -40), ControllerOptions.LeftButtonPos);
             Assert.Empty(Errors);
         }
 
@@ -179,8 +180,8 @@ namespace Game.Tests.Home
             var left = (RectTransform)GameObject.Find("grp_Left").transform;
             var jump = (RectTransform)GameObject.Find("grp_Jump").transform;
             // Half a control's width (100) toward the middle; anchored to the nearest corner.
-            Assert.Equal(new Vector3(400, 300), left.localPosition);
-            Assert.Equal(Vector2.one, left.anchorMin);
+            Assert.Equal(new Vector3(400, 300), left.position);
+            Assert.Equal(Vector2.zero, left.anchorMin);
             Assert.Equal((Vector3)(ControllerOptions.JumpButtonPos + new Vector2(100, 0)), jump.localPosition);
             Assert.Empty(Errors);
         }
