@@ -1,6 +1,7 @@
 // Home's own prefabs: the rows of the level and high score lists (with the LayoutElement whose
 // minHeight the pooled lists use as row height), the PCG background (with the camera that wanders
-// over it), the intro's sprites and chest particles, and the settings' audio mixer. The shared ones
+// over it), the intro's sprites and chest particles, the settings' audio mixer and the debug HUD's
+// console widget (with its row). The shared ones
 // (sounds, player, blocks, parallax element, LevelLoader) come from Assets.Common.cs.
 using nl.SOLLETIX.FlippedOut.UI;
 using UnityEngine;
@@ -31,6 +32,8 @@ namespace Player
         public static AudioMixer Mixer;
         /// <summary>The sprites the intro's checkpoint and chest switch to.</summary>
         public static Sprite CheckedCheckpoint, OpenChest;
+        /// <summary>HUDNode._widgetPrefab: the console widget (a canvas with the rows' content) and its row prefab.</summary>
+        public static Garmerel.Log.Widget.ConsoleWidget ConsoleWidget;
 
         public static void Create()
         {
@@ -49,6 +52,22 @@ namespace Player
             Mixer = new AudioMixer { name = "MainMixer" };
             CheckedCheckpoint = Assets.NamedSprite("CheckpointChecked");
             OpenChest = Assets.NamedSprite("ChestOpen");
+            ConsoleWidget = CreateConsoleWidget();
+        }
+
+        /// <summary>The console widget: a canvas whose content takes a row (ConsoleItemView with its label and button) per log message.</summary>
+        static Garmerel.Log.Widget.ConsoleWidget CreateConsoleWidget()
+        {
+            var row = Build.Prefab("ConsoleItem", true);
+            var view = row.AddComponent<ConsoleItemView>();
+            view.label = Build.Text("txt_Message", row.transform);
+            view.button = Build.Button("btn_Item", row.transform);
+            var go = Build.Prefab("ConsoleWidget", true);
+            go.AddComponent<Canvas>();
+            var widget = go.AddComponent<Garmerel.Log.Widget.ConsoleWidget>();
+            Build.Set(widget, "_itemPrefab", view);
+            Build.Set(widget, "_content", Build.Object("Content", go.transform, true).transform);
+            return widget;
         }
 
         /// <summary>A level row: name, creator or date, the statistics badges and the play, edit and delete buttons.</summary>

@@ -2,9 +2,9 @@
 // and chest, the login/register panel with ProfileCreation), the home menu (HomeUI with its
 // buttons, level slider, feedback panel), the community board and level overview
 // (CommunityLevelsBoard, CommunityLevelsSelect with their pooled lists), the saved levels
-// (LevelsSaved, LevelEditorMain), the settings (ControllerOptions, ChangeMixerLevels), and the
-// services: APIManager, SceneLoader, AudioManager, LevelLoader, the background LevelGenerator with
-// PCGBackground, the parallax background.
+// (LevelsSaved, LevelEditorMain), the settings (ControllerOptions, ChangeMixerLevels), the debug HUD
+// (ConsoleNode and OrientationNode toggles), and the services: APIManager, SceneLoader, AudioManager,
+// LevelLoader, the background LevelGenerator with PCGBackground, the parallax background.
 using System;
 using nl.SOLLETIX.FlippedOut.API;
 using nl.SOLLETIX.FlippedOut.Game;
@@ -39,6 +39,7 @@ namespace Player
     /// btn_UnfollowCreator;
     /// btn_savedLevels, btn_CreateLevel; btn_SettingsBack, btn_RestoreSettings; btn_Rate,
     /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete.
+    /// The debug HUD's toggles: tgl_Console, tgl_Orientation.
     /// </summary>
     internal static class HomeScene
     {
@@ -92,6 +93,7 @@ namespace Player
             ProfileView(canvas.transform, home);
             SavedLevels(canvas.transform, home);
             Settings(canvas.transform, home);
+            DebugHud();
 
             Build.Set(cameraAnimation, "checkpoint", intro.checkpoint);
             Build.Set(cameraAnimation, "chest", intro.chest);
@@ -467,6 +469,25 @@ namespace Player
             });
 
             Build.Set(home.ui, "pn_Settings", stack);
+        }
+
+        // ---------------------------------------------------------------- debug HUD
+
+        /// <summary>The debug HUD: toggles whose Garmerel nodes show the console widget while on
+        /// (the orientation node also turns the screen).</summary>
+        static void DebugHud()
+        {
+            var hud = Build.Canvas("HUD");
+            HudNode<Garmerel.Log.Node.ConsoleNode>("tgl_Console", hud.transform);
+            HudNode<Garmerel.Log.Node.OrientationNode>("tgl_Orientation", hud.transform);
+        }
+
+        static void HudNode<T>(string name, Transform hud) where T : Garmerel.Log.HUDNode
+        {
+            var toggle = Build.Object<Toggle>(name, hud, true);
+            var node = toggle.gameObject.AddComponent<T>();
+            Build.Set(node, "_widgetPrefab", HomePrefabs.ConsoleWidget);
+            toggle.onValueChanged.AddListener(node.OnToggle);
         }
 
         static Slider MixerSlider(string name, Transform parent, string parameter)

@@ -1,5 +1,4 @@
 using System.Linq;
-using Garmerel.Log;
 using Garmerel.Log.Node;
 using Garmerel.Log.Widget;
 using nl.SOLLETIX.FlippedOut.LevelObjects;
@@ -12,37 +11,12 @@ using Build = Player.Build;
 namespace Game.Tests.Home
 {
     /// <summary>
-    /// The debug HUD as a scene holds it (no scene of the game's builders does): toggles whose
-    /// Garmerel nodes show their widgets, the console widget with its row prefab; and Debugger.
+    /// The debug HUD as Home holds it: toggles whose Garmerel nodes show their widgets, the console
+    /// widget with its row prefab; and Debugger.
     /// </summary>
     public class HudTests : HomeTestBase
     {
-        static ConsoleWidget s_consolePrefab;
-
-        /// <summary>The console widget prefab: its content list, and the row prefab with its label and button.</summary>
-        static ConsoleWidget ConsolePrefab()
-        {
-            if (s_consolePrefab != null) return s_consolePrefab;
-            var row = Build.Prefab("ConsoleItem", true);
-            var view = row.AddComponent<ConsoleItemView>();
-            view.label = Build.Text("txt_Message", row.transform);
-            view.button = Build.Button("btn_Item", row.transform);
-            var go = Build.Prefab("ConsoleWidget", true);
-            go.AddComponent<Canvas>();
-            s_consolePrefab = go.AddComponent<ConsoleWidget>();
-            Build.Set(s_consolePrefab, "_itemPrefab", view);
-            Build.Set(s_consolePrefab, "_content", Build.Object("Content", go.transform, true).transform);
-            return s_consolePrefab;
-        }
-
-        static Toggle Node<T>(string name, Transform hud) where T : HUDNode
-        {
-            var toggle = Build.Object<Toggle>(name, hud, true);
-            var node = toggle.gameObject.AddComponent<T>();
-            Build.Set(node, "_widgetPrefab", ConsolePrefab());
-            toggle.onValueChanged.AddListener(node.OnToggle);
-            return toggle;
-        }
+        static Toggle Node(string name) { return global::Player.Program.Find<Toggle>(name); }
 
         static ConsoleItemView[] Rows(ConsoleWidget widget)
         {
@@ -52,10 +26,9 @@ namespace Game.Tests.Home
         [Fact]
         public void NodesToggleTheirWidgetsAndTheConsoleListsEachLogInItsColour()
         {
-            var hud = Build.Canvas("HUD");
-            var console = Node<ConsoleNode>("tgl_Console", hud.transform);
-            var orientation = Node<OrientationNode>("tgl_Orientation", hud.transform);
+            LoadScene("Home");
             Engine.Step();
+            var console = Node("tgl_Console");
 
             console.isOn = true;
             var widget = Assert.Single(Object.FindObjectsOfType<ConsoleWidget>());
@@ -83,9 +56,8 @@ namespace Game.Tests.Home
             Assert.Contains(Rows(widget), r => r.label.text == "in Home");
             Errors.Clear();
 
-            hud = Build.Canvas("HUD");
-            console = Node<ConsoleNode>("tgl_Console", hud.transform);
-            orientation = Node<OrientationNode>("tgl_Orientation", hud.transform);
+            console = Node("tgl_Console");
+            var orientation = Node("tgl_Orientation");
             console.isOn = true;
             var second = Object.FindObjectsOfType<ConsoleWidget>().Single(w => w != widget);
             Assert.Same(console.GetComponent<ConsoleNode>(), second.ParentNode);
