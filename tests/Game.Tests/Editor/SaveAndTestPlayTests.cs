@@ -17,12 +17,8 @@ namespace Game.Tests.Editor
     /// <summary>Saving and renaming the level, test play and back, and leaving the editor.</summary>
     public class SaveAndTestPlayTests : EditorTestBase
     {
-        /// <summary>Clears the field and types the text into it.</summary>
-        static void Type(string field, string text)
-        {
-            global::Player.Program.Find<InputField>(field).text = "";
-            global::Player.Program.Run("type " + field + " " + text);
-        }
+        /// <summary>Types the text into the field, in place of what it holds.</summary>
+        static void Type(string field, string text) { global::Player.Program.Run("type " + field + " " + text); }
 
         void StartTestPlay()
         {

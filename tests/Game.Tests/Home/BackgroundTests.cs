@@ -38,6 +38,20 @@ namespace Game.Tests.Home
         }
 
         [Fact]
+        public void TheBackgroundWandersOnInTheEditorWithoutHoldingItsBackgroundPanel()
+        {
+            OpenHomeSignedIn();
+            StepUntil(() => GameObject.Find("Grid_Background") != null, 300);
+            Click("btn_Left");
+            Click("btn_CreateLevel");
+            StepUntil(() => SceneManager.GetActiveScene().name == "Level_Editor" && GameObject.Find("Grid_Editor") != null, 600);
+            Engine.Step(30);
+            Click("btn_Background");
+            Assert.NotNull(GameObject.Find("pn_Background"));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void TheGeneratedGridIsMovedAwayAndTheCameraWandersOverItAtASteadyPace()
         {
             // Home after a played random level: its LevelHolder stays, so the generator builds the

@@ -342,9 +342,10 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
         #region Button functionality
         public void ActionOpenBackgroundPanel()
         {
-            // Ignored while any tween runs: the slide below moves panels by a fixed 400 units from
-            // their current position, so a second click mid-slide would leave them offset.
-            if (LeanTween.isTweening())
+            // Ignored while the bars slide (the menu background's camera tweens all the while): the
+            // slide below moves them by a fixed 400 units from their current position, so a second
+            // click mid-slide would leave them offset.
+            if (LeanTween.isTweening(transform.GetChild(0).gameObject) || LeanTween.isTweening(transform.GetChild(1).gameObject))
             {
                 return;
             }
