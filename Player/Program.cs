@@ -207,7 +207,7 @@ namespace Player
 
         /// <summary>
         /// What the screen shows: the active scene, then each visible Text, Button, InputField, Slider and Toggle in
-        /// hierarchy order (repeated names numbered), on-screen controls (EventTriggers), the main camera and the object tagged Player.
+        /// hierarchy order (repeated names numbered), on-screen controls (EventTriggers) with their screen points, the main camera and the object tagged Player.
         /// </summary>
         static void PrintScreen()
         {
@@ -231,12 +231,12 @@ namespace Player
             if (c is Behaviour b && !b.enabled) return null;
             switch (c)
             {
-                case Text text: return string.IsNullOrEmpty(text.text) ? null : "\"" + text.text + "\"";
+                case Text text: return string.IsNullOrEmpty(text.text) ? null : "\"" + text.text.Replace("\n", "\\n") + "\"";
                 case Button button: return button.IsInteractable() ? "[button]" : "[button, not interactable]";
                 case InputField field: return "[input] \"" + field.text + "\"";
                 case Slider slider: return "[slider] " + slider.value.ToString(CultureInfo.InvariantCulture);
                 case Toggle toggle: return "[toggle] " + (toggle.isOn ? "on" : "off");
-                case EventTrigger _: return "[control]";
+                case EventTrigger _: return "[control] at " + (Vector2)c.transform.position;
                 default: return null;
             }
         }
