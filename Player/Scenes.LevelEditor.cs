@@ -211,7 +211,8 @@ namespace Player
 
         /// <summary>
         /// LevelEditorMain outside UILevelEditorMain (so it stays found while a test hides the editor's
-        /// children): the level name button and panel, with its rename, save, don't-save and close buttons.
+        /// children): the level name button and the panel it opens, with its rename, save, don't-save and
+        /// close buttons.
         /// </summary>
         static void LevelEditorMainPanel(Transform canvas, UILevelEditorMain ui)
         {
@@ -230,10 +231,12 @@ namespace Player
             var nameInput = NameInput(field, Build.Button("btn_Rename", panel.transform, () => main.RenameLevel("")));
             Build.Set(main, "nameInput", nameInput);
             field.onValueChanged.AddListener(text => main.CheckLevelName());
-            Build.Button("btn_EditName", go.transform, main.UpdateLevelName);
-            Build.Button("btn_Save", panel.transform, () => { ui.SaveClicked(); main.ReloadLevel(); ui.SetCameraScrollable(true); });
-            Build.Button("btn_NotSave", panel.transform, ui.NotSaveClicked);
-            Build.Button("btn_CloseLevelName", panel.transform, ui.HideBlur);
+            // The name button opens the panel; save, don't-save and close close it.
+            Build.Button("btn_EditName", go.transform, () => { panel.SetActive(true); main.UpdateLevelName(); });
+            Build.Button("btn_Save", panel.transform, () => { ui.SaveClicked(); main.ReloadLevel(); ui.SetCameraScrollable(true); panel.SetActive(false); });
+            Build.Button("btn_NotSave", panel.transform, () => { ui.NotSaveClicked(); panel.SetActive(false); });
+            Build.Button("btn_CloseLevelName", panel.transform, () => { ui.HideBlur(); panel.SetActive(false); });
+            panel.SetActive(false);
         }
 
         /// <summary>A NameInput on the field's object: the valid (0) and invalid (1) messages and the submit button.</summary>

@@ -250,6 +250,7 @@ namespace Game.Tests.Editor
             Click("btn_CloseBackground");
             Assert.False(UI("pn_Background").gameObject.activeSelf);
             Assert.True(Session.backgroundChanged);
+            Click("btn_EditName");
             Click("btn_Save");
             var saved = LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID));
             Assert.Equal((2, 1), (saved.Background, saved.Midground));

@@ -71,6 +71,7 @@ namespace Game.Tests.Editor
             Click("btn_Remove");
             Tap(5, 5);
             Engine.Step(40);
+            Click("btn_EditName");
             Click("btn_Save");
             var saved = LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID));
             Assert.Equal(new[] { new Vector2(6, 5) }, saved.Masters);

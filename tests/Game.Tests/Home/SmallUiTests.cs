@@ -50,7 +50,7 @@ namespace Game.Tests.Home
             var panel = Find("pn_enterLevelName");
             float y = panel.position.y;
             var field = global::Player.Program.Find<InputField>("if_LevelName");
-            // A tap on the field focuses it (as the builder's panel stays hidden to pointers, directly).
+            // A tap on the field focuses it.
             field.ActivateInputField();
             Engine.Step(20);
             Assert.Equal(y + 200, panel.position.y, 3);
