@@ -207,7 +207,7 @@ namespace Player
 
         /// <summary>
         /// What the screen shows: the active scene, then each visible Text, Button, InputField, Slider and Toggle in
-        /// hierarchy order (repeated names numbered), on-screen controls (EventTriggers) with their screen points, the main camera and the object tagged Player.
+        /// hierarchy order (repeated names numbered), on-screen controls (EventTriggers) with their screen points, the main camera and each object tagged Player.
         /// </summary>
         static void PrintScreen()
         {
@@ -222,8 +222,7 @@ namespace Player
             }
             var camera = Camera.main;
             if (camera != null) Console.WriteLine("  camera " + camera.transform.position + " size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture));
-            var player = GameObject.FindWithTag("Player");
-            if (player != null) Console.WriteLine("  player " + player.transform.position);
+            foreach (var player in GameObject.FindGameObjectsWithTag("Player")) Console.WriteLine("  player " + player.transform.position);
         }
 
         static string Describe(Component c)
