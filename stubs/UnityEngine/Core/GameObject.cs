@@ -162,7 +162,7 @@ namespace UnityEngine
             if (name.Contains('/'))
             {
                 string[] parts = name.Trim('/').Split('/');
-                foreach (var go in Engine.SceneObjects())
+                foreach (var go in FindOrder())
                     if (go.transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
                     {
                         var t = go.transform.Find(string.Join("/", parts.Skip(1)));
@@ -171,13 +171,13 @@ namespace UnityEngine
                     }
                 return null;
             }
-            return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+            return FindOrder().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
-            return Engine.SceneObjects().Where(go => go.m_tag == tag && go.activeInHierarchy).ToArray();
+            return FindOrder().Where(go => go.m_tag == tag && go.activeInHierarchy).ToArray();
         }
 
         internal override void OnEngineDestroy()

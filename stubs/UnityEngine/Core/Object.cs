@@ -57,13 +57,15 @@ namespace UnityEngine
         }
 
         // ---- finding ----
+        /// <summary>What Find* look through: the loaded scene's objects first, then those kept by DontDestroyOnLoad.</summary>
+        internal static IEnumerable<GameObject> FindOrder() { return Engine.SceneObjects().OrderBy(go => go.transform.root.gameObject.m_dontDestroy); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
             var result = new List<Object>();
-            foreach (var go in Engine.SceneObjects())
+            foreach (var go in FindOrder())
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { result.Add(go); continue; }

@@ -279,6 +279,35 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void OnAFirstVisitFromHomeTheEditorFindsItsOwnPlayerAndGoal()
+        {
+            OpenEditorFromHome();
+            Assert.Equal(2, GameObject.FindGameObjectsWithTag("Player").Length);   // the menu background's too
+            Click("btn_LevelSettings");
+            global::Player.Program.Find<Slider>("sldr_GridWidth").value = 25;
+            global::Player.Program.Find<Slider>("sldr_GridHeight").value = 18;
+            Click("btn_ApplyLevelSettings");
+            Engine.Step(30);
+            Assert.Equal((1, 1), (Grid.GetAllObjects().Count(o => o.Key.tileString == PlayerKey), Grid.GetAllObjects().Count(o => o.Key.tileString == Goal)));
+            Pick("btn_Challenge", PlayerKey);
+            Tap(4, 3);
+            Engine.Step(30);
+            Assert.Equal((PlayerKey, null), (KeyAt(4, 3), KeyAt(9, 8)));
+
+            Click("btn_LevelSettings");
+            Click("btn_ClearLevel");
+            Click("btn_CloseLevelSettings");
+            Engine.Step(40);
+            Click("btn_Test");
+            Engine.Step(10);
+            Assert.True(GameObject.Find("pn_popup_error").GetComponent<nl.SOLLETIX.UI.StackElement>().IsCurrentScreen);
+            Click("btn_CloseError");
+            Tap(5, 3);   // the player tool places a player anew
+            Assert.Equal(PlayerKey, KeyAt(5, 3));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void ApplyingTheSettingsAfterClearRecreatesThePlayerAndTheGoal()
         {
             OpenEditor();

@@ -48,6 +48,18 @@ namespace Game.Tests.Editor
             Engine.Step(60);
         }
 
+        /// <summary>The editor as Home's Create opens it, the menu background (with its own player and goal) still alive.</summary>
+        protected void OpenEditorFromHome()
+        {
+            SignUp("e");
+            OpenHome();
+            StepUntil(() => GameObject.Find("Grid_Background") != null, 300);
+            Click("btn_Left");
+            Click("btn_CreateLevel");
+            StepUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Level_Editor" && GameObject.Find("Grid_Editor") != null, 600);
+            Engine.Step(30);
+        }
+
         protected static LevelEditor Editor { get { return LevelEditor.Instance; } }
         protected static Grid Grid { get { return LevelEditor.Instance.Grid; } }
         protected static Cell Cell(int x, int y) { return Grid.GetCellAt(new Vector2(x, y)); }

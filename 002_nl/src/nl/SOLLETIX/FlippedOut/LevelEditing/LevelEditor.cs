@@ -156,7 +156,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         {
             get
             {
-                return GameObject.FindWithTag("Player") != null && GameObject.FindWithTag("Finish") != null;
+                // Only the editor's grid counts: the menu background's player and goal can outlive Home.
+                return GameObject.FindGameObjectsWithTag("Player").Any(p => p.transform.IsChildOf(Grid.transform))
+                    && GameObject.FindGameObjectsWithTag("Finish").Any(f => f.transform.IsChildOf(Grid.transform));
             }
         }
 
@@ -1151,7 +1153,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 if (objectToAdd.Equals(Block.Blocks["1 Entity_Player"]))
                 {
-                    findTemp = GameObject.FindWithTag("Player");
+                    findTemp = GameObject.FindGameObjectsWithTag("Player").FirstOrDefault(p => p.transform.IsChildOf(Grid.transform));
                 }
                 else if (objectToAdd.Equals(Block.Blocks["7 Entity_PlaytestSpawn"]))
                 {
