@@ -38,6 +38,10 @@ namespace Player
             Build.Set(controller, "tf_Background", background.transform);
 
             GameUI(canvas.transform, controller);
+            // Only the game scene fades in: it lets the level start, where a test level in the editor starts itself.
+            var fading = Build.Image("img_LevelFading", canvas.transform);
+            fading.color = Color.black;
+            fading.gameObject.AddComponent<LevelFading>().GameController = controller;
         }
 
         /// <summary>The camera that renders the level for InfiniteCamera (not the main camera).</summary>
@@ -104,10 +108,6 @@ namespace Player
             var gameOver = Panel("pn_GameOver", go.transform, "Game Over");
             Build.Text("txt_GameOver", gameOver.transform, "GAME OVER");
             Build.Set(controller, "pn_GameOver", gameOver);
-
-            var fading = Build.Image("img_LevelFading", canvas);
-            fading.color = Color.black;
-            fading.gameObject.AddComponent<LevelFading>().GameController = controller;
         }
 
         /// <summary>A group (RectTransform) with the EventTrigger image as child 0 and an icon as child 1.</summary>
