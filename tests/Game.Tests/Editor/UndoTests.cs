@@ -54,6 +54,7 @@ namespace Game.Tests.Editor
             Assert.Equal(removed - 1, Session.objectsRemoved);   // the object is back: one removal fewer
             Undo();
             Assert.Null(At(2, 2));
+            Assert.Equal(0, Session.objectsAdded);   // the add is undone
             Assert.Equal(8, Grid.GetAllObjects().Count);
             Assert.Equal(8, Grid.transform.childCount);
             Assert.Empty(Errors);

@@ -275,13 +275,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             
             cellToBeRestored.EmptyCell();
 
-            // An empty backup only clears the cell, so the session counters are not adjusted on
-            // this path.
-            if (previousState.IsEmpty)
-            {
-                return;
-            }
-            
             foreach (LevelObject levelObject in previousState.CellContent)
             { 
                 if (levelObject != null)
