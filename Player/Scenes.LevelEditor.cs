@@ -3,6 +3,7 @@
 // (UILevelEditorMain: tabs, scroll views per ContentType, tool buttons, background and level
 // settings panels, the error popup; LevelEditorMain with the level name panel).
 using System;
+using System.Linq;
 using nl.SOLLETIX.FlippedOut.Game;
 using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.FlippedOut.LevelEditing;
@@ -228,7 +229,8 @@ namespace Player
             var field = Build.InputField("if_LevelName", panel.transform);
             field.gameObject.AddComponent<InputValidator>();
             Build.Set(field.gameObject.AddComponent<AnimateSavePanel>(), "enterLevelNamePanel", panel);
-            var nameInput = NameInput(field, Build.Button("btn_Rename", panel.transform, () => main.RenameLevel("")));
+            var nameInput = NameInput(field, Build.Button("btn_Rename", panel.transform, () => main.RenameLevel("")),
+                ("txt_NameDisallowed", "That name is not allowed"), ("txt_NameDot", "The name can't start with a dot"));
             Build.Set(main, "nameInput", nameInput);
             field.onValueChanged.AddListener(text => main.CheckLevelName());
             // The name button opens the panel; save, don't-save and close close it.
@@ -239,15 +241,16 @@ namespace Player
             panel.SetActive(false);
         }
 
-        /// <summary>A NameInput on the field's object: the valid (0) and invalid (1) messages and the submit button.</summary>
-        internal static NameInput NameInput(InputField field, Button submit)
+        /// <summary>A NameInput on the field's object: the valid (0) and invalid (1) messages, then those of any further states, and the submit button.</summary>
+        internal static NameInput NameInput(InputField field, Button submit, params (string name, string text)[] more)
         {
             var nameInput = field.gameObject.AddComponent<NameInput>();
             nameInput.if_NameInput = field;
             nameInput.btn_Submit = submit;
             Build.Set(nameInput, "tf_Messages", new Transform[] {
                 Build.Text("txt_NameValid", field.transform, "Enter a name").transform,
-                Build.Text("txt_NameInvalid", field.transform, "The name needs at least two characters").transform });
+                Build.Text("txt_NameInvalid", field.transform, "The name needs at least two characters").transform }
+                .Concat(more.Select(m => Build.Text(m.name, field.transform, m.text).transform)).ToArray());
             return nameInput;
         }
     }

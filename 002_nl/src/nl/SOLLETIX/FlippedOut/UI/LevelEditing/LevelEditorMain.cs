@@ -208,12 +208,12 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
         }
 
         /// <summary>
-        /// Shows the name field's message for the typed name: an invalid name shows the invalid
-        /// message and disables Rename.
+        /// Shows the name field's message for the typed name's state (LevelNameValidState); any
+        /// state but valid disables Rename.
         /// </summary>
         public void CheckLevelName()
         {
-            nameInput.State = LevelNameValidState(nameInput.if_NameInput.text) == 0 ? 0 : 1;
+            nameInput.State = LevelNameValidState(nameInput.if_NameInput.text);
         }
 
         /// <summary>
