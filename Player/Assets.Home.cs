@@ -18,8 +18,10 @@ namespace Player
     /// <summary>The Home-only prefabs, made once; the Home builder sets them into its scripts' fields.</summary>
     internal static class HomePrefabs
     {
-        /// <summary>LevelList.Template: a community or saved level row.</summary>
+        /// <summary>LevelList.Template: a saved level row.</summary>
         public static LevelElement LevelRow;
+        /// <summary>LevelList.Template of the community board: a level row with only its play button shown.</summary>
+        public static LevelElement CommunityRow;
         /// <summary>HighScoreList.Template: a high score row.</summary>
         public static HighscoreElement HighscoreRow;
         /// <summary>ProfileBoard.pn_UserElement: a followed creator's row.</summary>
@@ -37,7 +39,8 @@ namespace Player
 
         public static void Create()
         {
-            LevelRow = CreateLevelRow();
+            LevelRow = CreateLevelRow(true);
+            CommunityRow = CreateLevelRow(false);
             HighscoreRow = CreateHighscoreRow();
             UserRow = Build.Prefab("UserElement", true).AddComponent<nl.SOLLETIX.FlippedOut.UI.Profile.UserElement>();
 
@@ -70,8 +73,8 @@ namespace Player
             return widget;
         }
 
-        /// <summary>A level row: name, creator or date, the statistics badges and the play, edit and delete buttons.</summary>
-        static LevelElement CreateLevelRow()
+        /// <summary>A level row: name, creator or date, the statistics badges and the play, edit and delete buttons (edit and delete hidden when not own).</summary>
+        static LevelElement CreateLevelRow(bool own)
         {
             var go = Build.Prefab("LevelElement", true);
             go.AddComponent<Image>().sprite = Build.BlankSprite();
@@ -89,6 +92,8 @@ namespace Player
             Build.Set(row, "btn_Play", Build.Button("btn_LevelPlay", t));
             Build.Set(row, "btn_Edit", Build.Button("btn_LevelEdit", t));
             Build.Set(row, "btn_Delete", Build.Button("btn_LevelDelete", t));
+            t.Find("btn_LevelEdit").gameObject.SetActive(own);
+            t.Find("btn_LevelDelete").gameObject.SetActive(own);
             return row;
         }
 

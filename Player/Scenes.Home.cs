@@ -38,7 +38,8 @@ namespace Player
     /// if_Password); btn_communityBack, btn_PlayCommunityLevel, btn_BackCommunityLevel, btn_FollowCreator,
     /// btn_UnfollowCreator;
     /// btn_savedLevels, btn_CreateLevel; btn_SettingsBack, btn_RestoreSettings; btn_Rate,
-    /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete.
+    /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete
+    /// (community rows only btn_LevelPlay).
     /// The debug HUD's toggles: tgl_Console, tgl_Orientation.
     /// </summary>
     internal static class HomeScene
@@ -307,7 +308,7 @@ namespace Player
             var boardStack = Build.Stack(boardGo, "Community Board");
             var board = boardGo.AddComponent<CommunityLevelsBoard>();
             var levels = ListView<LevelList>("sr_CommunityLevels", boardGo.transform);
-            levels.Template = HomePrefabs.LevelRow;
+            levels.Template = HomePrefabs.CommunityRow;
             var loading = Build.Image("img_LoadingLevels", boardGo.transform);
             loading.gameObject.AddComponent<LoadingIcon>();
             loading.gameObject.SetActive(false);

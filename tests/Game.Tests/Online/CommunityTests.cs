@@ -1,3 +1,4 @@
+using System.Linq;
 using nl.SOLLETIX.FlippedOut.API;
 using nl.SOLLETIX.FlippedOut.UI;
 using UnityEngine;
@@ -30,6 +31,8 @@ namespace Game.Tests.Online
             OpenCommunity();
             Assert.Equal(prefix + "-11", Cell(Level(0), "txt_Header"));
             Assert.Equal("maker", Cell(Level(0), "txt_Description"));
+            // A community row backs only play: it shows no edit or delete button.
+            Assert.Equal(new[] { "btn_LevelPlay" }, Level(0).GetComponentsInChildren<Button>().Select(b => b.name));
             var list = List("sr_CommunityLevels");
             Assert.Equal(10 * 200f, list.content.rect.height);
 
