@@ -521,6 +521,7 @@ namespace Player
             contentRect.anchorMin = new Vector2(0, 1);
             contentRect.anchorMax = new Vector2(1, 1);
             contentRect.pivot = new Vector2(0.5f, 1);
+            contentRect.anchoredPosition = Vector2.zero;
             scroll.viewport = viewRect;
             scroll.content = contentRect;
             scroll.horizontal = false;

@@ -167,12 +167,20 @@ namespace UnityEngine
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
+        // The pivot's offset from the anchors' reference point (in the parent's rect, lerped by the pivot).
         public Vector2 anchoredPosition
         {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+            get { return (Vector2)localPosition - AnchorPoint(); }
+            set { Vector2 p = value + AnchorPoint(); localPosition = new Vector3(p.x, p.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+        public Vector3 anchoredPosition3D { get { return localPosition - (Vector3)AnchorPoint(); } set { localPosition = value + (Vector3)AnchorPoint(); } }
+        Vector2 AnchorPoint()
+        {
+            var p = parent as RectTransform;
+            if (p == null) return Vector2.zero;
+            Rect r = p.rect;
+            return r.min + Vector2.Scale(r.size, anchorMin + Vector2.Scale(anchorMax - anchorMin, pivot));
+        }
 
         Vector2 ParentSize()
         {

@@ -43,6 +43,11 @@ namespace Game.Tests.Online
             Engine.Step();
             Assert.Equal(prefix + "-01", Cell(Level(10), "txt_Header"));
             Assert.Equal(prefix + "-00", Cell(Level(11), "txt_Header"));
+
+            // Back at the top, the newest level is the first row again.
+            list.verticalNormalizedPosition = 1f;
+            Engine.Step();
+            Assert.Equal(prefix + "-11", Cell(Level(0), "txt_Header"));
             Assert.Empty(Errors);
         }
 
