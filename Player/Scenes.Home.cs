@@ -318,9 +318,15 @@ namespace Player
 
             var back = Build.Button("btn_communityBack", root.transform);
             back.interactable = false;
+            CommunityLevelsSelect select = null;
             back.onClick.AddListener(() =>
             {
-                // As HomeUI's back key does on the board.
+                // As HomeUI's back key does on the board: an open level overview closes first.
+                if (select.transform.GetChild(0).gameObject.activeSelf)
+                {
+                    select.Back();
+                    return;
+                }
                 boardStack.ActionPop();
                 homeStack.ActionPush();
                 board.tf_ErrorPopUp.gameObject.SetActive(false);
@@ -331,7 +337,7 @@ namespace Player
 
             var selectGo = Build.Object("pn_CommunityLevelSelect", root.transform, true);
             Build.Stack(selectGo, "Community Level");
-            var select = selectGo.AddComponent<CommunityLevelsSelect>();
+            select = selectGo.AddComponent<CommunityLevelsSelect>();
             var overview = Build.Image("pn_LevelOverview", selectGo.transform).gameObject;
             Transform o = overview.transform;
             Build.Set(select, "txt_Name", Build.Text("txt_Name", o));
