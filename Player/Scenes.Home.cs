@@ -34,7 +34,7 @@ namespace Player
 
     /// <summary>
     /// Builds Home. Button names (for `click NAME`): btn_Left, btn_Play, btn_Right, btn_Back,
-    /// btn_Settings, btn_Profile, btn_logOut; btn_Login, btn_Register (input fields if_Username,
+    /// btn_Settings, btn_Profile (btn_ProfileBack), btn_logOut; btn_Login, btn_Register (input fields if_Username,
     /// if_Password); btn_communityBack, btn_PlayCommunityLevel, btn_BackCommunityLevel, btn_FollowCreator,
     /// btn_UnfollowCreator;
     /// btn_savedLevels, btn_CreateLevel; btn_SettingsBack, btn_RestoreSettings; btn_Rate,
@@ -371,14 +371,24 @@ namespace Player
             Build.Set(ui, "btn_communityBack", back);
         }
 
-        /// <summary>The profile view (ProfileBoard) that HomeUI refreshes: the user's name and a row per followed creator.</summary>
+        /// <summary>
+        /// The profile view (ProfileBoard) that HomeUI refreshes: the user's name and a row per followed
+        /// creator. The profile button fills it and pushes it; its back button pops it.
+        /// </summary>
         static void ProfileView(Transform canvas, HomeObjects home)
         {
             var board = Build.Object<ProfileBoard>("pn_Profile", canvas, true);
+            var stack = Build.Stack(board.gameObject, "Profile");
             Build.Set(board, "txt_UserName", Build.Text("txt_ProfileUserName", board.transform));
             Build.Set(board, "followingContent", Build.Object("Following", board.transform, true).transform);
             Build.Set(board, "pn_UserElement", HomePrefabs.UserRow);
+            Build.Button("btn_ProfileBack", board.transform, stack.ActionPop);
             Build.Set(home.ui, "profile", board);
+            home.profile.GetComponent<Button>().onClick.AddListener(() =>
+            {
+                home.ui.PopulateView(null);
+                stack.ActionPush();
+            });
         }
 
         // ---------------------------------------------------------------- saved levels
