@@ -109,7 +109,7 @@ namespace Game.Tests.Home
         public void FeedbackPanelComesEveryThirdStartUntilAnsweredForThisVersion(string answer, string url, bool asksAgain)
         {
             SignUp("h");
-            PlayerPrefs.SetInt("NbStarts", 1);
+            Assert.False(Launch());
             Assert.False(Launch());
             Assert.True(Launch());
             Application.OpenedURLs.Clear();
