@@ -34,11 +34,12 @@ namespace Player
 
     /// <summary>
     /// Builds Home. Button names (for `click NAME`): btn_Left, btn_Play, btn_Right, btn_Back,
-    /// btn_Settings, btn_Profile, btn_logOut; btn_Login, btn_Register (input fields if_Username,
+    /// btn_Settings, btn_Profile (btn_ProfileBack), btn_logOut; btn_Login, btn_Register (input fields if_Username,
     /// if_Password); btn_communityBack, btn_PlayCommunityLevel, btn_BackCommunityLevel, btn_FollowCreator,
     /// btn_UnfollowCreator;
     /// btn_savedLevels, btn_CreateLevel; btn_SettingsBack, btn_RestoreSettings; btn_Rate,
-    /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete.
+    /// btn_SendFeedback, btn_HideFeedback. List rows carry btn_LevelPlay, btn_LevelEdit, btn_LevelDelete
+    /// (community rows only btn_LevelPlay).
     /// The debug HUD's toggles: tgl_Console, tgl_Orientation.
     /// </summary>
     internal static class HomeScene
@@ -51,6 +52,14 @@ namespace Player
         {
             Build.Object<EventSystem>("EventSystem");
             Services();
+
+            // The menu is made before the main camera, so HomeUI's Start counts this start before
+            // CameraAnimation's Start reads the count (ResetEverything on an auto log-in).
+            var canvas = Build.Canvas("Canvas");
+            var blur = Build.Image("img_Blur", canvas.transform);
+            blur.material = new Material(Shader.Find("UI/Blur")) { name = "Blur" };
+            Stretch(blur.rectTransform);
+            var home = HomeMenu(canvas.transform, blur.gameObject);
 
             var camera = Build.Camera("Main Camera", "MainCamera", 3.5f);
             camera.transform.position = new Vector3(-13f, 12f, -10f);
@@ -82,12 +91,8 @@ namespace Player
 
             var intro = Intro(cameraAnimation);
 
-            var canvas = Build.Canvas("Canvas");
-            var blur = Build.Image("img_Blur", canvas.transform);
-            blur.material = new Material(Shader.Find("UI/Blur")) { name = "Blur" };
-            Stretch(blur.rectTransform);
-
-            var home = HomeMenu(canvas.transform, camera, backgroundRoot.transform, blur.gameObject);
+            Build.Set(home.ui, "mainCamera", camera);
+            Build.Set(home.ui, "background", backgroundRoot.transform);
             var profileCreation = LoginPanel(canvas.transform, cameraAnimation, home);
             Community(canvas.transform, home);
             ProfileView(canvas.transform, home);
@@ -182,7 +187,7 @@ namespace Player
             public GameObject left, centre, right, back, settings, profile, logout;
         }
 
-        static HomeObjects HomeMenu(Transform canvas, Camera camera, Transform background, GameObject blur)
+        static HomeObjects HomeMenu(Transform canvas, GameObject blur)
         {
             var go = Build.Object("HomeUI", canvas, true);
             var stack = Build.Stack(go, "Home");
@@ -232,8 +237,6 @@ namespace Player
             Build.Set(ui, "spr_Community", Build.BlankSprite());
             Build.Set(ui, "spr_Random", Build.BlankSprite());
             Build.Set(ui, "spr_Continue", Build.BlankSprite());
-            Build.Set(ui, "mainCamera", camera);
-            Build.Set(ui, "background", background);
             Build.Set(ui, "img_Blur", blur);
             return h;
         }
@@ -307,7 +310,7 @@ namespace Player
             var boardStack = Build.Stack(boardGo, "Community Board");
             var board = boardGo.AddComponent<CommunityLevelsBoard>();
             var levels = ListView<LevelList>("sr_CommunityLevels", boardGo.transform);
-            levels.Template = HomePrefabs.LevelRow;
+            levels.Template = HomePrefabs.CommunityRow;
             var loading = Build.Image("img_LoadingLevels", boardGo.transform);
             loading.gameObject.AddComponent<LoadingIcon>();
             loading.gameObject.SetActive(false);
@@ -317,9 +320,15 @@ namespace Player
 
             var back = Build.Button("btn_communityBack", root.transform);
             back.interactable = false;
+            CommunityLevelsSelect select = null;
             back.onClick.AddListener(() =>
             {
-                // As HomeUI's back key does on the board.
+                // As HomeUI's back key does on the board: an open level overview closes first.
+                if (select.transform.GetChild(0).gameObject.activeSelf)
+                {
+                    select.Back();
+                    return;
+                }
                 boardStack.ActionPop();
                 homeStack.ActionPush();
                 board.tf_ErrorPopUp.gameObject.SetActive(false);
@@ -330,7 +339,7 @@ namespace Player
 
             var selectGo = Build.Object("pn_CommunityLevelSelect", root.transform, true);
             Build.Stack(selectGo, "Community Level");
-            var select = selectGo.AddComponent<CommunityLevelsSelect>();
+            select = selectGo.AddComponent<CommunityLevelsSelect>();
             var overview = Build.Image("pn_LevelOverview", selectGo.transform).gameObject;
             Transform o = overview.transform;
             Build.Set(select, "txt_Name", Build.Text("txt_Name", o));
@@ -364,14 +373,24 @@ namespace Player
             Build.Set(ui, "btn_communityBack", back);
         }
 
-        /// <summary>The profile view (ProfileBoard) that HomeUI refreshes: the user's name and a row per followed creator.</summary>
+        /// <summary>
+        /// The profile view (ProfileBoard) that HomeUI refreshes: the user's name and a row per followed
+        /// creator. The profile button fills it and pushes it; its back button pops it.
+        /// </summary>
         static void ProfileView(Transform canvas, HomeObjects home)
         {
             var board = Build.Object<ProfileBoard>("pn_Profile", canvas, true);
+            var stack = Build.Stack(board.gameObject, "Profile");
             Build.Set(board, "txt_UserName", Build.Text("txt_ProfileUserName", board.transform));
             Build.Set(board, "followingContent", Build.Object("Following", board.transform, true).transform);
             Build.Set(board, "pn_UserElement", HomePrefabs.UserRow);
+            Build.Button("btn_ProfileBack", board.transform, stack.ActionPop);
             Build.Set(home.ui, "profile", board);
+            home.profile.GetComponent<Button>().onClick.AddListener(() =>
+            {
+                home.ui.PopulateView(null);
+                stack.ActionPush();
+            });
         }
 
         // ---------------------------------------------------------------- saved levels
@@ -520,6 +539,7 @@ namespace Player
             contentRect.anchorMin = new Vector2(0, 1);
             contentRect.anchorMax = new Vector2(1, 1);
             contentRect.pivot = new Vector2(0.5f, 1);
+            contentRect.anchoredPosition = Vector2.zero;
             scroll.viewport = viewRect;
             scroll.content = contentRect;
             scroll.horizontal = false;

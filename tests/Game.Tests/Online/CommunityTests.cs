@@ -1,3 +1,4 @@
+using System.Linq;
 using nl.SOLLETIX.FlippedOut.API;
 using nl.SOLLETIX.FlippedOut.UI;
 using UnityEngine;
@@ -30,6 +31,8 @@ namespace Game.Tests.Online
             OpenCommunity();
             Assert.Equal(prefix + "-11", Cell(Level(0), "txt_Header"));
             Assert.Equal("maker", Cell(Level(0), "txt_Description"));
+            // A community row backs only play: it shows no edit or delete button.
+            Assert.Equal(new[] { "btn_LevelPlay" }, Level(0).GetComponentsInChildren<Button>().Select(b => b.name));
             var list = List("sr_CommunityLevels");
             Assert.Equal(10 * 200f, list.content.rect.height);
 
@@ -40,6 +43,11 @@ namespace Game.Tests.Online
             Engine.Step();
             Assert.Equal(prefix + "-01", Cell(Level(10), "txt_Header"));
             Assert.Equal(prefix + "-00", Cell(Level(11), "txt_Header"));
+
+            // Back at the top, the newest level is the first row again.
+            list.verticalNormalizedPosition = 1f;
+            Engine.Step();
+            Assert.Equal(prefix + "-11", Cell(Level(0), "txt_Header"));
             Assert.Empty(Errors);
         }
 
