@@ -69,7 +69,7 @@ namespace Player
                     var button = Visible<Button>(args, out string buttonName);
                     if (button == null) Console.WriteLine("no visible button " + buttonName);
                     else if (!button.IsInteractable()) Console.WriteLine(buttonName + " is not interactable");
-                    else button.onClick.Invoke();
+                    else Queue(button.transform, button.transform.position, EventTriggerType.PointerClick);
                     Step();
                     break;
                 case "type":

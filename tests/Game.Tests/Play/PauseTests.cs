@@ -1,4 +1,5 @@
 using System;
+using nl.SOLLETIX.FlippedOut.Game;
 using nl.SOLLETIX.FlippedOut.LevelObjects;
 using nl.SOLLETIX.FlippedOut.Scenes;
 using UnityEngine;
@@ -41,20 +42,28 @@ namespace Game.Tests.Play
             Assert.Empty(Errors);
         }
 
-        [Fact]
-        public void RestartBuildsTheLevelAgainWithTheClockAtZero()
+        [Theory]
+        [InlineData("btn_Restart")]   // the pause panel's
+        [InlineData("btn_Retry")]     // the finish panel's
+        public void RestartAndRetryBuildTheLevelAgainWithTheClockAtZeroAndAPlayerThatMoves(string button)
         {
             PlayLevel(LevelHolder.LEVEL_TYPE.CAMPAIGN, 3);   // four coins
             var first = Player;
             Touch(Object.FindObjectOfType<CollectibleCoin>(), first);
             Engine.Step(60);
-            Click("btn_Pause");
-            Click("btn_Restart");
+            if (button == "btn_Restart") Click("btn_Pause");
+            else Touch(Object.FindObjectOfType<ChestScript>(), first);
+            StepUntil(() => Button(button) != null, 200);
+            Click(button);
             StepUntil(() => Player != null && Player != first && Game.LevelGrid != null && Game.LevelGrid.name == "Grid_Game", 300);
             Engine.Step();
             Assert.False(Game.Paused);
             Assert.Equal(4, Object.FindObjectsOfType<CollectibleCoin>().Length);
             Assert.True(Game.Time < TimeSpan.FromSeconds(0.1));
+            Hold("btn_Right", true);
+            Engine.Step(10);
+            var body = Player.GetComponent<Rigidbody2D>();
+            Assert.True(!body.isKinematic && body.velocity.x > 0);
             Assert.Empty(Errors);
         }
 
