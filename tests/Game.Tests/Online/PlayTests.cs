@@ -63,14 +63,15 @@ namespace Game.Tests.Online
             string id = NewLevel(Unique("finish"), "maker");
             OpenCommunity();
             PlayNewestLevel();
+            StepUntil(() => Game.TimeMilliseconds % 1 >= 0.5, 3);
 
             Finish("pn_LevelFinishCommunity");
-            // The run is on the server (whole milliseconds) and the list comes back with it.
+            // The run is on the server (whole milliseconds, cut as the displays cut them) and the list comes back with it.
             Await(() => Object.FindObjectsOfType<HighscoreElement>().Length > 0);
             var row = Object.FindObjectOfType<HighscoreElement>();
             Assert.Equal(new[] { "1", user }, new[] { Cell(row, "txt_Rank"), Cell(row, "txt_Name") });
             var best = Send("levels/" + id + "/highscores?page=1", null)["data"][0];
-            Assert.Equal(System.Math.Round(Game.TimeMilliseconds), (double)best["completionTime"]);
+            Assert.Equal(System.Math.Floor(Game.TimeMilliseconds), (double)best["completionTime"]);
             Assert.Equal(1, (int)Header(id)["completionCount"]);
             Assert.Equal(1, (int)Header(id)["playCount"]);
 

@@ -425,7 +425,7 @@ namespace nl.SOLLETIX.FlippedOut.API
         {
             var parameters = new Dictionary<string, KeyValuePair<string, APITypes>>
             {
-                {parameterCompletionTime, new KeyValuePair<string, APITypes>(((int)Math.Round(completionTime)).ToString(), APITypes.APIInteger)},
+                {parameterCompletionTime, new KeyValuePair<string, APITypes>(((int)completionTime).ToString(), APITypes.APIInteger)},
                 {parameterUserID, new KeyValuePair<string, APITypes>(CurrentUserInfo.user.s_username, APITypes.APIString)}
             };
 
