@@ -171,7 +171,7 @@ namespace Player
 
             var scroll = Build.Object<CustomScrollRect>("sr_Highscores", pn.transform, true);
             var viewport = Build.Object("Viewport", scroll.transform, true);
-            var content = Build.Object("Content", viewport.transform, true);
+            var content = Build.Object<Rows>("Content", viewport.transform, true).gameObject;
             scroll.viewport = viewport.GetComponent<RectTransform>();
             scroll.content = content.GetComponent<RectTransform>();
             scroll.horizontal = false;
@@ -191,6 +191,16 @@ namespace Player
             Build.Set(ui, "btn_Dislike", dislike);
             Build.Button("btn_CommunityRetry", pn.transform, () => ui.ActionReset(false));
             Build.Button("btn_CommunityHome", pn.transform, () => ui.ActionBack(false));
+        }
+
+        /// <summary>A list's content that takes the height of the rows under it, a high-score row's each, as a layout group with a size fitter would.</summary>
+        sealed class Rows : MonoBehaviour
+        {
+            void Update()
+            {
+                var rect = (RectTransform)transform;
+                rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rect.childCount * ((RectTransform)Assets.HighscoreElementPrefab.transform).rect.height);
+            }
         }
 
         static void UploadPanel(Transform parent, GameUIController ui)
