@@ -24,7 +24,7 @@ namespace Player
         public static LevelElement CommunityRow;
         /// <summary>HighScoreList.Template: a high score row.</summary>
         public static HighscoreElement HighscoreRow;
-        /// <summary>ProfileBoard.pn_UserElement: a followed creator's row.</summary>
+        /// <summary>ProfileBoard.pn_UserElement: a followed creator's row, labelled with its name as a button is (UserElement fills nothing in).</summary>
         public static nl.SOLLETIX.FlippedOut.UI.Profile.UserElement UserRow;
         /// <summary>PCGBackground.backgroundPrefab: holds the "PCGBackground Camera" that PCGBackground moves.</summary>
         public static GameObject PcgBackground;
@@ -43,6 +43,7 @@ namespace Player
             CommunityRow = CreateLevelRow(false);
             HighscoreRow = CreateHighscoreRow();
             UserRow = Build.Prefab("UserElement", true).AddComponent<nl.SOLLETIX.FlippedOut.UI.Profile.UserElement>();
+            Build.Text("Text", UserRow.transform, "UserElement");
 
             PcgBackground = Build.Prefab("PCGBackground");
             var camera = Build.Object<Camera>("PCGBackground Camera", PcgBackground.transform);
