@@ -156,10 +156,17 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         {
             get
             {
-                // Only the editor's grid counts: the menu background's player and goal can outlive Home.
-                return GameObject.FindGameObjectsWithTag("Player").Any(p => p.transform.IsChildOf(Grid.transform))
-                    && GameObject.FindGameObjectsWithTag("Finish").Any(f => f.transform.IsChildOf(Grid.transform));
+                return FindWithTagInGrid("Player") != null && FindWithTagInGrid("Finish") != null;
             }
+        }
+
+        /// <summary>
+        /// The first object with that tag on the editor's grid: the menu background's player and goal
+        /// can outlive Home, and only the editor's own count.
+        /// </summary>
+        private GameObject FindWithTagInGrid(string tag)
+        {
+            return GameObject.FindGameObjectsWithTag(tag).FirstOrDefault(go => go.transform.IsChildOf(Grid.transform));
         }
 
         public static bool CanUpload
@@ -1153,7 +1160,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 if (objectToAdd.Equals(Block.Blocks["1 Entity_Player"]))
                 {
-                    findTemp = GameObject.FindGameObjectsWithTag("Player").FirstOrDefault(p => p.transform.IsChildOf(Grid.transform));
+                    findTemp = FindWithTagInGrid("Player");
                 }
                 else if (objectToAdd.Equals(Block.Blocks["7 Entity_PlaytestSpawn"]))
                 {
