@@ -293,17 +293,6 @@ namespace Game.Tests.Editor
             Tap(4, 3);
             Engine.Step(30);
             Assert.Equal((PlayerKey, null), (KeyAt(4, 3), KeyAt(9, 8)));
-
-            Click("btn_LevelSettings");
-            Click("btn_ClearLevel");
-            Click("btn_CloseLevelSettings");
-            Engine.Step(40);
-            Click("btn_Test");
-            Engine.Step(10);
-            Assert.True(GameObject.Find("pn_popup_error").GetComponent<nl.SOLLETIX.UI.StackElement>().IsCurrentScreen);
-            Click("btn_CloseError");
-            Tap(5, 3);   // the player tool places a player anew
-            Assert.Equal(PlayerKey, KeyAt(5, 3));
             Assert.Empty(Errors);
         }
 

@@ -107,7 +107,7 @@ namespace Game.Tests.Editor
         [Fact]
         public void TestWithoutAPlayerAndAGoalShowsTheError()
         {
-            OpenEditor();
+            OpenEditorFromHome();   // the menu background's player and goal don't count
             Click("btn_LevelSettings");
             Click("btn_ClearLevel");
             Click("btn_CloseLevelSettings");
@@ -118,6 +118,9 @@ namespace Game.Tests.Editor
             Assert.Null(GameObject.Find("Testing(Clone)"));
             Click("btn_CloseError");
             Assert.True(Object.FindObjectOfType<nl.SOLLETIX.FlippedOut.UI.LevelEditing.UILevelEditorMain>().GetComponent<StackElement>().IsCurrentScreen);
+            Pick("btn_Challenge", PlayerKey);
+            Tap(5, 3);   // the player tool places a player anew
+            Assert.Equal(PlayerKey, KeyAt(5, 3));
             Assert.Empty(Errors);
         }
 
