@@ -53,14 +53,6 @@ namespace Player
             Build.Object<EventSystem>("EventSystem");
             Services();
 
-            // The menu is made before the main camera, so HomeUI's Start counts this start before
-            // CameraAnimation's Start reads the count (ResetEverything on an auto log-in).
-            var canvas = Build.Canvas("Canvas");
-            var blur = Build.Image("img_Blur", canvas.transform);
-            blur.material = new Material(Shader.Find("UI/Blur")) { name = "Blur" };
-            Stretch(blur.rectTransform);
-            var home = HomeMenu(canvas.transform, blur.gameObject);
-
             var camera = Build.Camera("Main Camera", "MainCamera", 3.5f);
             camera.transform.position = new Vector3(-13f, 12f, -10f);
             var cameraAnimation = camera.gameObject.AddComponent<CameraAnimation>();
@@ -91,8 +83,12 @@ namespace Player
 
             var intro = Intro(cameraAnimation);
 
-            Build.Set(home.ui, "mainCamera", camera);
-            Build.Set(home.ui, "background", backgroundRoot.transform);
+            var canvas = Build.Canvas("Canvas");
+            var blur = Build.Image("img_Blur", canvas.transform);
+            blur.material = new Material(Shader.Find("UI/Blur")) { name = "Blur" };
+            Stretch(blur.rectTransform);
+
+            var home = HomeMenu(canvas.transform, camera, backgroundRoot.transform, blur.gameObject);
             var profileCreation = LoginPanel(canvas.transform, cameraAnimation, home);
             Community(canvas.transform, home);
             ProfileView(canvas.transform, home);
@@ -187,7 +183,7 @@ namespace Player
             public GameObject left, centre, right, back, settings, profile, logout;
         }
 
-        static HomeObjects HomeMenu(Transform canvas, GameObject blur)
+        static HomeObjects HomeMenu(Transform canvas, Camera camera, Transform background, GameObject blur)
         {
             var go = Build.Object("HomeUI", canvas, true);
             var stack = Build.Stack(go, "Home");
@@ -237,6 +233,8 @@ namespace Player
             Build.Set(ui, "spr_Community", Build.BlankSprite());
             Build.Set(ui, "spr_Random", Build.BlankSprite());
             Build.Set(ui, "spr_Continue", Build.BlankSprite());
+            Build.Set(ui, "mainCamera", camera);
+            Build.Set(ui, "background", background);
             Build.Set(ui, "img_Blur", blur);
             return h;
         }

@@ -174,6 +174,11 @@ namespace Player
             var content = Build.Object<Rows>("Content", viewport.transform, true).gameObject;
             scroll.viewport = viewport.GetComponent<RectTransform>();
             scroll.content = content.GetComponent<RectTransform>();
+            // anchored to the viewport's top, as Home's lists are, so the list opens on rank 1
+            scroll.content.anchorMin = new Vector2(0.5f, 1);
+            scroll.content.anchorMax = new Vector2(0.5f, 1);
+            scroll.content.pivot = new Vector2(0.5f, 1);
+            scroll.content.anchoredPosition = Vector2.zero;
             scroll.horizontal = false;
             Build.Set(ui, "sr_scrollRect", scroll);
             Build.Set(ui, "tf_HighscoreElementContent", content.transform);

@@ -29,7 +29,7 @@ public class LTDescr
     internal Action onComplete;
     internal Action<float> onUpdate;
 
-    internal bool started, dead, appliedAtOnce;
+    internal bool started, dead;
     Quaternion m_fromRotation;
     List<KeyValuePair<Component, Color>> m_colorTargets;
 

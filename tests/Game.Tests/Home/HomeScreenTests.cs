@@ -97,7 +97,19 @@ namespace Game.Tests.Home
             Engine.Step(60);
             Assert.Equal(remembered, State);
             if (canvas != null) Assert.True(CanvasOn(canvas));
-            else Assert.True(Button("btn_Back").interactable);
+            else
+            {
+                foreach (var side in new[] { "btn_Left", "btn_Right" })
+                {
+                    Assert.Equal(Vector3.one, Button(side).transform.localScale);
+                    Assert.Equal(1f, Button(side).GetComponent<Image>().color.a);
+                }
+                Click("btn_Back");
+                Engine.Step(60);
+                Assert.True(Button("btn_Play").interactable);
+                Click("btn_Play");
+                Assert.Equal(HomeUI.MenuState.PLAY, State);
+            }
             Assert.Equal(rememberedAfter, HomeUI.menuStateToLoad);
             Assert.Empty(Errors);
         }
@@ -109,6 +121,7 @@ namespace Game.Tests.Home
         public void FeedbackPanelComesEveryThirdStartUntilAnsweredForThisVersion(string answer, string url, bool asksAgain)
         {
             SignUp("h");
+            Assert.False(Launch());
             Assert.False(Launch());
             Assert.False(Launch());
             Assert.True(Launch());
