@@ -222,21 +222,16 @@ public static class LeanTween
 
         foreach (var t in tweens)
         {
-            if (t.dead) continue;
+            if (t.dead || !t.started) continue;
             bool finished;
             try
             {
                 if (t.time <= 0f)
                 {
-                    if (t.passed < t.delay - eps) continue;
                     t.ApplyEnd();
                     finished = true;
                 }
-                else
-                {
-                    if (!t.started) continue;
-                    finished = t.Step(Math.Max(0f, t.passed - t.delay));
-                }
+                else finished = t.Step(Math.Max(0f, t.passed - t.delay));
                 t.onUpdate?.Invoke(t.UpdateArgument);
             }
             catch (Exception ex) { Debug.LogException(ex); t.dead = true; continue; }
