@@ -29,7 +29,7 @@ public class LTDescr
     internal Action onComplete;
     internal Action<float> onUpdate;
 
-    internal bool started, dead;
+    internal bool started, dead, appliedAtOnce;
     Quaternion m_fromRotation;
     List<KeyValuePair<Component, Color>> m_colorTargets;
 
@@ -100,6 +100,14 @@ public class LTDescr
     /// <summary>Puts the end value straight on the target (a zero-time tween).</summary>
     internal void ApplyEnd()
     {
+        if (!started)
+        {
+            // nothing was read yet: the end value needs only the targets, not the start
+            if (kind == Kind.Alpha || kind == Kind.TextAlpha || kind == Kind.Color) Begin();
+            else if (kind == Kind.Move && keepZ) to.z = target.transform.position.z;
+            else if (kind == Kind.RotateAroundLocal) m_fromRotation = target.transform.localRotation;
+            started = false;
+        }
         Apply(1f, true);
     }
 

@@ -4,8 +4,8 @@
 // - once its delay has passed it reads its start value, then moves from it to the target with its ease
 //   and ends exactly on the target after ceil(time / frame) frames, calling onUpdate each frame and
 //   onComplete once at the end (ping-pong loops end back on the start value);
-// - a zero-time tween puts its end value on the target at the tween update of its frame, before the
-//   frame is shown, and calls onComplete then; a cancel made before that update drops it;
+// - a zero-time tween puts its end value on the target at once, when it is created; its onComplete
+//   (chained after the call) fires on the next frame;
 // - cancel drops tweens without completing them; tweens whose object was destroyed are dropped;
 // - after Engine.Reset (which destroys the updater) the old tweens are forgotten.
 using System;
@@ -173,6 +173,11 @@ public static class LeanTween
         if (d.TargetGone) { d.dead = true; return d; }
         EnsureUpdater();
         s_tweens.Add(d);
+        if (d.time <= 0f)
+        {
+            try { d.ApplyEnd(); d.appliedAtOnce = true; }
+            catch (Exception ex) { Debug.LogException(ex); d.dead = true; }
+        }
         return d;
     }
 
@@ -212,7 +217,7 @@ public static class LeanTween
             if (t.dead) continue;
             if (t.TargetGone) { t.dead = true; continue; }
             t.passed += t.ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-            if (!t.started && t.passed >= t.delay - eps) starting.Add(t);
+            if (!t.started && t.passed >= t.delay - eps && !(t.appliedAtOnce && t.delay <= 0f)) starting.Add(t);
         }
         foreach (var t in starting)
         {
@@ -222,16 +227,22 @@ public static class LeanTween
 
         foreach (var t in tweens)
         {
-            if (t.dead || !t.started) continue;
+            if (t.dead) continue;
             bool finished;
             try
             {
                 if (t.time <= 0f)
                 {
-                    t.ApplyEnd();
+                    if (t.passed < t.delay - eps) continue;
+                    if (!t.appliedAtOnce || t.delay > 0f) t.ApplyEnd();
+                    else if (t.kind == LTDescr.Kind.Value) t.ApplyEnd();
                     finished = true;
                 }
-                else finished = t.Step(Math.Max(0f, t.passed - t.delay));
+                else
+                {
+                    if (!t.started) continue;
+                    finished = t.Step(Math.Max(0f, t.passed - t.delay));
+                }
                 t.onUpdate?.Invoke(t.UpdateArgument);
             }
             catch (Exception ex) { Debug.LogException(ex); t.dead = true; continue; }

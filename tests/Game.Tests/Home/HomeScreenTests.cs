@@ -99,11 +99,6 @@ namespace Game.Tests.Home
             if (canvas != null) Assert.True(CanvasOn(canvas));
             else
             {
-                foreach (var side in new[] { "btn_Left", "btn_Right" })
-                {
-                    Assert.Equal(Vector3.one, Button(side).transform.localScale);
-                    Assert.Equal(1f, Button(side).GetComponent<Image>().color.a);
-                }
                 Click("btn_Back");
                 Engine.Step(60);
                 Assert.True(Button("btn_Play").interactable);

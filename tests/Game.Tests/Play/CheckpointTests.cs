@@ -88,6 +88,10 @@ namespace Game.Tests.Play
 
             Assert.Equal(new Vector3(5f, 1f), Player.transform.position);
             Assert.Equal(origin, chaser.transform.position);
+            Engine.Step(5);
+            Vector3 scale = Player.transform.localScale;
+            Assert.Equal(1f, Mathf.Abs(scale.x));
+            Assert.Equal(new Vector2(1f, 1f), new Vector2(scale.y, scale.z));
             Assert.Null(CoinAt(3));
             Assert.True(CoinAt(7).gameObject.activeSelf);
             Assert.InRange(Game.Time - saved, TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
