@@ -155,11 +155,10 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
         spriteRenderer.enabled = true;
         // Zero-length tweens apply at once and replace any leftover death tween on the same
         // values.
-        LeanTween.scale(gameObject, Vector3.one * 5, 0);
+        LeanTween.scale(gameObject, Vector3.one, 0);
         LeanTween.color(gameObject, Color.white, 0);
 
         nl.SOLLETIX.Utils.Behaviours.SingletonBehaviour<nl.SOLLETIX.FlippedOut.Game.GameController>.Instance.ResetChasingEnemies();
-        // Set after the tween so that the final scale is 1.
         transform.localScale = new Vector3(1, 1, 1);
         PlayerShadow.transform.position = new Vector3(transform.position.x, PlayerShadow.transform.position.y, PlayerShadow.transform.position.z);
     }
