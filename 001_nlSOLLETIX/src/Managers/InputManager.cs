@@ -98,7 +98,8 @@ namespace nl.SOLLETIX.Managers
                 return;
             }
 
-            if (Input.touchCount.Equals(1))
+            // A click in progress is followed with more fingers down too, so its release is seen.
+            if (Input.touchCount.Equals(1) || isCurrentlyClick)
             {
                 touchCount = 1;
                 if (!IsPointerOverUI(Input.GetTouch(0).fingerId))
@@ -122,7 +123,7 @@ namespace nl.SOLLETIX.Managers
                 }
 
                 //##########################      CHECK FOR UN-CLICK/UNTOUCH      ##########################
-                if (Input.GetTouch(0).phase.Equals(TouchPhase.Ended) && isCurrentlyClick)
+                if ((Input.GetTouch(0).phase.Equals(TouchPhase.Ended) || Input.GetTouch(0).phase.Equals(TouchPhase.Canceled)) && isCurrentlyClick)
                 {
                     #region Un-Click logic
 

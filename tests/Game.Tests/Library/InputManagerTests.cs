@@ -97,6 +97,21 @@ namespace Game.Tests.Library
         }
 
         [Fact]
+        public void ACanceledTouchOrOneLiftedBesideASecondFingerReleases()
+        {
+            Frames(1, At(100, TouchPhase.Began));
+            Frames(1, At(100, TouchPhase.Canceled));
+            Frames(70);
+            Assert.Equal(new[] { "click", "unclick" }, m_seen);
+
+            Frames(1, At(100, TouchPhase.Began));
+            Frames(1, At(100, TouchPhase.Stationary), At(300, TouchPhase.Began, 1));
+            Frames(1, At(100, TouchPhase.Ended), At(300, TouchPhase.Stationary, 1));
+            Frames(70, At(300, TouchPhase.Stationary, 1));
+            Assert.Equal(new[] { "click", "unclick", "click", "unclick" }, m_seen);
+        }
+
+        [Fact]
         public void MouseClicksHoldsDragsAndRightButtonIsMultiTouch()
         {
             m_input.Set("useMouseInput", true);
