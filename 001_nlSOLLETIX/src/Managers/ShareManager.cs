@@ -59,34 +59,39 @@ namespace nl.SOLLETIX.Managers
         public virtual void ShareScreenshot(bool includeAppLink)
         {
             OnScreenshotBegin();
-            // The file name comes from the current time in the current culture, so its format, and
-            // any separators it contains, depend on the device locale.
-            string pathToScreenShot = string.Format("{0}{1}.img", screenshotFolder, DateTime.Now.ToString(CultureInfo.CurrentCulture));
+            // The file name is the current time in a fixed, invariant format, so no device locale
+            // brings path separators or invalid characters into it.
+            string pathToScreenShot = string.Format("{0}{1}.img", screenshotFolder, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture));
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 // On iOS the picture comes from a file saved by FileManager; other platforms
                 // render ScreenshotCamera directly.
                 StartCoroutine(iOSScreenshot(pathToScreenShot, (CallBackResponse<Texture2D> result) =>
                 {
+                    OnScreenshotEnd();
+                    if (!result.HasData)
+                    {
+                        return;
+                    }
                     // An empty iOSAppID is turned into null before asking AppInfos for the store
                     // URL.
                     NativeShare.ShareTexture(result.Data, includeAppLink ? SingletonBehaviour<AppInfos>.Instance.GetStoreURL(iOSAppID != string.Empty ? iOSAppID : null) : string.Empty);
                     // The picture is saved locally after sharing, without deleting any file
                     // already at that path.
                     SaveTo(result.Data, StorageTypes.LOCAL, pathToScreenShot, false);
+                    Destroy(result.Data);
                 }));
             }
             else
             {
                 StartCoroutine(AndroidScreenshot(pathToScreenShot, (CallBackResponse<Texture2D> result) =>
                 {
+                    OnScreenshotEnd();
                     NativeShare.ShareTexture(result.Data, includeAppLink ? SingletonBehaviour<AppInfos>.Instance.GetStoreURL(iOSAppID != string.Empty ? iOSAppID : null) : string.Empty);
                     SaveTo(result.Data, StorageTypes.LOCAL, pathToScreenShot, false);
+                    Destroy(result.Data);
                 }));
             }
-            // This runs right after the coroutine starts, not when the capture finishes, so
-            // OnScreenshotEnd does not mark the end of the capture.
-            OnScreenshotEnd();
         }
         /// <summary>
         /// Makes a screenshot for the Android platform 📱

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using nl.SOLLETIX.Managers;
@@ -13,10 +14,13 @@ namespace Game.Tests.Library
 {
     public class ShareManagerTests : TestBase
     {
-        /// <summary>Opens the iOS capture, which the stand-in's platform never takes.</summary>
+        /// <summary>Opens the iOS capture, which the stand-in's platform never takes, and hides its UI while capturing.</summary>
         class Share : ShareManager
         {
+            public bool UiHidden;
             public IEnumerator CaptureOnIos(string path, Action<CallBackResponse<Texture2D>> callback) { return iOSScreenshot(path, callback); }
+            protected override void OnScreenshotBegin() { UiHidden = true; }
+            protected override void OnScreenshotEnd() { UiHidden = false; }
         }
 
         readonly Share m_share;
@@ -51,14 +55,19 @@ namespace Game.Tests.Library
         [Fact]
         public void ShareScreenshotCapturesFlashesSharesAndSavesThePicture()
         {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US"); // dates as 12/14/2026 10:23:09 AM
             m_share.ShareScreenshot(true);
+            CultureInfo.CurrentCulture = culture;
             Engine.Step(10);
             Assert.InRange(m_flash.color.a, 0.1f, 0.99f);
+            Assert.True(m_share.UiHidden); // captured a frame ago, with the UI hidden
             StepUntil(() => Logs.Any(l => l.StartsWith("[NativeShare] picture")), 200);
+            Assert.False(m_share.UiHidden);
 
             Assert.Equal("[NativeShare] picture 64x32 text: \"" + m_store + "\"", Logs.Last(l => l.StartsWith("[NativeShare]")));
             Assert.Equal(0f, m_flash.color.a);
-            string[] saved = Directory.GetFiles(Path.Combine(DataPath, "Screenshots"), "*.img", SearchOption.AllDirectories);
+            string[] saved = Directory.GetFiles(Path.Combine(DataPath, "Screenshots"), "*.img");
             Assert.Equal(9 + 64 * 32 * 4, new FileInfo(saved.Single()).Length);
 
             m_share.ShareScreenshot(false);
