@@ -801,7 +801,7 @@ namespace nl.SOLLETIX.UI
 				for (int i = 0; i < m_hideAnimations.Length; i++)
 				{
 					Coroutine coroutine = StartCoroutine(Transition(m_hideAnimations[i], i));
-					if (gameObject.activeSelf)
+					if (gameObject.activeInHierarchy)
 					{
 						m_activeAnimations.Add(coroutine);
 					}
@@ -813,7 +813,7 @@ namespace nl.SOLLETIX.UI
 				for (int i = 0; i < m_showAnimations.Length; i++)
 				{
 					Coroutine coroutine = StartCoroutine(Transition(m_showAnimations[i], i));
-					if (gameObject.activeSelf)
+					if (gameObject.activeInHierarchy)
 					{
 						m_activeAnimations.Add(coroutine);
 					}
@@ -1007,6 +1007,7 @@ namespace nl.SOLLETIX.UI
 
 		protected void ToFinalFrame(StackElementAnimParams a_animParams)
 		{
+			ValidateAnimationParameters(a_animParams);
 			switch (a_animParams.transitionType)
 			{
 				case StackAnimation.Custom:
@@ -1061,6 +1062,9 @@ namespace nl.SOLLETIX.UI
 			{
 				case StackAnimation.Custom:
 					ValidateAnimationParametersCustom(a_animParams);
+					break;
+				case StackAnimation.Slide:
+					FillVectorParams(a_animParams, 1, Vector3.right);
 					break;
 				case StackAnimation.Translate:
 					ValidateAnimationParametersTranslate(a_animParams);

@@ -149,6 +149,29 @@ namespace Game.Tests.Library
         }
 
         [Fact]
+        public void EmptyParameterListsAreFilledInBeforeTheFinalFrameOfAwake()
+        {
+            Transform slide = new GameObject("slide").transform, scale = new GameObject("scale").transform;
+            var slideOut = Params(Anim.Slide, 0.5f, 0f, slide);
+            slideOut.vectorParams.Clear();
+            Element<StackElement>("Panel", slideOut, Params(Anim.Scale, 0.5f, 0f, scale));
+
+            Assert.Empty(Errors);
+            Assert.Equal(new Vector3(800, 0, 0), slide.localPosition);
+            Assert.Equal(Vector3.one, scale.localScale);
+        }
+
+        [Fact]
+        public void ShowUnderAnInactiveParentEndsAtOnce()
+        {
+            var popup = Element<Popup>("Popup", Params(Anim.FadeUi, 1f, 0f, null, null, 1, 0));
+            m_canvas.gameObject.SetActive(false);
+
+            popup.Show();
+            Assert.True(popup.isShown && popup.isActive && popup.GetComponent<CanvasGroup>().blocksRaycasts);
+        }
+
+        [Fact]
         public void PushHandlersPushAsNamedAndLogTheScreenId()
         {
             using (Engine.Building())
