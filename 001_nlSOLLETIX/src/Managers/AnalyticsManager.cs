@@ -159,6 +159,7 @@ namespace nl.SOLLETIX.Managers
             }
         }
 
+#if UNITY_IOS || UNITY_ANDROID || UNITY_STANDALONE_WIN || UNITY_STANDALONE_OSX || UNITY_STANDALONE_LINUX || UNITY_STANDALONE || UNITY_EDITOR
         /// <summary>
         /// Logs an event.
         /// </summary>
@@ -187,6 +188,7 @@ namespace nl.SOLLETIX.Managers
 #endif
             }
         }
+#endif
 
         /// <summary>
         /// Logs an event with its parameters given as names and values.
@@ -195,7 +197,9 @@ namespace nl.SOLLETIX.Managers
         /// <param name="a_parameters">The parameters' names and values</param>
         public static void LogEvent(string a_event, Dictionary<string, string> a_parameters)
         {
+#if UNITY_IOS || UNITY_ANDROID || UNITY_STANDALONE_WIN || UNITY_STANDALONE_OSX || UNITY_STANDALONE_LINUX || UNITY_STANDALONE || UNITY_EDITOR
             LogEvent(a_event, a_parameters.Select(a_pair => new Parameter(a_pair.Key, a_pair.Value)).ToArray());
+#endif
         }
 
         /// <summary>
