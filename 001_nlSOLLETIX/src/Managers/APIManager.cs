@@ -87,6 +87,7 @@ namespace nl.SOLLETIX.Managers
             callback(new CallBackResponse<JsonData>(LoadingState.RequestingAPI));
             yield return wwwRequest;
             HandleAPIResponse(APIMethods.GET, URLSuffix, wwwRequest, callback);
+            wwwRequest.Dispose();
         }
 
         /// <summary>
@@ -125,6 +126,7 @@ namespace nl.SOLLETIX.Managers
 
                 yield return wwwRequest;
                 HandleAPIResponse(APIMethods.POST, URLSuffix, wwwRequest, callback);
+                wwwRequest.Dispose();
             }
             else
             {
@@ -211,10 +213,11 @@ namespace nl.SOLLETIX.Managers
                     {
                         wwwForm.AddField(param.Key, int.Parse(param.Value.Key));
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
                         // A single unparsable INT value drops the whole form instead of skipping
                         // that field.
+                        (LoggingLevel.Error).Log(string.Format("Parameter {0} is not an integer:{1}{2}", param.Key, Environment.NewLine, e.Message), APIFailureLogLevel);
                         return null;
                     }
                 }
