@@ -111,27 +111,17 @@ public class CustomAnimations : MonoBehaviour
     {
         if (distance <= 0) return;
         if (LeanTween.isTweening(go)) return;
-        // Clamping to 3..3 always sets distance to 3, so multiplier is 1 + 0.24 * 3 = 1.72 and the
-        // hop is 0.01 + 0.03 * 3 = 0.1.
-        distance = Mathf.Clamp(distance, 3, 3);
+        // Distances above 3 count as 3, so multiplier is at most 1 + 0.24 * 3 = 1.72 and the hop
+        // at most 0.01 + 0.03 * 3 = 0.1.
+        distance = Mathf.Clamp(distance, 1, 3);
 
         float multiplier = 1 + 0.24f * distance;
         Vector3 newScale = go.transform.localScale;
         newScale.x = newScale.x / multiplier;
         newScale.y = newScale.y * multiplier;
 
-        // Here a missing parent counts as not rotated; the parent check below has no such guard
-        // and needs go to have a parent.
+        // Without a parent, go's own rotation decides.
         if ((go.transform.parent ? go.transform.parent.rotation.eulerAngles.z != 180f : false) || go.transform.rotation.eulerAngles.z != 180f)
-        {
-            LeanTween.moveLocalY(go, 0.01f + 0.03f * distance, .15f).setLoopPingPong(1);
-        }
-        else
-        {
-            LeanTween.moveLocalY(go, -(0.01f + 0.03f * distance), .15f).setLoopPingPong(1);
-        }
-
-        if (go.transform.parent.rotation.eulerAngles.z != 0f)
         {
             LeanTween.moveLocalY(go, 0.01f + 0.03f * distance, .15f).setLoopPingPong(1);
         }

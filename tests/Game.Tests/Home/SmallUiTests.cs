@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Home
 {
-    /// <summary>The small UI parts the scenes hold: HomeUIAnimations (Home), SliderUIDisplay and AnimateSavePanel (Level_Editor).</summary>
+    /// <summary>The small UI parts the scenes hold: HomeUIAnimations (Home), SliderUIDisplay and AnimateSavePanel (Level_Editor); CustomAnimations' flip.</summary>
     public class SmallUiTests : HomeTestBase
     {
         static Transform Find(string name) { return GameObject.Find(name).transform; }
@@ -25,6 +25,25 @@ namespace Game.Tests.Home
             Assert.Equal(Vector3.one, Find("btn_logOut").localScale);
             Assert.Equal(0f, Find("btn_logOut").GetComponent<Image>().color.a);
             Assert.Equal(Vector3.one, Find("btn_Back").localScale);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TheFlipAnimationHopsUpAndStretchesOnceWithOrWithoutAParent()
+        {
+            var sprite = new GameObject("Sprite");
+            sprite.transform.SetParent(new GameObject("Player").transform);
+            var alone = new GameObject("Alone");
+            CustomAnimations.FlipAnimation(sprite, 3);
+            CustomAnimations.FlipAnimation(alone, 3);
+            // The top of the hop, after 0.15 seconds.
+            Engine.Step(9);
+            Assert.Equal(0.1f, sprite.transform.localPosition.y, 3);
+            Assert.Equal(0.1f, alone.transform.localPosition.y, 3);
+            Assert.Equal(1.72f, alone.transform.localScale.y, 3);
+            Engine.Step(9);
+            Assert.Equal(Vector3.zero, sprite.transform.localPosition);
+            Assert.Equal(Vector3.one, alone.transform.localScale);
             Assert.Empty(Errors);
         }
 
