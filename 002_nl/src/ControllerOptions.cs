@@ -100,6 +100,7 @@ public class ControllerOptions : MonoBehaviour
         else
         {
             RestoreDefault();
+            PlaceButtons();
         }
         swapButtonToggle.onValueChanged.AddListener(a => ChangeButtonScheme());
         // Drag and MoveButtons index this array with 0 Left, 1 Right, 2 Jump, 3 Flip.

@@ -108,7 +108,7 @@ public class PCGBackground : SingletonBehaviour<PCGBackground>
     {
         pcgBackground.SetActive(false);
         grid.gameObject.SetActive(false);
-        tf_Camera.gameObject.SetActive(true);
+        tf_Camera.gameObject.SetActive(false);
         LeanTween.cancel(tf_Camera.gameObject);
     }
 

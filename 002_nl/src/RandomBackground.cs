@@ -20,7 +20,7 @@ public class RandomBackground : MonoBehaviour
     /// </summary>
     public void SetBackground(int index)
     {
-        if (spr_BackGrounds.Count > index)
+        if (index >= 0 && spr_BackGrounds.Count > index)
         {
             if (spr_BackGrounds[index] != null)
             {
