@@ -5,8 +5,8 @@ public class CustomAnimations : MonoBehaviour
 {
     public static void Appear(GameObject go)
     {
-        // The y scale is negative, so the object ends up flipped vertically; a plain Vector3.one
-        // would show it right way up.
+        // The y scale is negative: the landing shadows shown with this stand past the ground, so
+        // they show the player as it lands there after a flip, upside down.
         Vector3 maxScale = new(1, -1, 1);
         // Zero-length tweens set the start state at once: invisible and zero size, so the bounce
         // always starts from nothing.
