@@ -454,8 +454,7 @@ namespace Player
             MixerSlider("sldr_Music", t, "MUSIC");
             MixerSlider("sldr_Master", t, "MASTER");
 
-            // On, and the controls where ControllerOptions' defaults put them (a first start stores
-            // the defaults without placing the controls).
+            // On, and the controls where ControllerOptions' defaults put them, as the scene has them.
             var swap = Build.Object<Toggle>("tgl_SwapButton", t, true);
             swap.isOn = true;
             var controls = new RectTransform[4];
