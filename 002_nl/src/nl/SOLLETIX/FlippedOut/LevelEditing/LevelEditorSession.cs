@@ -71,6 +71,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// </summary>
         public void ConcludeLevelEditorSession()
         {
+            // A session already concluded (CurrentLevel cleared below) has nothing left to report,
+            // e.g. when the app quits after the editor's exit.
+            if (LevelEditor.CurrentLevel == null)
+            {
+                return;
+            }
+
             // The parameters must be built before CurrentLevel is cleared below, because
             // SessionCount reads CurrentLevel.
             var parameters = new Dictionary<string, string> {
@@ -86,7 +93,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             LevelEditor.CurrentLevel = null;
             AnalyticsManager.LogEvent("LEVEL_EDITOR_SESSION_CONCLUDED", parameters);
-            // Resetting here keeps a later quit from reporting the same counts a second time.
             ResetLevelEditorSession();
         }
 
