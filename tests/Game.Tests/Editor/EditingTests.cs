@@ -159,13 +159,43 @@ namespace Game.Tests.Editor
             Assert.Equal(new Vector3(8, 3), At(8, 3).MyObject.transform.position);
             Assert.Equal(LevelEditor.EditorMode.MovingObject, Editor.CurrentEditorMode);
 
-            // The selection tool leaves moving as it is; from removing it goes back to adding.
+            // The selection tool goes from moving back to adding, and from removing or adding to moving.
+            Click("btn_Select");
+            Assert.Equal(LevelEditor.EditorMode.Adding, Editor.CurrentEditorMode);
             Click("btn_Select");
             Assert.Equal(LevelEditor.EditorMode.MovingObject, Editor.CurrentEditorMode);
             Drag(0, (11, 7), (11, 2));
             Assert.Equal(Solid, KeyAt(11, 2));
             Click("btn_Remove");
             Click("btn_Select");
+            Assert.Equal(LevelEditor.EditorMode.MovingObject, Editor.CurrentEditorMode);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TheLevelTabMovesACellsObjectsTogetherEachKeepingItsDrawOrder()
+        {
+            OpenEditor(Starter((Grass, 9, 8), ("4 Modifier_Trigger", 10, 7), (Grass, 10, 7)));
+            global::Player.Build.Set(Editor, "notSelectableTags", new[] { "Player" });
+            var objects = new[] { At(10, 7), At(10, 7, ContentLayer.Modifiers), At(10, 7, ContentLayer.Decoration), At(9, 8, ContentLayer.Decoration) };
+            for (int i = 0; i < objects.Length; i++) objects[i].MyObject.GetComponent<SpriteRenderer>().sortingOrder = i + 1;
+            Click("btn_Level");
+            Drag(0, (10, 7), (10, 3));
+            Drag(0, (9, 8), (9, 3));   // the player in the cell can't be selected; the grass still moves
+
+            Assert.Equal((Solid, "4 Modifier_Trigger", Grass), (KeyAt(10, 3), KeyAt(10, 3, ContentLayer.Modifiers), KeyAt(10, 3, ContentLayer.Decoration)));
+            Assert.Equal((PlayerKey, Grass), (KeyAt(9, 8), KeyAt(9, 3, ContentLayer.Decoration)));
+            Assert.Equal(new[] { 1, 2, 3, 4 }, objects.Select(o => o.MyObject.GetComponent<SpriteRenderer>().sortingOrder).ToArray());
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void ABlockWithNoSpriteAtAllCanBePickedToAdd()
+        {
+            OpenEditor();
+            var bare = ScriptableObject.CreateInstance<Block>();
+            global::Player.Build.Set(bare, "prefab", global::Player.Build.Prefab("Bare"));
+            Object.FindObjectOfType<UILevelEditorMain>().OnSelectAddObjectClick(bare, ContentType.Structure);
             Assert.Equal(LevelEditor.EditorMode.Adding, Editor.CurrentEditorMode);
             Assert.Empty(Errors);
         }

@@ -49,6 +49,17 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void SavingAGivenLevelWritesItsMasterWaypoints()
+        {
+            OpenEditor(Starter((Waypoint, 5, 5), (Waypoint, 6, 5)));
+            var level = LevelEditor.CurrentLevel;
+            LevelEditor.CurrentLevel = null;
+            Editor.SaveLevel(level);
+            Assert.Equal(new[] { new Vector2(5, 5) }, LevelData.FromJSON(SavedFile(level.ID)).Masters);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void TheEditorsNameNeedsTwoCharacters()
         {
             OpenEditor();
@@ -187,6 +198,8 @@ namespace Game.Tests.Editor
                 Assert.Contains(Logs, l => l.Contains("LogEvent LEVEL_EDITOR_SESSION_CONCLUDED") && l.Contains("Objects_Added=1") && l.Contains("Session_Count=1"));
                 Assert.Equal(0, Session.objectsAdded);
                 Assert.Equal(HomeUI.MenuState.SAVED, HomeUI.menuStateToLoad);
+                Application.Quit();   // a quit before Home has loaded reports nothing more
+                Assert.Single(Logs, l => l.Contains("LogEvent LEVEL_EDITOR_SESSION_CONCLUDED"));
                 StepUntil(() => SceneManager.GetActiveScene().name == "Home", 300);
                 Assert.Empty(Errors);
             }

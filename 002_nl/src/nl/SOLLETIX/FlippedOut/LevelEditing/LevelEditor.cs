@@ -274,9 +274,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     }
                 }
             }
-            // Masters are written to CurrentLevel, not to the saved copy. The copy's Masters come
-            // only from what its constructor takes from the grid.
-            CurrentLevel.Masters = waypoints.ToArray();
+            level.Masters = waypoints.ToArray();
 
             // The level is flagged as saved before the loader finishes. A failed save still leaves
             // SavedLevel true.
@@ -915,11 +913,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                 selectedObject = obj.MyObject;
                                 if (selectedObject)
                                 {
-                                    // An object with an unselectable tag stops the selection loop,
-                                    // so the objects after it are not outlined.
+                                    // An object with an unselectable tag is skipped, as the drag and
+                                    // the release skip it; the objects after it are still selected.
                                     if (notSelectableTags.Contains(selectedObject.tag))
                                     {
-                                        break;
+                                        continue;
                                     }
                                     LevelEditorAnimations.Select(selectedObject);
 
@@ -1217,7 +1215,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     { 
                         target.GetComponent<SpriteRenderer>()
                     };
-            newRend.AddRange(target.GetComponentsInChildren<SpriteRenderer>().ToList());
+            // GetComponentsInChildren includes the root's own renderer, which is listed once.
+            newRend.AddRange(target.GetComponentsInChildren<SpriteRenderer>().Except(newRend).ToList());
             // The root may have no renderer of its own (the player has none).
             newRend.RemoveAll(rend => !rend);
 
@@ -1451,10 +1450,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     // order.
                     selectedObjectSprite[i].sortingOrder = lastSortingLayer[i + tracker];
                 }
-                // The running offset into lastSortingLayer grows by Count-1 per object, not by
-                // Count. lastSortingLayer is filled once per renderer during selection. Example:
-                // two objects with 2 renderers each read indices 0,1 and then 1,2.
-                tracker += selectedObjectSprite.Count - 1;
+                // The running offset into lastSortingLayer grows by Count per object, as
+                // lastSortingLayer is filled once per renderer during selection. Example: two
+                // objects with 2 renderers each read indices 0,1 and then 2,3.
+                tracker += selectedObjectSprite.Count;
 
                 Cell curPosition = Grid.GetCellAt(toPosition);
 

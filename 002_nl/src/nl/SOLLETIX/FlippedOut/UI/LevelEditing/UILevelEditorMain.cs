@@ -466,11 +466,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             }
             else
             {
-                // Leaves moving mode as it is; from any other mode, including rotating or
-                // removing, it switches to adding.
+                // From any other mode, including rotating or removing, it switches to moving
+                // (selection); from moving it goes back to adding.
                 editor.SetMode(editor.CurrentEditorMode.Equals(LevelEditor.EditorMode.MovingObject)
-                ? LevelEditor.EditorMode.MovingObject
-                : LevelEditor.EditorMode.Adding);
+                ? LevelEditor.EditorMode.Adding
+                : LevelEditor.EditorMode.MovingObject);
             }
         }
 
@@ -561,7 +561,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
                     if (s == null)
                     {
                         SpriteRenderer sr = editor.objectToAdd.GetPrefab().GetComponent<SpriteRenderer>();
-                        s = sr ? sr.sprite : (editor.objectToAdd.GetPrefab().GetComponentInChildren<SpriteRenderer>()).sprite;
+                        s = sr ? sr.sprite : editor.objectToAdd.GetPrefab().GetComponentInChildren<SpriteRenderer>()?.sprite;
                     }
 
                     img_ActiveIcon.sprite = s;
