@@ -16,6 +16,11 @@ public class LevelEditorDrawGrid : MonoBehaviour
 
     private void Start()
     {
+        // The material is kept across loads of the editor scene, so it is made only once.
+        if (lineMaterial)
+        {
+            return;
+        }
         // Unity has a built-in shader that is useful for drawing
         // simple colored things.
         Shader shader = Shader.Find("Hidden/Internal-Colored");
@@ -41,9 +46,9 @@ public class LevelEditorDrawGrid : MonoBehaviour
         // don't draw while transitioning between levels
         if (AutoFade.Fading) return;
 
-        GL.Begin(GL.LINES);
-
         lineMaterial.SetPass(0);
+
+        GL.Begin(GL.LINES);
 
         // Height + 1 horizontal lines, offset by half a cell so that cell centres fall on integer
         // coordinates. For example, a height of 3 gives lines at y = -0.5, 0.5, 1.5 and 2.5.

@@ -10,8 +10,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 			foreach (string l_saName in m_saObjectsToDisable) 
             {
 				// GameObject.Find skips inactive objects, so calling this twice finds nothing
-				// already hidden.
-				GameObject.Find (l_saName).SetActive (false);
+				// already hidden; a name not found is passed over.
+				GameObject l_goObject = GameObject.Find (l_saName);
+				if (l_goObject != null)
+					l_goObject.SetActive (false);
 			}
 		}
 	}

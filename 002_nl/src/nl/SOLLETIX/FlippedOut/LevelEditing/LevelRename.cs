@@ -66,8 +66,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 				levelEditorMain = FindObjectOfType<LevelEditorMain>();
 			levelEditorMain.RenameLevel(newLevelName.text);
 			GameUIController.Instance.UploadConfirmationNameText = newLevelName.text.ToUpper();
-			GameUIController.Instance.UploadedConfirmedHeaderText = newLevelName.text.ToUpper();
 			GameUIController.Instance.UploadedConfirmedHeaderText = newLevelName.text + " is now available\nfor all players to play!";
+			GameUIController.Instance.UploadedConfirmedHeaderText = newLevelName.text.ToUpper();
 			GameUIController.Instance.IsPublishedTextText = newLevelName.text + " is now available\nfor all players to play!";
 			GameUIController.Instance.UploadFailedTextText = "We could not publish " + newLevelName.text + "\nPlease check your connection or try again later";
 			Close();

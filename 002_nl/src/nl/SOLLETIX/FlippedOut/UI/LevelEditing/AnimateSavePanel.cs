@@ -23,6 +23,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
         private InputField inputField = default;
         private bool isFocusing = default;
         private bool isMovedUp = default;
+        private Vector3 movedUpTarget = default;
 
         //animateSpeed
         [SerializeField]
@@ -59,6 +60,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
                     // ySpeed is a distance in world units added once per focus, not a speed per
                     // frame.
                     target.y += ySpeed;
+                    movedUpTarget = target;
                     // Ignoring time scale keeps the lift working while the game is paused with a
                     // time scale of zero.
                     LeanTween.move(enterLevelNamePanel, target, 0.25f)
@@ -73,10 +75,10 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             else
             {
                 // Moves back down only if it was moved up, so the panel returns to where it
-                // started and never drifts lower.
+                // started and never drifts lower, even when the upward tween is still running.
                 if (isMovedUp)
                 {
-                    Vector3 target = enterLevelNamePanel.transform.position;
+                    Vector3 target = movedUpTarget;
                     target.y -= ySpeed;
                     LeanTween.move(enterLevelNamePanel, target, 0.25f)
                         .setEase(LeanTweenType.easeOutBack)

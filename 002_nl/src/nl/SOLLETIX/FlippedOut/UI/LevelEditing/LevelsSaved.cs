@@ -6,6 +6,7 @@ using nl.SOLLETIX.PooledScrollRect;
 using nl.SOLLETIX.Utils.Behaviours;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using nl.SOLLETIX.Managers;
@@ -130,8 +131,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 
 			PopulateView(null, new object[] { levels });
 
-			// Uses the raw count, taken before null and dot-named entries are skipped.
-			txt_noLevels.gameObject.SetActive(levels.Count == 0);
+			// Counts only the levels PopulateView shows, so null and dot-named entries are skipped.
+			txt_noLevels.gameObject.SetActive(levels.Keys.All(l => l == null || l.LevelName.StartsWith(".", StringComparison.CurrentCulture)));
 		}
 
 		#endregion Methods
