@@ -68,6 +68,19 @@ namespace Game.Tests.Online
         }
 
         [Fact]
+        public void WithNoServerAddressSetLoginShowsAnErrorAndGivesThePanelBack()
+        {
+            string name = NewUser();
+            OpenLoginPanel();
+            // The request cannot be built, so none is sent.
+            global::Player.Build.Set(APIManager.Instance, "APIBaseURL", "");
+            Type("if_Username", name);
+            Type("if_Password", Password);
+            Assert.Equal("Something went wrong: please try again later\nError : -1", ErrorAfter("btn_Login"));
+            Assert.Null(CurrentUserInfo.user);
+        }
+
+        [Fact]
         public void LoginSignsInAndTheNextStartLogsInFromTheStoredCredentials()
         {
             string name = NewUser();

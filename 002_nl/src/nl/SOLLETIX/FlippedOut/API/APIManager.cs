@@ -582,9 +582,7 @@ namespace nl.SOLLETIX.FlippedOut.API
             {
                 LogExtensions.Log(LoggingLevel.Error, $"API method {APIMethods.POST}, parameters building for method {URLSuffix} failed because there was no parameters", APIFailureLogLevel, null);
 
-                // Default is reported instead of Failed, so the public methods' HasFailed branches
-                // may not run for this outcome.
-                callback(new CallBackResponse<JsonData>(LoadingState.Default));
+                callback(new CallBackResponse<JsonData>(LoadingState.Failed));
             }
         }
 
@@ -632,7 +630,7 @@ namespace nl.SOLLETIX.FlippedOut.API
             {
                 LogExtensions.Log(LoggingLevel.Error, $"API method {APIMethods.POST}, parameters building for method {URLSuffix} failed because there was no parameters", APIFailureLogLevel, null);
 
-                callback(new CallBackResponse<JsonData>(LoadingState.Default));
+                callback(new CallBackResponse<JsonData>(LoadingState.Failed));
             }
         }
 
@@ -642,12 +640,12 @@ namespace nl.SOLLETIX.FlippedOut.API
         /// <returns>the error code from the last request.</returns>
         public int LastRequestErrorCode()
         {
-            // lastRequest starts null and is only set by a request, so call this only after at
-            // least one request has completed.
+            // lastRequest starts null and is only set by a request that was sent; without one
+            // the code is -1.
             var questRequest = lastRequest;
             int errorCode = -1;
             // Error as precise as possible.
-            if (questRequest.responseHeaders != null)
+            if (questRequest != null && questRequest.responseHeaders != null)
             {
                 // Because && binds tighter than ||, this returns 503 whenever the device reports
                 // no internet, whatever the headers say. Otherwise it takes an empty header set
