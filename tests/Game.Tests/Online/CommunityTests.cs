@@ -115,6 +115,35 @@ namespace Game.Tests.Online
         }
 
         [Fact]
+        public void ALevelOpenedBeforeTheLastOnesHighScoresCameShowsItsOwn()
+        {
+            SignedInHome(NewUser());
+            string second = Unique("second"), first = Unique("first");
+            Runs(NewLevel(second, "maker"), second, 1);
+            Runs(NewLevel(first, "maker"), first, 1);
+            OpenCommunity();
+
+            // A slow server: the first level's high scores are still on their way when the player
+            // goes back and opens the next level.
+            object server = global::Player.Build.Get(Server, "gate");
+            System.Threading.Monitor.Enter(server);
+            try
+            {
+                OpenLevel(Level(0));
+                Await(() => !BoardAnimating());
+                Click("btn_BackCommunityLevel");
+                OpenLevel(Level(1));
+            }
+            finally { System.Threading.Monitor.Exit(server); }
+            Await(() => Score(0) != null);
+            Engine.Step(30);
+            Assert.Equal(second.ToUpper(), Text("txt_Name").text);
+            Assert.Equal(second + "01", Cell(Score(0), "txt_Name"));
+            Assert.Null(Score(1));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void AFailedDownloadShowsAnErrorAndPlayCanBePressedAgain()
         {
             SignedInHome(NewUser());

@@ -53,6 +53,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 		/// from the list.
 		/// </summary>
 		bool inRequest;
+		/// <summary>
+		/// Counts the views emptied by DeleteView; a high score reply to a request made before is
+		/// dropped.
+		/// </summary>
+		int viewCount;
 
 		void Start()
 		{
@@ -71,8 +76,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 
 		public void DeleteView()
 		{
-			// Cleared first so a reply still in flight for the previous level is ignored.
+			// Cleared first so a reply still in flight for the previous level is ignored, and the
+			// next level may ask at once.
 			loadMoreHighScores = false;
+			viewCount++;
+			inRequest = false;
 			highscorePageNumber = 1;
 			if (txt_beTheFirst != null) txt_beTheFirst.text = string.Empty;
 			if (txt_Name != null) txt_Name.text = string.Empty;
@@ -121,15 +129,18 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 			highscorePageNumber = page;
 			// The loading object is only shown when no high scores are on screen yet, so loading
 			// later pages does not cover the list.
-			var loadFlag = tf_HighscoreElementContent.childCount == 0;
+			var loadFlag = list.ElementCount == 0;
 			DisplayLoadingWheel(true, loadFlag);
 			if (page == 1) { lastRank = 1; }
+			int view = viewCount;
 
 			SingletonBehaviour<APIManager>.Instance.RequestHighscores(levelID, page, response =>
 			{
+				// The view was cleared while waiting: the reply is dropped.
+				if (view != viewCount) { return; }
 				if (response.HasSucceeded)
 				{
-					// The view was cleared while waiting: the reply is dropped and the next level may ask.
+					// Asked while no level is shown: the reply is dropped and the next level may ask.
 					if (!loadMoreHighScores)
 					{
 						inRequest = false;
@@ -217,6 +228,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 			catch (System.Exception)
 			{
 				DisplayLoadingWheel(false, true);
+				btn_play.interactable = true;
 				Debug.LogError("Error requesting level data for level: " + levelID);
 				Popup.ShowErrorPopup("Network-Error", "There was an error while downloading the Level. A log has been sent for review", "Close", null);
 			}
