@@ -100,8 +100,8 @@ namespace nl.SOLLETIX.FlippedOut.General
             LevelData levelData = new LevelData
             {
                 ID = convertedID,
-                LevelName = jData["name"].ToJson().Replace("\"", string.Empty),
-                CreatorName = jData["creator"].ToJson().Replace("\"", string.Empty),
+                LevelName = (string)jData["name"],
+                CreatorName = (string)jData["creator"],
                 Width = (int)jData["width"],
                 Height = (int)jData["height"],
                 Background = (int)jData["background"],
@@ -116,7 +116,7 @@ namespace nl.SOLLETIX.FlippedOut.General
 
             List<Vector2> masters = new List<Vector2>();
             // masters is optional. Without it the result is an empty array, never null.
-            if (jData["masters"] != null)
+            if (jData.ContainsKey("masters") && jData["masters"] != null)
             {
                 foreach (JsonData v in jData["masters"])
                 {
@@ -137,32 +137,31 @@ namespace nl.SOLLETIX.FlippedOut.General
             {
                 string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(this);
 
-                // Renames keys by plain text replacement across the whole string, so names and
-                // values containing these words are changed too. "Background" is replaced before
-                // "ID" and "Key". The "\\r" replacement removes escaped carriage returns from
-                // values.
-                jsonString = jsonString.Replace("LevelName", "name")
+                // Renames keys by replacing each quoted key with its colon, so names and values
+                // containing these words stay as they are. The "\\r" replacement removes escaped
+                // carriage returns from values.
+                jsonString = jsonString.Replace("\"LevelName\":", "\"name\":")
                     .Replace("\\r", string.Empty)
-                    .Replace("CreatorName", "creator")
-                    .Replace("Width", "width")
-                    .Replace("Height", "height")
-                    .Replace("Background", "background")
-                    .Replace("Midground", "midground")
-                    .Replace("Value", "value")
-                    .Replace("ID", "id")
-                    .Replace("Key", "key")
-                    .Replace("Objects", "objects")
-                    .Replace("Masters", "masters")
-                    .Replace("IsClampX", "isClampX")
-                    .Replace("IsClampY", "isClampY")
-                    .Replace("AreLevelLimitsDisplayed", "areLevelLimitsDisplayed");
+                    .Replace("\"CreatorName\":", "\"creator\":")
+                    .Replace("\"Width\":", "\"width\":")
+                    .Replace("\"Height\":", "\"height\":")
+                    .Replace("\"Background\":", "\"background\":")
+                    .Replace("\"Midground\":", "\"midground\":")
+                    .Replace("\"Value\":", "\"value\":")
+                    .Replace("\"ID\":", "\"id\":")
+                    .Replace("\"Key\":", "\"key\":")
+                    .Replace("\"Objects\":", "\"objects\":")
+                    .Replace("\"Masters\":", "\"masters\":")
+                    .Replace("\"IsClampX\":", "\"isClampX\":")
+                    .Replace("\"IsClampY\":", "\"isClampY\":")
+                    .Replace("\"AreLevelLimitsDisplayed\":", "\"areLevelLimitsDisplayed\":");
                 return jsonString;
             }
             catch (Exception ex)
             {
                 Debug.LogError("Error serializing LevelData: " + LevelName + " Exception (" + ex.GetType().Name + "): " + ex.Message);
-                // Callers get an empty string, not an exception, when serialization fails.
-                return string.Empty;
+                // Passed on to the caller, so no empty level is written or sent in its place.
+                throw;
             }
         }
     }
