@@ -151,9 +151,10 @@ namespace nl.SOLLETIX.FlippedOut.UI
             btn_Edit.onClick.RemoveAllListeners();
             btn_Edit.onClick.AddListener(() =>
             {
-                // This call has no null check on AudioManager.Instance, unlike the play and delete
-                // buttons.
-                AudioManager.Instance.PlayOneShotButton();
+                if (AudioManager.Instance != null)
+                {
+                    AudioManager.Instance.PlayOneShotButton();
+                }
                 try
                 {
                     actions[1].Invoke();

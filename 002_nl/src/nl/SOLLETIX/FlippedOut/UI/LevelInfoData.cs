@@ -21,12 +21,12 @@ namespace nl.SOLLETIX.FlippedOut.UI
         {
             JsonData jsonData = JsonMapper.ToObject(a_sJson);
             LevelInfoData data = new LevelInfoData();
-            // ToJson writes strings with surrounding quotes, so all double quotes are stripped,
-            // including any inside the value.
+            // ToJson writes the id with surrounding quotes when it is a string, so they are
+            // stripped; the name and creator are read as the strings they are.
             string id = jsonData["id"].ToJson().Replace("\"", string.Empty);
             data.ID = id;
-            data.Name = jsonData["name"].ToJson().Replace("\"", string.Empty);
-            data.CreatedBy = jsonData["creator"].ToJson().Replace("\"", string.Empty);
+            data.Name = (string)jsonData["name"];
+            data.CreatedBy = (string)jsonData["creator"];
             data.PlayCount = (int)jsonData["playCount"];
             data.Likes = (int)jsonData["likes"];
             int complCount = (int)jsonData["completionCount"];
