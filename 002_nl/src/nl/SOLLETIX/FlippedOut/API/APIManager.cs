@@ -268,12 +268,12 @@ namespace nl.SOLLETIX.FlippedOut.API
         public void RequestHeaders(int levelPage, int levelSortType, string[] parameters,
             Action<CallBackResponse<LevelInfoData[]>> callback)
         {
-            // Builds the listing query. Page 2, search terms {"red","car"} and sort type 1 give
-            // "levels?page=2&search=red%20car&sort=1". An empty array still sends "&search=" with
-            // no value.
+            // Builds the listing query, each search term escaped. Page 2, search terms
+            // {"red","car"} and sort type 1 give "levels?page=2&search=red%20car&sort=1". An empty
+            // array still sends "&search=" with no value.
             var urlParameters = urlLevelHeaders + levelPage + urlSearch;
             for(int i = 0; i < parameters.Length; i++){
-                urlParameters += parameters[i];
+                urlParameters += WWW.EscapeURL(parameters[i]);
                 if(i != parameters.Length - 1){
                     // The %20 separator is added between terms only, never after the last one.
                     urlParameters += urlSearchSeperator;
@@ -814,9 +814,9 @@ namespace nl.SOLLETIX.FlippedOut.API
 
             var components = statusLine.Split(' ');
 
-            // The line must have at least three space-separated parts. "HTTP/1.1 200" has only
-            // two, so it returns 0 even though the code is readable.
-            if (components.Length < 3)
+            // The line must have at least two space-separated parts; the reason phrase may be
+            // missing, as in "HTTP/1.1 200".
+            if (components.Length < 2)
             {
                 Debug.LogError("invalid response status: " + statusLine);
             }
