@@ -104,7 +104,7 @@ namespace Game.Tests.Online
             Input.SetKey(KeyCode.Escape, false);
             Engine.Step();
             Assert.Null(Text("txt_Name"));
-            // The late reply comes in and ends the request.
+            // The left level's request no longer holds the next level back.
             Await(() => !(bool)global::Player.Build.Get(select, "inRequest"), 10);
 
             OpenLevel(Level(1));
