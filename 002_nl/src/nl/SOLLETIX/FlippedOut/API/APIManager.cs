@@ -268,12 +268,12 @@ namespace nl.SOLLETIX.FlippedOut.API
         public void RequestHeaders(int levelPage, int levelSortType, string[] parameters,
             Action<CallBackResponse<LevelInfoData[]>> callback)
         {
-            // Builds the listing query. Page 2, search terms {"red","car"} and sort type 1 give
-            // "levels?page=2&search=red%20car&sort=1". An empty array still sends "&search=" with
-            // no value.
+            // Builds the listing query, each search term escaped. Page 2, search terms
+            // {"red","car"} and sort type 1 give "levels?page=2&search=red%20car&sort=1". An empty
+            // array still sends "&search=" with no value.
             var urlParameters = urlLevelHeaders + levelPage + urlSearch;
             for(int i = 0; i < parameters.Length; i++){
-                urlParameters += parameters[i];
+                urlParameters += WWW.EscapeURL(parameters[i]);
                 if(i != parameters.Length - 1){
                     // The %20 separator is added between terms only, never after the last one.
                     urlParameters += urlSearchSeperator;
@@ -582,9 +582,7 @@ namespace nl.SOLLETIX.FlippedOut.API
             {
                 LogExtensions.Log(LoggingLevel.Error, $"API method {APIMethods.POST}, parameters building for method {URLSuffix} failed because there was no parameters", APIFailureLogLevel, null);
 
-                // Default is reported instead of Failed, so the public methods' HasFailed branches
-                // may not run for this outcome.
-                callback(new CallBackResponse<JsonData>(LoadingState.Default));
+                callback(new CallBackResponse<JsonData>(LoadingState.Failed));
             }
         }
 
@@ -632,7 +630,7 @@ namespace nl.SOLLETIX.FlippedOut.API
             {
                 LogExtensions.Log(LoggingLevel.Error, $"API method {APIMethods.POST}, parameters building for method {URLSuffix} failed because there was no parameters", APIFailureLogLevel, null);
 
-                callback(new CallBackResponse<JsonData>(LoadingState.Default));
+                callback(new CallBackResponse<JsonData>(LoadingState.Failed));
             }
         }
 
@@ -642,12 +640,12 @@ namespace nl.SOLLETIX.FlippedOut.API
         /// <returns>the error code from the last request.</returns>
         public int LastRequestErrorCode()
         {
-            // lastRequest starts null and is only set by a request, so call this only after at
-            // least one request has completed.
+            // lastRequest starts null and is only set by a request that was sent; without one
+            // the code is -1.
             var questRequest = lastRequest;
             int errorCode = -1;
             // Error as precise as possible.
-            if (questRequest.responseHeaders != null)
+            if (questRequest != null && questRequest.responseHeaders != null)
             {
                 // Because && binds tighter than ||, this returns 503 whenever the device reports
                 // no internet, whatever the headers say. Otherwise it takes an empty header set
@@ -816,9 +814,9 @@ namespace nl.SOLLETIX.FlippedOut.API
 
             var components = statusLine.Split(' ');
 
-            // The line must have at least three space-separated parts. "HTTP/1.1 200" has only
-            // two, so it returns 0 even though the code is readable.
-            if (components.Length < 3)
+            // The line must have at least two space-separated parts; the reason phrase may be
+            // missing, as in "HTTP/1.1 200".
+            if (components.Length < 2)
             {
                 Debug.LogError("invalid response status: " + statusLine);
             }
