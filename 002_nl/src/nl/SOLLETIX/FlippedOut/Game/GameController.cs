@@ -134,8 +134,8 @@ namespace nl.SOLLETIX.FlippedOut.Game
                 }
 
                 // The holder's grid is cleared before setup starts, so ESetUp sees no grid and
-                // generates it again.
-                FindObjectOfType<LevelHolder>().ClearGrid();
+                // generates it again. Start can run before the holder exists; ESetUp waits for it.
+                FindObjectOfType<LevelHolder>()?.ClearGrid();
 
                 StartCoroutine(ESetUp());
             }
