@@ -82,7 +82,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             foreach (var obj in data.Objects)
             {
                 var pos = new Vector2(obj.Value[0], obj.Value[1]);
-                levelGrid.CreateLevelObject(obj.Key, pos);
+                // An object without a tile string creates nothing, so there is nothing to place.
+                if (levelGrid.CreateLevelObject(obj.Key, pos) == null)
+                    continue;
                 // Runs after each placement so the sprite at this position matches the neighbours
                 // placed so far.
                 Tiling.UpdateBlockSprite(levelGrid, pos, true);
@@ -137,6 +139,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             var spriteRect = new Rect(0, 0, sprite.textureRect.width / sprite.pixelsPerUnit,
                 sprite.textureRect.height / sprite.pixelsPerUnit);
             var m = obj.MyObject.GetComponentInChildren<Mushroom>();
+            var copies = new List<GameObject>();
             var width = spriteRect.width;
             var height = spriteRect.height;
             // Rotating by a quarter turn swaps the extents that overlap each edge.
@@ -154,9 +157,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 var t = Instantiate(obj.MyObject);
                 t.transform.position = new Vector3(-data.Width + pos.x, pos.y);
                 t.transform.rotation = obj.MyObject.transform.rotation;
-                // Each copy is a child of the original, so destroying the original also removes
-                // its copies.
-                t.transform.SetParent(obj.MyObject.transform, true);
+                // Each copy becomes a child of the original at the end, so destroying the
+                // original also removes its copies.
+                copies.Add(t);
                 // Re-tagged so the copies are not handled as real level pieces by tag.
                 t.tag = "Empty";
                 if (m)
@@ -174,7 +177,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     var u = Instantiate(obj.MyObject);
                     u.transform.position = new Vector3(-data.Width + pos.x, -data.Height + pos.y);
                     u.transform.rotation = obj.MyObject.transform.rotation;
-                    u.transform.SetParent(obj.MyObject.transform, true);
+                    copies.Add(u);
                     u.tag = "Empty";
                     if (m)
                     {
@@ -187,7 +190,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     var v = Instantiate(obj.MyObject);
                     v.transform.position = new Vector3(-data.Width + pos.x, data.Height + pos.y);
                     v.transform.rotation = obj.MyObject.transform.rotation;
-                    v.transform.SetParent(obj.MyObject.transform, true);
+                    copies.Add(v);
                     v.tag = "Empty";
                     if (m)
                     {
@@ -201,7 +204,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 var w = Instantiate(obj.MyObject);
                 w.transform.position = new Vector3(data.Width + pos.x, pos.y);
                 w.transform.rotation = obj.MyObject.transform.rotation;
-                w.transform.SetParent(obj.MyObject.transform, true);
+                copies.Add(w);
                 w.tag = "Empty";
                 if (m)
                 {
@@ -214,7 +217,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     var x = Instantiate(obj.MyObject);
                     x.transform.position = new Vector3(data.Width + pos.x, -data.Height + pos.y);
                     x.transform.rotation = obj.MyObject.transform.rotation;
-                    x.transform.SetParent(obj.MyObject.transform, true);
+                    copies.Add(x);
                     x.tag = "Empty";
                     if (m)
                     {
@@ -227,7 +230,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     var y = Instantiate(obj.MyObject);
                     y.transform.position = new Vector3(data.Width + pos.x, data.Height + pos.y);
                     y.transform.rotation = obj.MyObject.transform.rotation;
-                    y.transform.SetParent(obj.MyObject.transform, true);
+                    copies.Add(y);
                     y.tag = "Empty";
                     if (m)
                     {
@@ -243,7 +246,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 var z = Instantiate(obj.MyObject);
                 z.transform.position = new Vector3(pos.x, -data.Height + pos.y);
                 z.transform.rotation = obj.MyObject.transform.rotation;
-                z.transform.SetParent(obj.MyObject.transform, true);
+                copies.Add(z);
                 z.tag = "Empty";
                 if (m)
                 {
@@ -256,7 +259,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 var z = Instantiate(obj.MyObject);
                 z.transform.position = new Vector3(pos.x, data.Height + pos.y);
                 z.transform.rotation = obj.MyObject.transform.rotation;
-                z.transform.SetParent(obj.MyObject.transform, true);
+                copies.Add(z);
                 z.tag = "Empty";
                 if (m)
                 {
@@ -264,6 +267,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     m.warpFakeMushrooms.Add(z);
                 }
             }
+
+            // Parented only now, so no copy is cloned along into a later one.
+            foreach (var copy in copies)
+                copy.transform.SetParent(obj.MyObject.transform, true);
         }
 
         void Awake()
