@@ -455,7 +455,7 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
                 }
             });
             // Restores the upright or flipped orientation after the shake.
-            transform.rotation = new Quaternion(0, 0, IsUpsideDown ? 1 : 0, 0);
+            transform.rotation = new Quaternion(0, 0, IsUpsideDown ? 1 : 0, IsUpsideDown ? 0 : 1);
         });
     }
 }
