@@ -57,6 +57,9 @@ namespace nl.SOLLETIX.FlippedOut.Scenes {
         /// each other.
         /// </summary>
         private System.Collections.IEnumerator Fade( float aFadeOutTime, float aFadeInTime, Color aColor, System.Action action = null ) {
+            // The level name is read before waiting, so a later request cannot change it.
+            string levelName = _mLevelName;
+
             // Wait for other fades to complete
             yield return new WaitUntil( () => { return !Fading; } );
 
@@ -73,8 +76,8 @@ namespace nl.SOLLETIX.FlippedOut.Scenes {
             }
 
             // Load Level if a level is specified
-            if( _mLevelName != string.Empty ) {
-                UnityEngine.SceneManagement.SceneManager.LoadScene( _mLevelName );
+            if( levelName != string.Empty ) {
+                UnityEngine.SceneManagement.SceneManager.LoadScene( levelName );
             }
 
             // Hold the current state for 2 frames
@@ -107,8 +110,8 @@ namespace nl.SOLLETIX.FlippedOut.Scenes {
 
         // Main function to call in order to fade out and back in and optionally load a level in between
         public static void LoadScene( string aLevelName, float aFadeOutTime, float aFadeInTime, Color aColor ) {
-            // The level name is shared instance state; FadeDuringProcess clears it so no scene
-            // loads.
+            // Each fade takes the level name as it is when the fade is requested;
+            // FadeDuringProcess clears it so that fade loads no scene.
             Instance._mLevelName = aLevelName;
             Instance.StartCoroutine( Instance.Fade( aFadeOutTime, aFadeInTime, aColor ) );
         }
