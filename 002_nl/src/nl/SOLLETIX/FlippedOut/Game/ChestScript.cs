@@ -26,15 +26,14 @@ namespace nl.SOLLETIX.FlippedOut.Game
 
         public void OpenChest()
         {
-            // Opening is skipped entirely when there is no InfiniteCamera.
-            if (!SingletonBehaviour<InfiniteCamera>.Instance) return;
             IsOpen = true;
             spr.sprite = openChestSprite;
             particleObject = Instantiate(particleEffect, transform);
 
             SingletonBehaviour<AudioManager>.Instance.PlayOneShotWin();
 
-            if (MainGame)
+            // Only the main game's zoom needs the InfiniteCamera.
+            if (MainGame && SingletonBehaviour<InfiniteCamera>.Instance)
             {
                 SingletonBehaviour<InfiniteCamera>.Instance.EndLevelZoom();
             }
