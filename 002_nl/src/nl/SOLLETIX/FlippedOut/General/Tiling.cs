@@ -94,8 +94,8 @@ namespace nl.SOLLETIX.FlippedOut.General
                 int index_Y = blocksdata.Value[1];
                 int index_X = blocksdata.Value[0];
 
-                // Any BlockType other than 0 or NoGoBlock is marked -1. The neighbour flags
-                // computed below are never written into the matrix, so tileable cells stay 0.
+                // Any BlockType other than 0 or NoGoBlock is marked -1. Tileable cells get the
+                // neighbour flags below as a bitmask: up 1, right 2, down 4, left 8.
                 if (blocksdata.Key.BlockType != 0 && blocksdata.Key.BlockType != BlockType.NoGoBlock)
                 {
                     bitMaskingMatrix[index_Y][index_X] = -1;
@@ -129,6 +129,7 @@ namespace nl.SOLLETIX.FlippedOut.General
                     if (neighbouringblocks[j].BlockType == 0 || neighbouringblocks[j].BlockType == BlockType.NoGoBlock)
                         bone[j] = true;
                 }
+                bitMaskingMatrix[index_Y][index_X] = (bone[0] ? 1 : 0) | (bone[1] ? 2 : 0) | (bone[2] ? 4 : 0) | (bone[3] ? 8 : 0);
             }
 
             return bitMaskingMatrix;
@@ -232,10 +233,7 @@ namespace nl.SOLLETIX.FlippedOut.General
 
                                                 break;
                                             case ContentLayer.Decoration:
-                                                // The decoration layer joins to its neighbour when
-                                                // that neighbour's Blocks layer is Solid, not when
-                                                // its Decoration layer is.
-                                                if (potentialNeighbours[i].IsBlockType(BlockType.Solid, ContentLayer.Blocks))
+                                                if (potentialNeighbours[i].IsBlockType(BlockType.Solid, ContentLayer.Decoration))
                                                     bitmask[i] = true;
                                                 break;
                                         }
