@@ -753,13 +753,9 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					return;
 				}
       
-				// In swap mode, releasing jump always clears B and also clears A when upright. A
-				// button pressed before a flip is still released after the player turns over.
-				if (!controller.IsUpsideDown)
-				{
-					controller.SetInput(Buttons.A, false);
-				}
-      
+				// In swap mode, releasing jump clears both A and B, so a button pressed before a
+				// flip is still released after the player turns over.
+				controller.SetInput(Buttons.A, false);
 				controller.SetInput(Buttons.B, false);
 			});
 			btn_Flip.AddListener(EventTriggerType.PointerEnter, eventData =>
@@ -793,13 +789,9 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					return;
 				}
       
-				// This mirrors the jump release: B is always cleared, and A is also cleared when
-				// upside down, so no input stays held across a flip.
-				if (controller.IsUpsideDown)
-				{
-					controller.SetInput(Buttons.A, false);
-				}
-      
+				// This mirrors the jump release: A and B are both cleared, so no input stays held
+				// across a flip.
+				controller.SetInput(Buttons.A, false);
 				controller.SetInput(Buttons.B, false);
 			});
 			if (btn_Pause != null)
