@@ -26,11 +26,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
         protected override void OnPickUp()
         {
             // A mirrored copy is parented to the real checkpoint, so picking up the copy passes
-            // the pickup on to the parent.
+            // the pickup on to the parent, which saves and updates its copies; the copy only
+            // stops triggering.
             var warpCheckpoint = transform.parent.gameObject.GetComponent<CollectibleCheckpoint>();
             if (warpCheckpoint != null)
             {
                 warpCheckpoint.OnPickUp();
+                myCollider.enabled = false;
+                return;
             }
             
             if (MainGame)
