@@ -300,6 +300,9 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
 
     private void SetUpRenderTexture()
     {
+        // The textures of an earlier init are freed before new ones are made.
+        Destroy(renderTexture);
+        Destroy(texture);
         // Create a new rendertexture
         renderTexture = new RenderTexture(grid.Width * PixelPerCell, grid.Height * PixelPerCell, 24);
         // Repeat wrap lets uvRect go outside 0..1 and show the level tiled, which is how the
@@ -499,7 +502,8 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
             foreach (Transform child in transform)
             {
                 // Wrapped cell copies are parented under their original objects, not this
-                // transform. The check still guards them so that a flip never destroys them.
+                // transform; the level limit bars, kept in the same list, are children here.
+                // The check guards both so that a flip never destroys them.
                 if (child.gameObject == gameObject || currentCellContentCopies.Contains(child.gameObject))
                 {
                     continue;
@@ -602,6 +606,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
             DownCube.transform.parent = gameObject.transform;
             rightCube.transform.parent = gameObject.transform;
             leftCube.transform.parent = gameObject.transform;
+            currentCellContentCopies.AddRange(new[] { Uppercube, DownCube, rightCube, leftCube });
         }
     }
 
