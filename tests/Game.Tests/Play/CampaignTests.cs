@@ -90,5 +90,40 @@ namespace Game.Tests.Play
             Assert.False(Game.IsFinished);
             Assert.Empty(Errors);
         }
+
+        [Fact]
+        public void TheIntroChestOpensWithoutTheGameCamera()
+        {
+            LoadScene("Home");
+            Engine.Step(200);
+            var chest = Object.FindObjectOfType<ChestScript>();
+            Touch(chest, Player);
+            Assert.True(chest.IsOpen);
+            Assert.Equal(1, Playing("Win"));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void AMainSceneStartedBeforeItsLevelHolderWaitsForIt()
+        {
+            LoadScene("Main_Scene");
+            Engine.Step(10);
+            var holder = new GameObject("LevelHolder").AddComponent<LevelHolder>();
+            holder.LevelType = LevelHolder.LEVEL_TYPE.CUSTOM;
+            holder.Level = Map("P.G.", "####");
+            WaitUntilPlaying();
+            Assert.Equal("Playground", holder.Level.LevelName);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TwoSceneFadesAskedAtOnceEachLoadTheirOwnScene()
+        {
+            PlayLevel(LevelHolder.LEVEL_TYPE.CAMPAIGN, 1);
+            AutoFade.LoadScene("Home", 0.1f, 0.1f, Color.black);
+            AutoFade.LoadScene("Level_Editor", 0.1f, 0.1f, Color.black);
+            StepUntil(() => SceneManager.GetActiveScene().name != "Main_Scene", 120);
+            Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        }
     }
 }

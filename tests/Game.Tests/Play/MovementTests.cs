@@ -107,5 +107,21 @@ namespace Game.Tests.Play
             Assert.Equal(1, Playing("Footstep"));
             Assert.Empty(Errors);
         }
+
+        [Fact]
+        public void ReleasingJumpAfterAFlipWithSwappedButtonsLetsGoOfIt()
+        {
+            PlayLevel(LevelHolder.LEVEL_TYPE.CAMPAIGN, 6);
+            Hold("btn_Jump", true);
+            Engine.Step();
+            Hold("btn_Flip", true);
+            Engine.Step(2);
+            Assert.True(Player.IsUpsideDown);
+
+            Hold("btn_Jump", false);
+            Engine.Step();
+            Assert.False(State.GetButtonValue(Buttons.A));
+            Assert.Empty(Errors);
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Flipped_Out.Scripts.UI;
+using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.FlippedOut.LevelObjects;
 using nl.SOLLETIX.FlippedOut.Scenes;
 using nl.SOLLETIX.FlippedOut.UI.Parallax;
@@ -81,6 +83,55 @@ namespace Game.Tests.Play
             Assert.True(Object.FindObjectOfType<Mushroom>().GetComponent<Animator>().GetBool("boing"));
             // Nothing on the player receives the trampoline's push (OnJumpInputDown): Unity logs that.
             Assert.All(Errors, e => Assert.Contains("OnJumpInputDown has no receiver", e));
+        }
+
+        [Fact]
+        public void ALevelLoadsPastAnObjectWithoutATileAndABigSpriteGetsOneCopyPerEdge()
+        {
+            var renderer = Block.Blocks["13 Decoration_Mushroom"].GetPrefab().GetComponentInChildren<SpriteRenderer>();
+            Sprite small = renderer.sprite;
+            renderer.sprite = Sprite.Create(new Texture2D(12, 12), new Rect(0, 0, 12, 12), new Vector2(0.5f, 0.5f), 4f);   // 3 by 3
+            try
+            {
+                var level = Map(
+                    "...............m",   // in the top right corner: copies to the left, below and diagonally
+                    "................",
+                    ".P............G.",
+                    "################");
+                level.Objects = level.Objects.Append(new KeyValuePair<LevelObject, int[]>(new LevelObject(), new[] { 5, 2 })).ToArray();
+                PlayLevel(level);
+                var mushroom = Object.FindObjectsOfType<Mushroom>().Single();
+                Assert.Equal(3, mushroom.warpFakeMushrooms.Count);
+                Assert.Equal(3, mushroom.transform.Cast<Transform>().Count(t => t.CompareTag("Empty")));
+                Assert.Empty(Errors);
+            }
+            finally { renderer.sprite = small; }
+        }
+
+        [Fact]
+        public void TheTilingMatrixHoldsEachSolidBlocksNeighbours()
+        {
+            // Bits: up 1, right 2, down 4, left 8; the player is no tile.
+            Assert.Equal(new[] { new[] { 1, -1 }, new[] { 6, 8 } }, Tiling.GetMatrix(Map("##", "#P")));
+        }
+
+        [Fact]
+        public void ARestartOfAClampedViewFreesItsTexturesAndKeepsTheLevelLimits()
+        {
+            PlayLevel(LevelHolder.LEVEL_TYPE.CAMPAIGN, 1);
+            var view = InfiniteCamera.Instance;
+            view.ClampOnXAxis();
+            view.DisplayLevelLimits();
+            view.Reset();
+            Engine.Step(5);
+            Assert.Equal(4, view.transform.Cast<Transform>().Count(t => t.name == "LevelLimit(Clone)"));
+
+            var render = (RenderTexture)global::Player.Build.Get(view, "renderTexture");
+            var bordered = (Texture2D)global::Player.Build.Get(view, "texture");
+            view.Reset();
+            Engine.Step(5);
+            Assert.True(render == null && bordered == null);
+            Assert.Empty(Errors);
         }
     }
 }
