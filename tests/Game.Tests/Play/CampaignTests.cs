@@ -112,7 +112,7 @@ namespace Game.Tests.Play
             holder.LevelType = LevelHolder.LEVEL_TYPE.CUSTOM;
             holder.Level = Map("P.G.", "####");
             WaitUntilPlaying();
-            Assert.Equal("Playground", holder.Level.LevelName);
+            Assert.Equal(4, Game.LevelGrid.Width);
             Assert.Empty(Errors);
         }
 
@@ -124,6 +124,7 @@ namespace Game.Tests.Play
             AutoFade.LoadScene("Level_Editor", 0.1f, 0.1f, Color.black);
             StepUntil(() => SceneManager.GetActiveScene().name != "Main_Scene", 120);
             Assert.Equal("Home", SceneManager.GetActiveScene().name);
+            Assert.Empty(Errors);
         }
     }
 }
