@@ -50,7 +50,8 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool m_awoken, m_started, m_enableSent;
+        // Not copied by Instantiate: a clone wakes and starts on its own, as in Unity.
+        [NonSerialized] internal bool m_awoken, m_started, m_enableSent;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
         internal readonly List<Engine.Invocation> m_invokes = new List<Engine.Invocation>();
 
