@@ -9,6 +9,8 @@ namespace nl.SOLLETIX.PooledScrollRect
     {
         private ListEndEvent evt = new ListEndEvent();
 
+        public int ElementCount => _scrollListData.Count;
+
         public void AddListener(UnityAction listener)
         {
             evt.AddListener(listener);

@@ -6,7 +6,6 @@ using nl.SOLLETIX.PooledScrollRect;
 using nl.SOLLETIX.Utils.Behaviours;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using nl.SOLLETIX.Managers;
@@ -131,8 +130,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
 
 			PopulateView(null, new object[] { levels });
 
-			// Counts only the levels PopulateView shows, so null and dot-named entries are skipped.
-			txt_noLevels.gameObject.SetActive(levels.Keys.All(l => l == null || l.LevelName.StartsWith(".", StringComparison.CurrentCulture)));
+			// Counts the rows PopulateView listed, so null and dot-named entries are not counted.
+			txt_noLevels.gameObject.SetActive(list.ElementCount == 0);
 		}
 
 		#endregion Methods
