@@ -195,9 +195,9 @@ namespace nl.SOLLETIX.FlippedOut.General
                     // The dictionary is filled inside the callback, so the listing is only
                     // complete if LoadTextFile calls back before returning; the lambda also
                     // captures i, which the loop keeps changing.
-                    LoadLevel(id, (callback) =>
+                    LoadLevel(id, (response) =>
                     {
-                        levels.Add(callback.Data, File.GetLastWriteTime(files[i]));
+                        levels.Add(response.Data, File.GetLastWriteTime(files[i]));
                     });
                 }
                 catch (Exception e)
@@ -296,11 +296,11 @@ namespace nl.SOLLETIX.FlippedOut.General
         {
             tutorialFiles = Resources.LoadAll<TextAsset>($"TutorialLevels/");
 
-            Array.Sort(tutorialFiles, delegate (TextAsset textAsseet1, TextAsset textAsseet2)
+            Array.Sort(tutorialFiles, delegate (TextAsset first, TextAsset second)
             {
                 // Sorting is numeric, not alphabetical, so "10" comes after "9". Every tutorial
                 // asset name must parse as an int, or the sort throws FormatException.
-                return int.Parse(textAsseet1.name).CompareTo(int.Parse(textAsseet2.name));
+                return int.Parse(first.name).CompareTo(int.Parse(second.name));
             });
         }
 

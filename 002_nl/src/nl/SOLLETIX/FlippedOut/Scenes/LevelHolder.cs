@@ -46,9 +46,9 @@ namespace nl.SOLLETIX.FlippedOut.Scenes {
                     // Levels below 9 are fixed tutorials loaded asynchronously; later ones are
                     // generated from the level ID as the seed.
                     if (levelID < 9) {
-                        LevelLoader.Instance.LoadTutorialLevel( levelID, ( callback ) => {
-                            if( callback.HasSucceeded && callback.HasData ) {
-                                Level = callback.Data;
+                        LevelLoader.Instance.LoadTutorialLevel( levelID, ( response ) => {
+                            if( response.HasSucceeded && response.HasData ) {
+                                Level = response.Data;
                             }
                         } );
                     }
