@@ -34,31 +34,31 @@ namespace nl.SOLLETIX.FlippedOut.General
             Width = grid.Width;
             Height = grid.Height;
 
-            var dict = grid.GetAllObjects();
-            Objects = new KeyValuePair<nl.SOLLETIX.FlippedOut.LevelObjects.LevelObject, int[]>[dict.Count];
+            var gridObjects = grid.GetAllObjects();
+            Objects = new KeyValuePair<nl.SOLLETIX.FlippedOut.LevelObjects.LevelObject, int[]>[gridObjects.Count];
 
             List<Vector2> masters = new List<Vector2>();
 
-            for (int i = 0; i < dict.Count; i++)
+            for (int i = 0; i < gridObjects.Count; i++)
             {
-                Objects[i] = new KeyValuePair<LevelObjects.LevelObject, int[]>(dict[i].Key, new int[] { (int)dict[i].Value.x, (int)dict[i].Value.y });
+                Objects[i] = new KeyValuePair<LevelObjects.LevelObject, int[]>(gridObjects[i].Key, new int[] { (int)gridObjects[i].Value.x, (int)gridObjects[i].Value.y });
 
                 // An object with no scene object is still saved but is never a master.
-                if (dict[i].Key.MyObject == null)
+                if (gridObjects[i].Key.MyObject == null)
                 {
                     continue;
                 }
 
-                if (dict[i].Key.MyObject.GetComponent<LevelObjects.Modifiers.Modifier>() == null)
+                if (gridObjects[i].Key.MyObject.GetComponent<LevelObjects.Modifiers.Modifier>() == null)
                 {
                     continue;
                 }
 
-                if (dict[i].Key.MyObject.GetComponent<LevelObjects.Modifiers.Modifier>().IsMaster)
+                if (gridObjects[i].Key.MyObject.GetComponent<LevelObjects.Modifiers.Modifier>().IsMaster)
                 {
                     // Masters holds only positions; they should point to entries that are also in
                     // Objects.
-                    masters.Add(new Vector2((int)dict[i].Value.x, (int)dict[i].Value.y));
+                    masters.Add(new Vector2((int)gridObjects[i].Value.x, (int)gridObjects[i].Value.y));
                 }
             }
             Masters = masters.ToArray();
@@ -89,10 +89,10 @@ namespace nl.SOLLETIX.FlippedOut.General
                 objects[i] = new KeyValuePair<nl.SOLLETIX.FlippedOut.LevelObjects.LevelObject, int[]>(key, value);
             }
 
-            string MpID = jData["id"].ToJson().Replace("\"", string.Empty);
+            string idText = jData["id"].ToJson().Replace("\"", string.Empty);
             int convertedID;
             // A non-numeric or missing id becomes -1.
-            if (!int.TryParse(MpID, out convertedID))
+            if (!int.TryParse(idText, out convertedID))
             {
                 convertedID = -1;
             }
