@@ -76,39 +76,39 @@ namespace nl.SOLLETIX.FlippedOut.General
         /// Bitmasking!
         /// (just trust me broh)
         /// </summary>
-        /// <param name="grid"></param>
+        /// <param name="level"></param>
         /// <returns></returns>
-        public static int[][] GetMatrix(LevelData grid)
+        public static int[][] GetMatrix(LevelData level)
         {
-            int[][] bitMaskingMatrix = new int[grid.Height][];
+            int[][] bitMaskingMatrix = new int[level.Height][];
 
-            for (int i = 0; i < grid.Height; i++)
+            for (int i = 0; i < level.Height; i++)
             {
-                bitMaskingMatrix[i] = new int[grid.Width];
+                bitMaskingMatrix[i] = new int[level.Width];
             }
 
-            for (int i = 0; i < grid.Objects.Length; i++)
+            for (int i = 0; i < level.Objects.Length; i++)
             {
-                KeyValuePair<LevelObject, int[]> blocksdata = grid.Objects[i];
+                KeyValuePair<LevelObject, int[]> blocksdata = level.Objects[i];
 
                 int index_Y = blocksdata.Value[1];
                 int index_X = blocksdata.Value[0];
 
-                // Any BlockType other than 0 or NoGoBlock is marked -1. Tileable cells get the
+                // Any BlockType other than Solid or NoGoBlock is marked -1. Tileable cells get the
                 // neighbour flags below as a bitmask: up 1, right 2, down 4, left 8.
-                if (blocksdata.Key.BlockType != 0 && blocksdata.Key.BlockType != BlockType.NoGoBlock)
+                if (blocksdata.Key.BlockType != BlockType.Solid && blocksdata.Key.BlockType != BlockType.NoGoBlock)
                 {
                     bitMaskingMatrix[index_Y][index_X] = -1;
                     continue;
                 }
 
-                bool[] bone = new bool[4];
+                bool[] joined = new bool[4];
 
                 LevelObject[] neighbouringblocks = new LevelObject[4];
 
-                foreach (KeyValuePair<LevelObject, int[]> neighbourData in grid.Objects)
+                foreach (KeyValuePair<LevelObject, int[]> neighbourData in level.Objects)
                 {
-                    if (grid.Objects[i].Equals(neighbourData))
+                    if (level.Objects[i].Equals(neighbourData))
                         continue;
 
                     if (neighbourData.Value[0] == index_X && neighbourData.Value[1] == index_Y + 1)
@@ -126,10 +126,10 @@ namespace nl.SOLLETIX.FlippedOut.General
                     if (neighbouringblocks[j] == null)
                         continue;
 
-                    if (neighbouringblocks[j].BlockType == 0 || neighbouringblocks[j].BlockType == BlockType.NoGoBlock)
-                        bone[j] = true;
+                    if (neighbouringblocks[j].BlockType == BlockType.Solid || neighbouringblocks[j].BlockType == BlockType.NoGoBlock)
+                        joined[j] = true;
                 }
-                bitMaskingMatrix[index_Y][index_X] = (bone[0] ? 1 : 0) | (bone[1] ? 2 : 0) | (bone[2] ? 4 : 0) | (bone[3] ? 8 : 0);
+                bitMaskingMatrix[index_Y][index_X] = (joined[0] ? 1 : 0) | (joined[1] ? 2 : 0) | (joined[2] ? 4 : 0) | (joined[3] ? 8 : 0);
             }
 
             return bitMaskingMatrix;
