@@ -286,13 +286,13 @@ namespace nl.SOLLETIX.FlippedOut.General
             {
                 if (nonGroupCellsToUpdate.Count > 0)
                 {
-                    foreach (KeyValuePair<LevelObject, List<Directions>> LevelObjectEntry in nonGroupCellsToUpdate)
+                    foreach (KeyValuePair<LevelObject, List<Directions>> entry in nonGroupCellsToUpdate)
                     {
                         //Check wether we can still update the target
                         //Since this list may have been made while still playing in the editor
-                        if(LevelObjectEntry.Key.MyObject != null)
+                        if(entry.Key.MyObject != null)
                         {
-                            UpdateBlock(grid, LevelObjectEntry.Key.MyObject.transform.position, BlockType.Solid, LevelObjectEntry.Value.ToArray()); //update with the directions as parameters
+                            UpdateBlock(grid, entry.Key.MyObject.transform.position, BlockType.Solid, entry.Value.ToArray()); //update with the directions as parameters
                         }
                     }
 
@@ -301,45 +301,45 @@ namespace nl.SOLLETIX.FlippedOut.General
             }
         }
 
-        private static void UpdateBlock(Grid grid, Vector2 position, BlockType blockType, Directions[] d = null)
+        private static void UpdateBlock(Grid grid, Vector2 position, BlockType blockType, Directions[] excludedDirections = null)
         {
             List<Directions> directions = new List<Directions>();
 
             // Waypoint cells only tile with other Waypoint cells, and plain cells only with plain
             // cells. The flag is taken from the centre cell.
-            bool stockObject = grid.GetCellAt(position).ContentOnModifierLayer != null ? grid.GetCellAt(position).ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false;
+            bool onWaypoint = grid.GetCellAt(position).ContentOnModifierLayer != null ? grid.GetCellAt(position).ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false;
 
-            if (d != null)
-                directions.AddRange(d);
+            if (excludedDirections != null)
+                directions.AddRange(excludedDirections);
 
             bool[] bitmask = new bool[4];
 
             for (int layer = (int)ContentLayer.Blocks; layer <= (int)ContentLayer.Decoration; layer = layer + 2) //increase by 2 due to blocks(0) and then decoration (2)
             {
-                if (IsCellContaining(grid, position, blockType, (ContentLayer)layer, stockObject)) //Only check for tiles that can be tiled, level editing currently is the only place where multiple blocks can be placed on the same tile.
+                if (IsCellContaining(grid, position, blockType, (ContentLayer)layer, onWaypoint)) //Only check for tiles that can be tiled, level editing currently is the only place where multiple blocks can be placed on the same tile.
                 {
                     //north
-                    bitmask[0] = directions.Contains(Directions.North) ? false : IsCellContaining(grid, position + new Vector2(0, grid.TileSize), blockType, (ContentLayer)layer, stockObject);
+                    bitmask[0] = directions.Contains(Directions.North) ? false : IsCellContaining(grid, position + new Vector2(0, grid.TileSize), blockType, (ContentLayer)layer, onWaypoint);
 
-                    if (bitmask[0] == false && !directions.Contains(Directions.North) && (position.y == grid.WorldLimitMaxY - 0.5f) && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMinY + 0.5f), blockType, (ContentLayer)layer, stockObject))
+                    if (bitmask[0] == false && !directions.Contains(Directions.North) && (position.y == grid.WorldLimitMaxY - 0.5f) && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMinY + 0.5f), blockType, (ContentLayer)layer, onWaypoint))
                         bitmask[0] = true;
 
                     //east
-                    bitmask[1] = directions.Contains(Directions.East) ? false : IsCellContaining(grid, position + new Vector2(grid.TileSize, 0), blockType, (ContentLayer)layer, stockObject);
+                    bitmask[1] = directions.Contains(Directions.East) ? false : IsCellContaining(grid, position + new Vector2(grid.TileSize, 0), blockType, (ContentLayer)layer, onWaypoint);
 
-                    if(bitmask[1] == false && !directions.Contains(Directions.East) && (position.x == grid.WorldLimitMaxX - 0.5f) && IsCellContaining(grid, new Vector2(grid.WorldLimitMinX + 0.5f, position.y), blockType, (ContentLayer)layer, stockObject))
+                    if(bitmask[1] == false && !directions.Contains(Directions.East) && (position.x == grid.WorldLimitMaxX - 0.5f) && IsCellContaining(grid, new Vector2(grid.WorldLimitMinX + 0.5f, position.y), blockType, (ContentLayer)layer, onWaypoint))
                         bitmask[1] = true;
 
                     //south
-                    bitmask[2] = directions.Contains(Directions.South) ? false : IsCellContaining(grid, position + new Vector2(0, -grid.TileSize), blockType, (ContentLayer)layer, stockObject);
+                    bitmask[2] = directions.Contains(Directions.South) ? false : IsCellContaining(grid, position + new Vector2(0, -grid.TileSize), blockType, (ContentLayer)layer, onWaypoint);
 
-                    if (bitmask[2] == false && !directions.Contains(Directions.South) && (position.y == grid.WorldLimitMinY + 0.5f) && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMaxY - 0.5f), blockType, (ContentLayer)layer, stockObject))
+                    if (bitmask[2] == false && !directions.Contains(Directions.South) && (position.y == grid.WorldLimitMinY + 0.5f) && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMaxY - 0.5f), blockType, (ContentLayer)layer, onWaypoint))
                         bitmask[2] = true;
 
                     //west
-                    bitmask[3] = directions.Contains(Directions.West) ? false : IsCellContaining(grid, position + new Vector2(-grid.TileSize, 0), blockType, (ContentLayer)layer, stockObject);
+                    bitmask[3] = directions.Contains(Directions.West) ? false : IsCellContaining(grid, position + new Vector2(-grid.TileSize, 0), blockType, (ContentLayer)layer, onWaypoint);
 
-                    if (bitmask[3] == false && !directions.Contains(Directions.West) && (position.x == grid.WorldLimitMinX + 0.5f) && IsCellContaining(grid, new Vector2(grid.WorldLimitMaxX - 0.5f, position.y), blockType, (ContentLayer)layer, stockObject))
+                    if (bitmask[3] == false && !directions.Contains(Directions.West) && (position.x == grid.WorldLimitMinX + 0.5f) && IsCellContaining(grid, new Vector2(grid.WorldLimitMaxX - 0.5f, position.y), blockType, (ContentLayer)layer, onWaypoint))
                         bitmask[3] = true;
 
                     grid.GetCellAt(position).CellContent[layer].MyObject.GetComponent<SpriteRenderer>().sprite =
@@ -355,32 +355,32 @@ namespace nl.SOLLETIX.FlippedOut.General
             Vector2 downPos = position + new Vector2(0, -grid.TileSize);
             Vector2 leftPos = position + new Vector2(-grid.TileSize, 0);
 
-            bool stockObject = grid.GetCellAt(position).ContentOnModifierLayer != null ? grid.GetCellAt(position).ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false;
+            bool onWaypoint = grid.GetCellAt(position).ContentOnModifierLayer != null ? grid.GetCellAt(position).ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false;
 
             for (int layer = (int)ContentLayer.Blocks; layer <= (int)ContentLayer.Decoration; layer = layer + 2) //increase by 2 due to blocks(0) and then decoration (2)
             {
-                if (IsCellContaining(grid, upPos, blockType, (ContentLayer)layer, stockObject))
+                if (IsCellContaining(grid, upPos, blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, upPos, blockType);
                 else if(position.y == grid.WorldLimitMaxY - (grid.TileSize * 0.5f) //-PositonX if world is "unlimited"
-                    && IsCellContaining(grid, new Vector2( position.x, grid.WorldLimitMinY + 0.5f), blockType, (ContentLayer)layer, stockObject))
+                    && IsCellContaining(grid, new Vector2( position.x, grid.WorldLimitMinY + 0.5f), blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, new Vector2(position.x, grid.WorldLimitMinY + 0.5f), blockType);
 
-                if (IsCellContaining(grid, rightPos, blockType, (ContentLayer)layer, stockObject))
+                if (IsCellContaining(grid, rightPos, blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, rightPos, blockType);
                 else if (position.x == grid.WorldLimitMaxX - 0.5f //-PositonX if world is "unlimited"
-                    && IsCellContaining(grid, new Vector2(grid.WorldLimitMinX + 0.5f, position.y), blockType, (ContentLayer)layer, stockObject))
+                    && IsCellContaining(grid, new Vector2(grid.WorldLimitMinX + 0.5f, position.y), blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, new Vector2(grid.WorldLimitMinX + 0.5f, position.y), blockType);
 
-                if (IsCellContaining(grid, downPos, blockType, (ContentLayer)layer, stockObject))
+                if (IsCellContaining(grid, downPos, blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, downPos, blockType);
                 else if (position.y == grid.WorldLimitMinY + 0.5f
-                    && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMaxY - 0.5f), blockType, (ContentLayer)layer, stockObject))
+                    && IsCellContaining(grid, new Vector2(position.x, grid.WorldLimitMaxY - 0.5f), blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, new Vector2(position.x, grid.WorldLimitMaxY - 0.5f), blockType);
 
-                if (IsCellContaining(grid, leftPos, blockType, (ContentLayer)layer, stockObject))
+                if (IsCellContaining(grid, leftPos, blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, leftPos, blockType);
                 else if (position.x == grid.WorldLimitMinX + 0.5f
-                    && IsCellContaining(grid, new Vector2(grid.WorldLimitMaxX - 0.5f, position.y), blockType, (ContentLayer)layer, stockObject))
+                    && IsCellContaining(grid, new Vector2(grid.WorldLimitMaxX - 0.5f, position.y), blockType, (ContentLayer)layer, onWaypoint))
                     UpdateBlock(grid, new Vector2(grid.WorldLimitMaxX - 0.5f, position.y), blockType);
             }
         }
@@ -389,7 +389,7 @@ namespace nl.SOLLETIX.FlippedOut.General
         /// Any NullReferenceException counts as "not containing", including one from a position
         /// outside the grid.
         /// </summary>
-        private static bool IsCellContaining(Grid grid, Vector2 position, BlockType blockType, ContentLayer layer, bool modifier)
+        private static bool IsCellContaining(Grid grid, Vector2 position, BlockType blockType, ContentLayer layer, bool onWaypoint)
         {
             try
             {
@@ -398,7 +398,7 @@ namespace nl.SOLLETIX.FlippedOut.General
                 return (tempCell.CellContent[(int)layer] != null &&
                     tempCell.CellContent[(int)layer].BlockType == blockType &&
                     tempCell.CellContent[(int)layer].MyObject.activeSelf &&
-                    (modifier ? ((tempCell.ContentOnModifierLayer != null) ? tempCell.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false) : (tempCell.ContentOnModifierLayer == null ? true : !tempCell.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>())));
+                    (onWaypoint ? ((tempCell.ContentOnModifierLayer != null) ? tempCell.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>() : false) : (tempCell.ContentOnModifierLayer == null ? true : !tempCell.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>())));
             }
             catch(NullReferenceException)
             {
