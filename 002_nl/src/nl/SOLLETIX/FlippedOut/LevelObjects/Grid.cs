@@ -94,8 +94,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
 
                 // Only sprites larger than two units in either direction can reach across a level
                 // edge, so only those get copies.
-                if (createTemps && (size.x > 2 || size.y > 2))
-                    HandleBigCosmeticCutofs(obj.Key, pos, data, levelGrid,
+                if (createTemps && (size.x > Tiling.BIG_SPRITE_SIZE_CAP || size.y > Tiling.BIG_SPRITE_SIZE_CAP))
+                    HandleBigCosmeticCutoffs(obj.Key, pos, data, levelGrid,
                         obj.Key.MyObject.GetComponentInChildren<SpriteRenderer>().sprite);
 
                 // Cells without a modifier, or outside the grid so that GetCellAt gives null, go
@@ -132,13 +132,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
         }
 
         //Adds a clone of the object at the other side of the level.
-        private static void HandleBigCosmeticCutofs(LevelObject obj, Vector3 pos, LevelData data, Grid grid, Sprite sprite)
+        private static void HandleBigCosmeticCutoffs(LevelObject obj, Vector3 pos, LevelData data, Grid grid, Sprite sprite)
         {
             // Size in world units from the texture rect, e.g. 192 by 64 pixels at 64 ppu gives 3
             // by 1.
             var spriteRect = new Rect(0, 0, sprite.textureRect.width / sprite.pixelsPerUnit,
                 sprite.textureRect.height / sprite.pixelsPerUnit);
-            var m = obj.MyObject.GetComponentInChildren<Mushroom>();
+            var mushroom = obj.MyObject.GetComponentInChildren<Mushroom>();
             var copies = new List<GameObject>();
             var width = spriteRect.width;
             var height = spriteRect.height;
@@ -154,88 +154,88 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             // left. The else-if means an object near both sides gets a copy on one side only.
             if (pos.x >= data.Width - width)
             {
-                var t = Instantiate(obj.MyObject);
-                t.transform.position = new Vector3(-data.Width + pos.x, pos.y);
-                t.transform.rotation = obj.MyObject.transform.rotation;
+                var leftCopy = Instantiate(obj.MyObject);
+                leftCopy.transform.position = new Vector3(-data.Width + pos.x, pos.y);
+                leftCopy.transform.rotation = obj.MyObject.transform.rotation;
                 // Each copy becomes a child of the original at the end, so destroying the
                 // original also removes its copies.
-                copies.Add(t);
+                copies.Add(leftCopy);
                 // Re-tagged so the copies are not handled as real level pieces by tag.
-                t.tag = "Empty";
-                if (m)
+                leftCopy.tag = "Empty";
+                if (mushroom)
                 {
                     // The copy keeps its visuals but loses its Mushroom behaviour; the real
                     // mushroom tracks it in warpFakeMushrooms.
-                    Destroy(t.GetComponentInChildren<Mushroom>());
-                    m.warpFakeMushrooms.Add(t);
+                    Destroy(leftCopy.GetComponentInChildren<Mushroom>());
+                    mushroom.warpFakeMushrooms.Add(leftCopy);
                 }
 
                 // The rotation checks leave out the case where a sprite at this orientation cannot
                 // reach past this edge.
                 if (pos.y > data.Height - height && obj.rotation != LevelObject.Rotations.HundredEighty)
                 {
-                    var u = Instantiate(obj.MyObject);
-                    u.transform.position = new Vector3(-data.Width + pos.x, -data.Height + pos.y);
-                    u.transform.rotation = obj.MyObject.transform.rotation;
-                    copies.Add(u);
-                    u.tag = "Empty";
-                    if (m)
+                    var lowerLeftCopy = Instantiate(obj.MyObject);
+                    lowerLeftCopy.transform.position = new Vector3(-data.Width + pos.x, -data.Height + pos.y);
+                    lowerLeftCopy.transform.rotation = obj.MyObject.transform.rotation;
+                    copies.Add(lowerLeftCopy);
+                    lowerLeftCopy.tag = "Empty";
+                    if (mushroom)
                     {
-                        Destroy(u.GetComponentInChildren<Mushroom>());
-                        m.warpFakeMushrooms.Add(u);
+                        Destroy(lowerLeftCopy.GetComponentInChildren<Mushroom>());
+                        mushroom.warpFakeMushrooms.Add(lowerLeftCopy);
                     }
                 }
                 else if (pos.y < height && obj.rotation != LevelObject.Rotations.Zero)
                 {
-                    var v = Instantiate(obj.MyObject);
-                    v.transform.position = new Vector3(-data.Width + pos.x, data.Height + pos.y);
-                    v.transform.rotation = obj.MyObject.transform.rotation;
-                    copies.Add(v);
-                    v.tag = "Empty";
-                    if (m)
+                    var upperLeftCopy = Instantiate(obj.MyObject);
+                    upperLeftCopy.transform.position = new Vector3(-data.Width + pos.x, data.Height + pos.y);
+                    upperLeftCopy.transform.rotation = obj.MyObject.transform.rotation;
+                    copies.Add(upperLeftCopy);
+                    upperLeftCopy.tag = "Empty";
+                    if (mushroom)
                     {
-                        Destroy(v.GetComponentInChildren<Mushroom>());
-                        m.warpFakeMushrooms.Add(v);
+                        Destroy(upperLeftCopy.GetComponentInChildren<Mushroom>());
+                        mushroom.warpFakeMushrooms.Add(upperLeftCopy);
                     }
                 }
             }
             else if (pos.x <= width)
             {
-                var w = Instantiate(obj.MyObject);
-                w.transform.position = new Vector3(data.Width + pos.x, pos.y);
-                w.transform.rotation = obj.MyObject.transform.rotation;
-                copies.Add(w);
-                w.tag = "Empty";
-                if (m)
+                var rightCopy = Instantiate(obj.MyObject);
+                rightCopy.transform.position = new Vector3(data.Width + pos.x, pos.y);
+                rightCopy.transform.rotation = obj.MyObject.transform.rotation;
+                copies.Add(rightCopy);
+                rightCopy.tag = "Empty";
+                if (mushroom)
                 {
-                    Destroy(w.GetComponentInChildren<Mushroom>());
-                    m.warpFakeMushrooms.Add(w);
+                    Destroy(rightCopy.GetComponentInChildren<Mushroom>());
+                    mushroom.warpFakeMushrooms.Add(rightCopy);
                 }
 
                 if (pos.y > data.Height - height && obj.rotation != LevelObject.Rotations.HundredEighty)
                 {
-                    var x = Instantiate(obj.MyObject);
-                    x.transform.position = new Vector3(data.Width + pos.x, -data.Height + pos.y);
-                    x.transform.rotation = obj.MyObject.transform.rotation;
-                    copies.Add(x);
-                    x.tag = "Empty";
-                    if (m)
+                    var lowerRightCopy = Instantiate(obj.MyObject);
+                    lowerRightCopy.transform.position = new Vector3(data.Width + pos.x, -data.Height + pos.y);
+                    lowerRightCopy.transform.rotation = obj.MyObject.transform.rotation;
+                    copies.Add(lowerRightCopy);
+                    lowerRightCopy.tag = "Empty";
+                    if (mushroom)
                     {
-                        Destroy(x.GetComponentInChildren<Mushroom>());
-                        m.warpFakeMushrooms.Add(x);
+                        Destroy(lowerRightCopy.GetComponentInChildren<Mushroom>());
+                        mushroom.warpFakeMushrooms.Add(lowerRightCopy);
                     }
                 }
                 else if (pos.y < height && obj.rotation != LevelObject.Rotations.Zero)
                 {
-                    var y = Instantiate(obj.MyObject);
-                    y.transform.position = new Vector3(data.Width + pos.x, data.Height + pos.y);
-                    y.transform.rotation = obj.MyObject.transform.rotation;
-                    copies.Add(y);
-                    y.tag = "Empty";
-                    if (m)
+                    var upperRightCopy = Instantiate(obj.MyObject);
+                    upperRightCopy.transform.position = new Vector3(data.Width + pos.x, data.Height + pos.y);
+                    upperRightCopy.transform.rotation = obj.MyObject.transform.rotation;
+                    copies.Add(upperRightCopy);
+                    upperRightCopy.tag = "Empty";
+                    if (mushroom)
                     {
-                        Destroy(y.GetComponentInChildren<Mushroom>());
-                        m.warpFakeMushrooms.Add(y);
+                        Destroy(upperRightCopy.GetComponentInChildren<Mushroom>());
+                        mushroom.warpFakeMushrooms.Add(upperRightCopy);
                     }
                 }
             }
@@ -243,28 +243,28 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             // Vertical-only copy; the diagonal copies above cover the corners.
             if (pos.y > data.Height - height && obj.rotation != LevelObject.Rotations.HundredEighty)
             {
-                var z = Instantiate(obj.MyObject);
-                z.transform.position = new Vector3(pos.x, -data.Height + pos.y);
-                z.transform.rotation = obj.MyObject.transform.rotation;
-                copies.Add(z);
-                z.tag = "Empty";
-                if (m)
+                var lowerCopy = Instantiate(obj.MyObject);
+                lowerCopy.transform.position = new Vector3(pos.x, -data.Height + pos.y);
+                lowerCopy.transform.rotation = obj.MyObject.transform.rotation;
+                copies.Add(lowerCopy);
+                lowerCopy.tag = "Empty";
+                if (mushroom)
                 {
-                    Destroy(z.GetComponentInChildren<Mushroom>());
-                    m.warpFakeMushrooms.Add(z);
+                    Destroy(lowerCopy.GetComponentInChildren<Mushroom>());
+                    mushroom.warpFakeMushrooms.Add(lowerCopy);
                 }
             }
             else if (pos.y < height && obj.rotation != LevelObject.Rotations.Zero)
             {
-                var z = Instantiate(obj.MyObject);
-                z.transform.position = new Vector3(pos.x, data.Height + pos.y);
-                z.transform.rotation = obj.MyObject.transform.rotation;
-                copies.Add(z);
-                z.tag = "Empty";
-                if (m)
+                var upperCopy = Instantiate(obj.MyObject);
+                upperCopy.transform.position = new Vector3(pos.x, data.Height + pos.y);
+                upperCopy.transform.rotation = obj.MyObject.transform.rotation;
+                copies.Add(upperCopy);
+                upperCopy.tag = "Empty";
+                if (mushroom)
                 {
-                    Destroy(z.GetComponentInChildren<Mushroom>());
-                    m.warpFakeMushrooms.Add(z);
+                    Destroy(upperCopy.GetComponentInChildren<Mushroom>());
+                    mushroom.warpFakeMushrooms.Add(upperCopy);
                 }
             }
 
@@ -393,7 +393,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             newObject.MyObject.transform.position = gridPosition;
 
             // Keeps enabling the object's behaviours each frame until all of them report enabled.
-            StartCoroutine(ETemp(newObject));
+            StartCoroutine(EEnableBehaviours(newObject));
 
             // GetCellAt gives null outside the grid, so the position must lie inside it.
             GetCellAt(gridPosition).SetCell(newObject);
@@ -407,7 +407,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             return block;
         }
 
-        private System.Collections.IEnumerator ETemp(LevelObject levelObject)
+        private System.Collections.IEnumerator EEnableBehaviours(LevelObject levelObject)
         {
             var allActive = false;
             while (!allActive)
