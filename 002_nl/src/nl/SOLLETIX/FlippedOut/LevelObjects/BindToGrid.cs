@@ -17,7 +17,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
 
         private Vector2 currentCellPos;
         private Vector2? attachedCellPos;
-        private LevelObject lo;
+        private LevelObject levelObject;
 
         private void Start()
         {
@@ -49,10 +49,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
             {
                 //If object is boundToACell free it
                 if (attachedCellPos != null)
-                    lo = grid.FreeObjectFromCell(currentCellPos, General.ContentLayer.Blocks);
+                    levelObject = grid.FreeObjectFromCell(currentCellPos, General.ContentLayer.Blocks);
 
                 //if the object is freed
-                if (lo != null)
+                if (levelObject != null)
                 {
                     // Rounds to whole units, so cells are taken to sit on integer coordinates.
                     Vector2 currentBlockPosition =
@@ -62,7 +62,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                     currentCellPos = currentBlockPosition;
 
                     //Try to bind it to the new cell
-                    if (grid.BindObjectToCell(lo, currentBlockPosition))
+                    if (grid.BindObjectToCell(levelObject, currentBlockPosition))
                     {
                         attachedCellPos = currentBlockPosition;
                     }

@@ -98,7 +98,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
         /// <returns></returns>
         public Cell GetCopy()
         {
-            Cell cpy = new Cell();
+            Cell copy = new Cell();
 
             for (int i=0; i<4; i++)
             {
@@ -106,11 +106,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 {
                     // The copy keeps only the tile string, rotation and flip, not scene objects, so
                     // it acts as a snapshot for recreating objects.
-                    cpy.content[i] = new LevelObject(content[i].tileString, (int) content[i].rotation) { flipped = content[i].flipped };
+                    copy.content[i] = new LevelObject(content[i].tileString, (int) content[i].rotation) { flipped = content[i].flipped };
                 }
             }
 
-            return cpy;
+            return copy;
         }
 
         /// <summary>

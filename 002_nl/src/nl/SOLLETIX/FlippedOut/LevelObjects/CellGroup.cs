@@ -158,9 +158,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
                 adjacent.Add(GetCellFromGrid(grid, position, offset, true));
                 adjacent.Add(GetCellFromGrid(grid, position, offset, false));
             }
-            adjacent.ForEach(adjecentCell =>
+            adjacent.ForEach(adjacentCell =>
             {
-                FloodFill(grid, adjecentCell, type);
+                FloodFill(grid, adjacentCell, type);
             });
         }
 

@@ -69,26 +69,26 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects {
 
             if (!localRenderer) { return; }
 
-            var cellAtWh = this.grid.GetCellAt(transform.position);
+            var cell = this.grid.GetCellAt(transform.position);
 
-            if (cellAtWh == null || cellAtWh.ContentOnModifierLayer == null || cellAtWh.ContentOnModifierLayer.MyObject == null)
+            if (cell == null || cell.ContentOnModifierLayer == null || cell.ContentOnModifierLayer.MyObject == null)
                 return;
 
-            var wapa = cellAtWh.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>();
+            var waypoint = cell.ContentOnModifierLayer.MyObject.GetComponent<Waypoint>();
 
-            if (!wapa) { return; }
+            if (!waypoint) { return; }
 
             // A turn applies only within 0.05 units of the waypoint centre. At speed 1, one 0.02 s
             // step moves about 0.02, well inside that 0.1-wide window.
-            if (Vector3.Distance(transform.position, wapa.transform.position) > .05f) { return; }
+            if (Vector3.Distance(transform.position, waypoint.transform.position) > .05f) { return; }
 
             // Stops the same waypoint from being reapplied on the next steps while the block is
             // still inside its window.
-            if (this.lastPassedWaypoint == wapa) { return; }
+            if (this.lastPassedWaypoint == waypoint) { return; }
 
-            this.lastPassedWaypoint = wapa;
-            if (!wapa.Direction.Equals(this.MovementDirection)) {
-                this.MovementDirection = wapa.Direction;
+            this.lastPassedWaypoint = waypoint;
+            if (!waypoint.Direction.Equals(this.MovementDirection)) {
+                this.MovementDirection = waypoint.Direction;
             }
         }
 

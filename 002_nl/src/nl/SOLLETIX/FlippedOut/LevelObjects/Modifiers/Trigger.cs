@@ -16,8 +16,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects.Modifiers
         public void SetKey()
         {
             var keys = 0;
-            var c = FindObjectsOfType<CollectibleCoin>();
-            foreach (var coin in c)
+            var coins = FindObjectsOfType<CollectibleCoin>();
+            foreach (var coin in coins)
             {
                 // A coin without a parent would throw here.
                 if (coin.transform.parent.name != "Container for: (Clone)") keys++;
