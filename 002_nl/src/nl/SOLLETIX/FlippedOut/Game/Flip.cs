@@ -77,9 +77,7 @@ namespace nl.SOLLETIX.FlippedOut.Game
             // -> 3, -2.5 -> -3.
             if (firstPossibleShadow)
             {
-                float posX = shadowPosition.x;
-                posX = (float)System.Math.Round(posX, System.MidpointRounding.AwayFromZero);
-                shadowPosition.x = posX;
+                shadowPosition.x = (float)System.Math.Round(shadowPosition.x, System.MidpointRounding.AwayFromZero);
             }
             // Taken before the swap and truncated toward zero: a distance of 4.7 gives 3.
             int distance = (int)(Vector3.Distance(transform.position, shadow.transform.position) - 1);

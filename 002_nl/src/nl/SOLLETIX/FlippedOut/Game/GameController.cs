@@ -66,8 +66,7 @@ namespace nl.SOLLETIX.FlippedOut.Game
             get
             {
                 // Milliseconds divided by 10 gives hundredths, e.g. 1 min 5.437 s prints 01:05:43.
-                string result = Time.Minutes.ToString("d2") + ":" + Time.Seconds.ToString("d2") + ":" + (Time.Milliseconds / 10).ToString("d2");
-                return result;
+                return Time.Minutes.ToString("d2") + ":" + Time.Seconds.ToString("d2") + ":" + (Time.Milliseconds / 10).ToString("d2");
             }
         }
 
@@ -234,9 +233,7 @@ namespace nl.SOLLETIX.FlippedOut.Game
 
             foreach (GameObject gObj in objectsToRemove)
             {
-                GameObject go = gObj;
-
-                if (go == null)
+                if (gObj == null)
                     continue;
 
                 // The grid wraps, so the distance is taken to the nearest of nine tiled copies of
@@ -258,8 +255,8 @@ namespace nl.SOLLETIX.FlippedOut.Game
                 float delayFactor = shortestDistance / maxDistance;
 
                 GameObject parentGO = null;
-                if (LevelGrid.GetCellAt(go.transform.position).ContentOnBlockLayer != null) { 
-                    parentGO = LevelGrid.GetCellAt(go.transform.position).ContentOnBlockLayer.MyObject;
+                if (LevelGrid.GetCellAt(gObj.transform.position).ContentOnBlockLayer != null) { 
+                    parentGO = LevelGrid.GetCellAt(gObj.transform.position).ContentOnBlockLayer.MyObject;
                 }
 
                 if (parentGO != null)
@@ -272,7 +269,7 @@ namespace nl.SOLLETIX.FlippedOut.Game
                     }
                 }
 
-                CustomAnimations.PopExplode(go, .1f, parentGO, LeanTweenType.linear, delayFactor);
+                CustomAnimations.PopExplode(gObj, .1f, parentGO, LeanTweenType.linear, delayFactor);
             }
         }
 
