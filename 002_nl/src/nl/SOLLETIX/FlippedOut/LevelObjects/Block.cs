@@ -80,13 +80,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelObjects
 
         public static Block GetDecorationBlockByGameObject(GameObject gameObject)
         {
-            foreach (KeyValuePair<string, Block> blocks in Blocks)
+            foreach (KeyValuePair<string, Block> entry in Blocks)
             {
                 // Matches on the name Unity gives to instantiated prefabs, so renamed instances
                 // are not found. Every block must have a prefab, or this throws.
-                if (gameObject.name == blocks.Value.prefab.name + "(Clone)")
+                if (gameObject.name == entry.Value.prefab.name + "(Clone)")
                 {
-                    return blocks.Value;
+                    return entry.Value;
                 }
             }
             return null;
