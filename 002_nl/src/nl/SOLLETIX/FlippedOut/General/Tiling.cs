@@ -145,7 +145,7 @@ namespace nl.SOLLETIX.FlippedOut.General
         /// <param name="down"></param>
         /// <param name="left"></param>
         /// <returns></returns>
-        public static Sprite GetSpriteIndex(GameObject tile, GameObject prefab, bool up, bool right, bool down, bool left)
+        public static Sprite GetSprite(GameObject tile, GameObject prefab, bool up, bool right, bool down, bool left)
         {
             if (tileSet == null)
                 tileSet = tileSetClass.GetTileSets();
@@ -271,7 +271,7 @@ namespace nl.SOLLETIX.FlippedOut.General
                             }
 
                             gCell.CellContent[layer].MyObject.GetComponent<SpriteRenderer>().sprite =
-                                GetSpriteIndex(gCell.CellContent[layer].MyObject, gCell.CellContent[layer].blockData.GetPrefab(), bitmask[0], bitmask[1], bitmask[2], bitmask[3]);
+                                GetSprite(gCell.CellContent[layer].MyObject, gCell.CellContent[layer].blockData.GetPrefab(), bitmask[0], bitmask[1], bitmask[2], bitmask[3]);
                         }
                     }
                 }
@@ -343,7 +343,7 @@ namespace nl.SOLLETIX.FlippedOut.General
                         bitmask[3] = true;
 
                     grid.GetCellAt(position).CellContent[layer].MyObject.GetComponent<SpriteRenderer>().sprite =
-                        GetSpriteIndex(grid.GetCellAt(position).CellContent[layer].MyObject, grid.GetCellAt(position).CellContent[layer].blockData.GetPrefab(), bitmask[0], bitmask[1], bitmask[2], bitmask[3]);
+                        GetSprite(grid.GetCellAt(position).CellContent[layer].MyObject, grid.GetCellAt(position).CellContent[layer].blockData.GetPrefab(), bitmask[0], bitmask[1], bitmask[2], bitmask[3]);
                 }
             }
         }
