@@ -9,15 +9,15 @@ namespace nl.SOLLETIX.Audio
         {
             get
             {
-                var _volume = m_muted;
+                var _muted = m_muted;
 
                 //OR overall mute
                 if (m_isBgm)
-                    _volume |= Managers.AudioManager.IsBGMMuted();
+                    _muted |= Managers.AudioManager.IsBGMMuted();
                 else
-                    _volume |= Managers.AudioManager.IsSFXMuted();
+                    _muted |= Managers.AudioManager.IsSFXMuted();
 
-                return _volume;
+                return _muted;
             }
         }
 
