@@ -71,18 +71,18 @@ namespace nl.SOLLETIX.Managers
             }
         }
 
-        private bool _mMuted;
+        private bool m_muted;
 
         public bool Muted
         {
             get
             {
-                return this._mMuted;
+                return this.m_muted;
             }
 
             set
             {
-                this._mMuted = value;
+                this.m_muted = value;
                 this.UpdateAudioMuted();
             }
         }
@@ -149,7 +149,7 @@ namespace nl.SOLLETIX.Managers
 
         public static bool IsMuted()
         {
-            return Instance._mMuted;
+            return Instance.m_muted;
         }
 
         public static bool IsBGMMuted()
