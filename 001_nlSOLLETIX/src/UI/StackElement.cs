@@ -105,13 +105,13 @@ namespace nl.SOLLETIX.UI
 				return;
 			}
 
-			var removeElemet = currentElement;
+			var poppedElement = currentElement;
 			// This must run before RemoveAt. While the popped element is still on top,
 			// previousElement resolves to the element below it, and that element gets activated.
-			removeElemet.OnPopNative();
+			poppedElement.OnPopNative();
 			if (a_willHide)
 			{
-				removeElemet.Hide();
+				poppedElement.Hide();
 			}
 
 			Stack.RemoveAt(Stack.Count - 1);
