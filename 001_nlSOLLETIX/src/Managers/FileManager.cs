@@ -39,16 +39,16 @@ namespace nl.SOLLETIX.Managers
         /// </summary>
         public bool DeleteAt(string path, StorageTypes storageType)
         {
-            string filedPath = GetPathFor(storageType, path, true);
+            string fullPath = GetPathFor(storageType, path, true);
             if (storageType.Equals(StorageTypes.LOCAL))
             {
                 // CheckPath with createDir false just tests File.Exists, so a missing file is
                 // reported as a missing directory below.
-                if (CheckPath(filedPath, false))
+                if (CheckPath(fullPath, false))
                 {
                     try
                     {
-                        File.Delete(filedPath);
+                        File.Delete(fullPath);
                         LogExtensions.Log(LoggingLevel.Release,
                             $"File {GetFileName(path)} at path {GetPathFor(StorageTypes.LOCAL, path)} was deleted succesfully",
                             FileManagerInfoLogLevel);
@@ -58,7 +58,7 @@ namespace nl.SOLLETIX.Managers
                     catch (Exception exception)
                     {
                         LogExtensions.Log(LoggingLevel.Critical,
-                            $"Failed to delete file {GetFileName(filedPath)} because of the following error message:{Environment.NewLine}{exception.Message}",
+                            $"Failed to delete file {GetFileName(fullPath)} because of the following error message:{Environment.NewLine}{exception.Message}",
                             FileManagerErrorLogLevel);
                         return false;
                     }
