@@ -202,8 +202,8 @@ namespace nl.SOLLETIX.Managers
             flashActive = true;
             // Alpha falls by 8 per step, so the fade takes Ceil(255 / 8) = 32 steps, each lasting
             // time / 32 seconds.
-            var step = Mathf.Ceil(byte.MaxValue / 8f);
-            var difference = time / step;
+            var stepCount = Mathf.Ceil(byte.MaxValue / 8f);
+            var stepDuration = time / stepCount;
             var color = (Color32)ScreenshotFlash.color;
             color.a = byte.MaxValue;
             ScreenshotFlash.color = color;
@@ -213,7 +213,7 @@ namespace nl.SOLLETIX.Managers
             {
                 color.a = (byte)i;
                 ScreenshotFlash.color = color;
-                yield return new WaitForSeconds(difference);
+                yield return new WaitForSeconds(stepDuration);
             }
             color.a = 0;
             ScreenshotFlash.color = color;
