@@ -154,7 +154,7 @@ namespace nl.SOLLETIX.Managers
                 //##########################      HANDLE DRAG      ##########################
                 if (isInputDrag)
                 {
-                    #region Hold logic
+                    #region Drag logic
 
                     if (OnDrag != null) { OnDrag(); }
 
@@ -241,7 +241,7 @@ namespace nl.SOLLETIX.Managers
             //##########################      HANDLE DRAG      ##########################
             if (isInputDrag)
             {
-                #region Hold logic
+                #region Drag logic
 
                 if (OnDrag != null) { OnDrag(); }
 
