@@ -212,7 +212,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         distance = distance > 3 ? 3 : distance;
         float coefRenderMovementValue = (rectWidth / 600f);
         float offSetDistance = distance * coefRenderMovementValue;
-        LeanTween.value(gameObject, Test, -offSetDistance, offSetDistance, 0.05f).setLoopPingPong(2);
+        LeanTween.value(gameObject, SetShakeValue, -offSetDistance, offSetDistance, 0.05f).setLoopPingPong(2);
     }
 
     #endregion
@@ -292,10 +292,10 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         // vertically.
         RenderCam.transform.position =
             new Vector3(
-                (float)(grid.Width / 2f) * grid.TileSize - grid.TileSize / 2f,
-                (float)(grid.Height / 2f) * grid.TileSize - grid.TileSize / 2f,
+                (grid.Width / 2f) * grid.TileSize - grid.TileSize / 2f,
+                (grid.Height / 2f) * grid.TileSize - grid.TileSize / 2f,
                 RenderCam.transform.position.z);
-        RenderCam.orthographicSize = (float)(grid.Height/ 2f) * grid.TileSize;
+        RenderCam.orthographicSize = (grid.Height/ 2f) * grid.TileSize;
     }
 
     private void SetUpRenderTexture()
@@ -493,7 +493,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         {
             return;
         }
-        // True only when the flip state differs from the last rebuild. At 333, lastFlip is stored
+        // True only when the flip state differs from the last rebuild. GetTarget stores lastFlip
         // negated, so the first Update after init always builds the boundary blocks.
         if (playerController && !playerController.IsUpsideDown == lastFlip)
         {
@@ -852,8 +852,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         // stays where it is instead of returning to centre.
         currentOffset = Vector2.SmoothDamp(currentOffset, dirVector, ref offsetVelocity, .5f, playerVelocity.magnitude * 2, Time.deltaTime);
 
-        Vector2 v = (Vector2)target.transform.position + currentOffset;
-        return v;
+        return (Vector2)target.transform.position + currentOffset;
     }
 
     private Rect ClampTexture(Rect rect)
@@ -924,7 +923,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
 
     #endregion
 
-    private void Test(float value)
+    private void SetShakeValue(float value)
     {
         shakeValue = value;
     }
