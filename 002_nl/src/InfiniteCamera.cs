@@ -586,27 +586,27 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         {
             // Four bars outline the grid: two vertical at half the width from centre and two
             // horizontal at half the height.
-            GameObject Uppercube = Instantiate(levelLimit);
-            Uppercube.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
-            Uppercube.transform.position = GridCenter +new Vector2(grid.Width / 2f, 0);
+            GameObject rightLimit = Instantiate(levelLimit);
+            rightLimit.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
+            rightLimit.transform.position = GridCenter +new Vector2(grid.Width / 2f, 0);
 
-            GameObject DownCube = Instantiate(levelLimit);
-            DownCube.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
-            DownCube.transform.position = GridCenter + new Vector2(-grid.Width / 2f, 0);
+            GameObject leftLimit = Instantiate(levelLimit);
+            leftLimit.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
+            leftLimit.transform.position = GridCenter + new Vector2(-grid.Width / 2f, 0);
 
-            GameObject rightCube = Instantiate(levelLimit);
-            rightCube.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
-            rightCube.transform.position = GridCenter + new Vector2(0, grid.Height / 2f);
+            GameObject topLimit = Instantiate(levelLimit);
+            topLimit.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
+            topLimit.transform.position = GridCenter + new Vector2(0, grid.Height / 2f);
 
-            GameObject leftCube = Instantiate(levelLimit);
-            leftCube.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
-            leftCube.transform.position = GridCenter + new Vector2(0, -grid.Height / 2f);
+            GameObject bottomLimit = Instantiate(levelLimit);
+            bottomLimit.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
+            bottomLimit.transform.position = GridCenter + new Vector2(0, -grid.Height / 2f);
 
-            Uppercube.transform.parent = gameObject.transform;
-            DownCube.transform.parent = gameObject.transform;
-            rightCube.transform.parent = gameObject.transform;
-            leftCube.transform.parent = gameObject.transform;
-            currentCellContentCopies.AddRange(new[] { Uppercube, DownCube, rightCube, leftCube });
+            rightLimit.transform.parent = gameObject.transform;
+            leftLimit.transform.parent = gameObject.transform;
+            topLimit.transform.parent = gameObject.transform;
+            bottomLimit.transform.parent = gameObject.transform;
+            currentCellContentCopies.AddRange(new[] { rightLimit, leftLimit, topLimit, bottomLimit });
         }
     }
 
