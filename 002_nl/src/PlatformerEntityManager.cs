@@ -228,9 +228,9 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
             Vector2 directionHit = IsUpsideDown ? Vector2.up : Vector2.down;
             RaycastHit2D hit = RaycastShadow(transform.position);
 
-            // temp holds the last Terrain or PhysicsMover hit while the ray steps through stacked
+            // lastBlock holds the last Terrain or PhysicsMover hit while the ray steps through stacked
             // blocks.
-            Collider2D temp = new Collider2D();
+            Collider2D lastBlock = new Collider2D();
             // Each hit casts again from that block's position, so the shadow ends on the far side
             // of a column of blocks.
             while (hit.collider != null)
@@ -243,7 +243,7 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
                 }
                 else if (hit.collider.tag == "Terrain" || hit.collider.tag == "PhysicsMover")
                 {
-                    temp = hit.collider;
+                    lastBlock = hit.collider;
                     Vector3 newPos = hit.collider.transform.position;
                     hit = RaycastShadow(newPos);
                 }
@@ -252,10 +252,10 @@ public class PlatformerEntityManager : AbstractPlatformerEntity
             }
             
 
-            if (temp != null)
+            if (lastBlock != null)
             {
                 Vector3 newPos = PlayerShadow.transform.position;
-                newPos.y = temp.transform.position.y;
+                newPos.y = lastBlock.transform.position.y;
                 // One tile past the last block, on the side the player falls toward.
                 PlayerShadow.transform.position = newPos + new Vector3(directionHit.x, directionHit.y, 0) * grid.TileSize;
 
