@@ -239,10 +239,10 @@ public class ControllerOptions : MonoBehaviour
         {
             Vector3 vectorBetween = buttons[button2].position - buttons[button1].position;
             Vector3.Normalize(vectorBetween);
-            Vector3 distance = vectorBetween.normalized;
-            if (distance == Vector3.zero) distance = Vector3.right;
-            buttons[button1].position -= distance;
-            buttons[button2].position += distance;
+            Vector3 direction = vectorBetween.normalized;
+            if (direction == Vector3.zero) direction = Vector3.right;
+            buttons[button1].position -= direction;
+            buttons[button2].position += direction;
             overlap = true;
         }
         if (overlap)
