@@ -18,13 +18,13 @@ public class InputValidator : MonoBehaviour
         mainInputField = GetComponent<InputField>();
         // The handler is attached in Awake, so typing is filtered from the first frame the field
         // is active.
-        mainInputField.onValidateInput += delegate (string input, int charIndex, char addedChar) { return MyValidate(addedChar); };
+        mainInputField.onValidateInput += delegate (string input, int charIndex, char addedChar) { return Validate(addedChar); };
         // charList is copied from the array in Awake, so changes to invalidCharacters after that
         // have no effect.
         charList = invalidCharacters.ToList();
     }
 
-    private char MyValidate(char charToValidate)
+    private char Validate(char charToValidate)
     {
         if (charList.Contains(charToValidate))
         {
