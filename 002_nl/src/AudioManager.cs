@@ -48,9 +48,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
 
     public GameObject PlayOneShotMoving()
     {
-        GameObject loopingSound = ObjectPooler.instance.SpawnFromPool("Moving", new Vector3(0, 0, 0), new Quaternion());
-
-        return loopingSound;
+        return ObjectPooler.instance.SpawnFromPool("Moving", new Vector3(0, 0, 0), new Quaternion());
     }
 
     public void PlayOneShotPickUp()

@@ -8,8 +8,7 @@ namespace Garmerel.Extension
         {
             // Color32 gives 0–255 channels; alpha is dropped, so opaque red gives "#FF0000".
             Color32 color32 = color;
-            string hex = "#" + color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
-            return hex;
+            return "#" + color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
         }
     }
 }
