@@ -10,12 +10,12 @@ namespace Garmerel.Extension
         /// </summary>
         public static void ShiftLeft<T>(this List<T> list)
         {
-            var temp = new List<T>(list);
+            var previous = new List<T>(list);
             list[list.Count - 1] = default(T);
 
             for (int i = list.Count - 2; i >= 0; i--)
             {
-                list[i] = temp[i + 1];
+                list[i] = previous[i + 1];
             }
         }
 
@@ -24,12 +24,12 @@ namespace Garmerel.Extension
         /// </summary>
         public static void ShiftRight<T>(this List<T> list)
         {
-            var temp = new List<T>(list);
+            var previous = new List<T>(list);
             list[0] = default(T);
 
             for (int i = 1; i < list.Count; i++)
             {
-                list[i] = temp[i - 1];
+                list[i] = previous[i - 1];
             }
         }
     }
