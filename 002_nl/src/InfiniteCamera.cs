@@ -664,10 +664,10 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
                     go = Instantiate(c.ContentOnDecorationLayer.MyObject, position, Quaternion.identity);
                     go.transform.parent = c.ContentOnDecorationLayer.MyObject.transform;
                     go.name = "fakeDecoration";
-                    SpriteRenderer gosr = go.GetComponent<SpriteRenderer>();
-                    if (gosr != null)
+                    SpriteRenderer copyRenderer = go.GetComponent<SpriteRenderer>();
+                    if (copyRenderer != null)
                     {
-                        gosr.color = c.ContentOnDecorationLayer.MyObject.GetComponent<SpriteRenderer>().color;
+                        copyRenderer.color = c.ContentOnDecorationLayer.MyObject.GetComponent<SpriteRenderer>().color;
                     }
                     go.transform.rotation = c.ContentOnDecorationLayer.MyObject.transform.rotation;
                 }
