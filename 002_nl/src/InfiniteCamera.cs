@@ -212,7 +212,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         distance = distance > 3 ? 3 : distance;
         float coefRenderMovementValue = (rectWidth / 600f);
         float offSetDistance = distance * coefRenderMovementValue;
-        LeanTween.value(gameObject, Test, -offSetDistance, offSetDistance, 0.05f).setLoopPingPong(2);
+        LeanTween.value(gameObject, SetShakeValue, -offSetDistance, offSetDistance, 0.05f).setLoopPingPong(2);
     }
 
     #endregion
@@ -292,10 +292,10 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         // vertically.
         RenderCam.transform.position =
             new Vector3(
-                (float)(grid.Width / 2f) * grid.TileSize - grid.TileSize / 2f,
-                (float)(grid.Height / 2f) * grid.TileSize - grid.TileSize / 2f,
+                (grid.Width / 2f) * grid.TileSize - grid.TileSize / 2f,
+                (grid.Height / 2f) * grid.TileSize - grid.TileSize / 2f,
                 RenderCam.transform.position.z);
-        RenderCam.orthographicSize = (float)(grid.Height/ 2f) * grid.TileSize;
+        RenderCam.orthographicSize = (grid.Height/ 2f) * grid.TileSize;
     }
 
     private void SetUpRenderTexture()
@@ -493,7 +493,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         {
             return;
         }
-        // True only when the flip state differs from the last rebuild. At 333, lastFlip is stored
+        // True only when the flip state differs from the last rebuild. GetTarget stores lastFlip
         // negated, so the first Update after init always builds the boundary blocks.
         if (playerController && !playerController.IsUpsideDown == lastFlip)
         {
@@ -586,27 +586,27 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         {
             // Four bars outline the grid: two vertical at half the width from centre and two
             // horizontal at half the height.
-            GameObject Uppercube = Instantiate(levelLimit);
-            Uppercube.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
-            Uppercube.transform.position = GridCenter +new Vector2(grid.Width / 2f, 0);
+            GameObject rightLimit = Instantiate(levelLimit);
+            rightLimit.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
+            rightLimit.transform.position = GridCenter +new Vector2(grid.Width / 2f, 0);
 
-            GameObject DownCube = Instantiate(levelLimit);
-            DownCube.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
-            DownCube.transform.position = GridCenter + new Vector2(-grid.Width / 2f, 0);
+            GameObject leftLimit = Instantiate(levelLimit);
+            leftLimit.transform.localScale = new Vector3(.5f, (float)grid.Height, 1);
+            leftLimit.transform.position = GridCenter + new Vector2(-grid.Width / 2f, 0);
 
-            GameObject rightCube = Instantiate(levelLimit);
-            rightCube.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
-            rightCube.transform.position = GridCenter + new Vector2(0, grid.Height / 2f);
+            GameObject topLimit = Instantiate(levelLimit);
+            topLimit.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
+            topLimit.transform.position = GridCenter + new Vector2(0, grid.Height / 2f);
 
-            GameObject leftCube = Instantiate(levelLimit);
-            leftCube.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
-            leftCube.transform.position = GridCenter + new Vector2(0, -grid.Height / 2f);
+            GameObject bottomLimit = Instantiate(levelLimit);
+            bottomLimit.transform.localScale = new Vector3((float)grid.Width, 0.5f, 1);
+            bottomLimit.transform.position = GridCenter + new Vector2(0, -grid.Height / 2f);
 
-            Uppercube.transform.parent = gameObject.transform;
-            DownCube.transform.parent = gameObject.transform;
-            rightCube.transform.parent = gameObject.transform;
-            leftCube.transform.parent = gameObject.transform;
-            currentCellContentCopies.AddRange(new[] { Uppercube, DownCube, rightCube, leftCube });
+            rightLimit.transform.parent = gameObject.transform;
+            leftLimit.transform.parent = gameObject.transform;
+            topLimit.transform.parent = gameObject.transform;
+            bottomLimit.transform.parent = gameObject.transform;
+            currentCellContentCopies.AddRange(new[] { rightLimit, leftLimit, topLimit, bottomLimit });
         }
     }
 
@@ -664,10 +664,10 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
                     go = Instantiate(c.ContentOnDecorationLayer.MyObject, position, Quaternion.identity);
                     go.transform.parent = c.ContentOnDecorationLayer.MyObject.transform;
                     go.name = "fakeDecoration";
-                    SpriteRenderer gosr = go.GetComponent<SpriteRenderer>();
-                    if (gosr != null)
+                    SpriteRenderer copyRenderer = go.GetComponent<SpriteRenderer>();
+                    if (copyRenderer != null)
                     {
-                        gosr.color = c.ContentOnDecorationLayer.MyObject.GetComponent<SpriteRenderer>().color;
+                        copyRenderer.color = c.ContentOnDecorationLayer.MyObject.GetComponent<SpriteRenderer>().color;
                     }
                     go.transform.rotation = c.ContentOnDecorationLayer.MyObject.transform.rotation;
                 }
@@ -852,8 +852,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
         // stays where it is instead of returning to centre.
         currentOffset = Vector2.SmoothDamp(currentOffset, dirVector, ref offsetVelocity, .5f, playerVelocity.magnitude * 2, Time.deltaTime);
 
-        Vector2 v = (Vector2)target.transform.position + currentOffset;
-        return v;
+        return (Vector2)target.transform.position + currentOffset;
     }
 
     private Rect ClampTexture(Rect rect)
@@ -924,7 +923,7 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
 
     #endregion
 
-    private void Test(float value)
+    private void SetShakeValue(float value)
     {
         shakeValue = value;
     }
