@@ -29,7 +29,7 @@ public class ChangeMixerLevels : MonoBehaviour, IPointerUpHandler
             if (parameterName == ParameterName.MUSIC)
             {
                 mixer.SetFloat("MUSIC", a_musicLevel);
-                PlayerPrefs.SetFloat("MUSIC", a_musicLevel); ;
+                PlayerPrefs.SetFloat("MUSIC", a_musicLevel);
             }
             if(parameterName == ParameterName.MASTER)
             {

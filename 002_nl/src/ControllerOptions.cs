@@ -238,7 +238,6 @@ public class ControllerOptions : MonoBehaviour
         while (CheckForOverlap(buttons[button1].position, buttons[button2].position))
         {
             Vector3 vectorBetween = buttons[button2].position - buttons[button1].position;
-            Vector3.Normalize(vectorBetween);
             Vector3 direction = vectorBetween.normalized;
             if (direction == Vector3.zero) direction = Vector3.right;
             buttons[button1].position -= direction;

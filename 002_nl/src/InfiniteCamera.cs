@@ -822,8 +822,8 @@ public class InfiniteCamera : SingletonBehaviour<InfiniteCamera>
             // a cell is 100 px, so a 250 px drag becomes 2.5 cells. Each axis is then limited to
             // ±CameraMovementLimit.
             result = currentClickPos / (Screen.width / AmountofCellinView) - previousClickPos / (Screen.width / AmountofCellinView);
-            result = result = new Vector2(result.x > CameraMovementLimit ? CameraMovementLimit : result.x, result.y > CameraMovementLimit ? CameraMovementLimit : result.y);
-            result = result = new Vector2(result.x < -CameraMovementLimit ? -CameraMovementLimit : result.x, result.y < -CameraMovementLimit ? -CameraMovementLimit : result.y);
+            result = new Vector2(result.x > CameraMovementLimit ? CameraMovementLimit : result.x, result.y > CameraMovementLimit ? CameraMovementLimit : result.y);
+            result = new Vector2(result.x < -CameraMovementLimit ? -CameraMovementLimit : result.x, result.y < -CameraMovementLimit ? -CameraMovementLimit : result.y);
         }
 
 
