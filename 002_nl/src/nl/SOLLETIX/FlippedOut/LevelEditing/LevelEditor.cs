@@ -264,9 +264,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             var waypoints = new List<Vector2>();
             // Only master waypoints' positions are stored, one per group.
-            foreach (var layer in WaypointGroups)
+            foreach (var group in WaypointGroups)
             {
-                foreach (var go in layer)
+                foreach (var go in group)
                 {
                     if (go.GetComponent<Waypoint>().IsMaster)
                     {
@@ -340,9 +340,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 try
                 {
                     var waypoints = new List<Vector2>();
-                    foreach (var layer in WaypointGroups)
+                    foreach (var group in WaypointGroups)
                     {
-                        foreach (var go in layer)
+                        foreach (var go in group)
                         {
                             if (go.GetComponent<Waypoint>().IsMaster)
                             {
@@ -400,9 +400,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// <param name="data"></param>
         public static void PlayLevel(LevelData data)
         {
-            SingletonBehaviour<LevelLoader>.Instance.LoadLevel(data.ID, (callback) =>
+            SingletonBehaviour<LevelLoader>.Instance.LoadLevel(data.ID, response =>
             {
-                if (callback.HasSucceeded && callback.HasData)
+                if (response.HasSucceeded && response.HasData)
                 {
                     LevelHolder holder = FindObjectOfType<LevelHolder>();
                     if (holder != null)
@@ -874,8 +874,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             lastClick = new Click(gridPosition);
 
 
-            var poss = BrushCalculation(gridPosition);
-            foreach (var pos in poss)
+            var positions = BrushCalculation(gridPosition);
+            foreach (var pos in positions)
             {
                 switch (CurrentEditorMode)
                 {
@@ -969,8 +969,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 return;
             }
-            var poss = BrushCalculation(gridPosition);
-            foreach(var pos in poss)
+            var positions = BrushCalculation(gridPosition);
+            foreach(var pos in positions)
             {
                 if (selectedObject != null)
                 {
@@ -982,7 +982,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         // movementTimeOut.
                         if (changedCells.Count.Equals(0) && lastClick.ClickHoldTime > movementTimeOut)
                         {
-                            Cell waypointPosition = Grid.GetCellAt(selectedObject.transform.position);
+                            Cell heldCell = Grid.GetCellAt(selectedObject.transform.position);
                             // Maps the tab to a cell layer index: Entities share layer 0 and
                             // Decoration uses layer 2. Other types use their own numeric value.
                             int layerIndex = (int)currentContentType;
@@ -997,7 +997,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                             }
 
                             // The Level tab and empty layers never turn a hold into a move.
-                            if (currentContentType == ContentType.Level || waypointPosition.CellContent[layerIndex] == null || waypointPosition.CellContent[layerIndex].MyObject == null)
+                            if (currentContentType == ContentType.Level || heldCell.CellContent[layerIndex] == null || heldCell.CellContent[layerIndex].MyObject == null)
                             {
                                 continue;
                             }
@@ -1012,7 +1012,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                             // Only the first renderer is lifted to 99, so the dragged object draws
                             // above the other tiles.
                             selectedObjectSprite[0].sortingOrder = 99;
-                            selectedObjects.Add(waypointPosition.CellContent[layerIndex]);
+                            selectedObjects.Add(heldCell.CellContent[layerIndex]);
                             CurrentEditorMode = EditorMode.MovingObject;
                             editorUI.SetCurrentActiveIcon(EditorMode.MovingObject);
                             LevelEditorAnimations.Select(selectedObject);
@@ -1150,7 +1150,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// </summary>
         private void OnAdd(Vector2 gridPosition)
         {
-            GameObject findTemp = null;
+            GameObject existing = null;
             if (objectToAdd == null || objectToAdd.GetContentType() != currentContentType)
                 return;
 
@@ -1158,22 +1158,22 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 if (objectToAdd.Equals(Block.Blocks["1 Entity_Player"]))
                 {
-                    findTemp = FindWithTagInGrid("Player");
+                    existing = FindWithTagInGrid("Player");
                 }
                 else if (objectToAdd.Equals(Block.Blocks["7 Entity_PlaytestSpawn"]))
                 {
-                    findTemp = GameObject.FindWithTag("PlayTestStart");
+                    existing = GameObject.FindWithTag("PlayTestStart");
                 }
 
-                if (findTemp != null)
+                if (existing != null)
                 {
-                    selectedObject = findTemp;
+                    selectedObject = existing;
                     FinishAdd();
                     // Player and playtest-spawn entities are unique. Instead of placing a second
                     // copy, the existing one is selected and moved to the tapped cell.
-                    selectedObjects.Add(Grid.GetCellAt(findTemp.transform.position).ContentOnBlockLayer);
+                    selectedObjects.Add(Grid.GetCellAt(existing.transform.position).ContentOnBlockLayer);
                     lastSortingLayer.AddRange(selectedObjectSprite.Select(r => r.sortingOrder));
-                    OnMoveObject(findTemp.transform.position, gridPosition);
+                    OnMoveObject(existing.transform.position, gridPosition);
                     // Clearing lastClick ends the gesture, so the following drag and release do
                     // nothing more for this touch.
                     lastClick = null;
@@ -1309,11 +1309,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     // all remaining targets.
                     if(waypoint != null && !waypoint.IsMaster)
                     {
-                        foreach (var layer in WaypointGroups)
+                        foreach (var group in WaypointGroups)
                         {
-                            if (layer.Contains(waypoint.gameObject))
+                            if (group.Contains(waypoint.gameObject))
                             {
-                                foreach (var go in layer)
+                                foreach (var go in group)
                                 {
                                     if (go.GetComponent<Waypoint>().IsMaster)
                                     {
@@ -1423,7 +1423,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 MovingSound.SetActive(false);
             }
-            int tracker = 0;
+            int sortingOrderOffset = 0;
             foreach (LevelObject obj in selectedObjects)
             {
                 selectedObject = obj.MyObject;
@@ -1448,16 +1448,16 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     // Restores the sorting order that was saved when the object was selected.
                     // Indices assume lastSortingLayer was filled in the same object and renderer
                     // order.
-                    selectedObjectSprite[i].sortingOrder = lastSortingLayer[i + tracker];
+                    selectedObjectSprite[i].sortingOrder = lastSortingLayer[i + sortingOrderOffset];
                 }
                 // The running offset into lastSortingLayer grows by Count per object, as
                 // lastSortingLayer is filled once per renderer during selection. Example: two
                 // objects with 2 renderers each read indices 0,1 and then 2,3.
-                tracker += selectedObjectSprite.Count;
+                sortingOrderOffset += selectedObjectSprite.Count;
 
-                Cell curPosition = Grid.GetCellAt(toPosition);
+                Cell targetCell = Grid.GetCellAt(toPosition);
 
-                bool targetHasException = GetBlockTypeExceptions(curPosition, selectedObject);
+                bool targetHasException = GetBlockTypeExceptions(targetCell, selectedObject);
 
                 // The object snaps back to its start position when the drop lands outside the
                 // grid, on the same cell, or on a cell with a block-type exception. No undo entry
@@ -1471,10 +1471,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     selectedObject = null;
                     continue;
                 }
-                Cell startPosition = Grid.GetCellAt(fromPosition);
+                Cell startCell = Grid.GetCellAt(fromPosition);
                 // A drop onto an occupied layer of the target cell is also rejected. The layer is
                 // taken from the content override when one is given.
-                if (curPosition == null || !curPosition.CellIsEmpty(existingContentType.GetLayer()))
+                if (targetCell == null || !targetCell.CellIsEmpty(existingContentType.GetLayer()))
                 {
                     selectedObject.transform.position = fromPosition;
 
@@ -1487,13 +1487,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                 // Copies of both cells are recorded before the object is moved, so undo can
                 // restore the state before the move.
-                undoManager.AddMoveAction(startPosition.GetCopy(), fromPosition, curPosition.GetCopy(), toPosition);
+                undoManager.AddMoveAction(startCell.GetCopy(), fromPosition, targetCell.GetCopy(), toPosition);
 
                 // The object is freed from its old cell before it is assigned to the new one. This
                 // keeps it from being listed in two cells at once.
-                LevelObject t = startPosition.FreeObjectFromCell(existingContentType.GetLayer());
+                LevelObject moved = startCell.FreeObjectFromCell(existingContentType.GetLayer());
 
-                curPosition.SetCell(t);
+                targetCell.SetCell(moved);
 
                 selectedObject.transform.position = toPosition;
 
@@ -1514,14 +1514,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     GameObject wayPoint = Grid.GetCellAt(toPosition).ContentOnModifierLayer.MyObject;
                     if (wayPoint && wayPoint.GetComponent<Waypoint>())
                     {
-                        foreach (var layer in WaypointGroups)
+                        foreach (var group in WaypointGroups)
                         {
-                            if (layer.Contains(wayPoint))
+                            if (group.Contains(wayPoint))
                             {
-                                //Remove the waypoint from the layer
-                                layer.Remove(wayPoint);
+                                //Remove the waypoint from the group
+                                group.Remove(wayPoint);
                                 //Update the group
-                                UpdateWaypointGroup(layer);
+                                UpdateWaypointGroup(group);
 
                                 break; //break, it was found
                             }
@@ -1575,12 +1575,12 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 GameObject wayPoint = Grid.GetCellAt(gridPosition).ContentOnModifierLayer.MyObject;
                 if (wayPoint.GetComponent<Waypoint>() != null)
                 {
-                    foreach (var layer in WaypointGroups)
+                    foreach (var group in WaypointGroups)
                     {
-                        if (layer.Contains(wayPoint))
+                        if (group.Contains(wayPoint))
                         {
-                            layer.Remove(wayPoint);
-                            RemoveWaypointFromCellGroup(wayPoint, layer);
+                            group.Remove(wayPoint);
+                            RemoveWaypointFromCellGroup(wayPoint, group);
                             break; //break, it was found
                         }
                     }
@@ -1615,14 +1615,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     if (wayPoint.GetComponent<Waypoint>() != null)
                     {
                         SingletonBehaviour<AudioManager>.Instance.PlayOneShotRemove();
-                        foreach(var layer in WaypointGroups)
+                        foreach(var group in WaypointGroups)
                         {
-                            if (layer.Contains(wayPoint))
+                            if (group.Contains(wayPoint))
                             {
                                 // The node is taken out of the list before regrouping, so
                                 // RemoveWaypointFromCellGroup never re-adds it.
-                                layer.Remove(wayPoint);
-                                RemoveWaypointFromCellGroup(wayPoint, layer);
+                                group.Remove(wayPoint);
+                                RemoveWaypointFromCellGroup(wayPoint, group);
                                 break; //break, it was found
                             }
                         }
@@ -1714,13 +1714,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         }
         #endregion
 
-        private ContentType SelectedTabToContentType(ContentType arg)
+        private ContentType SelectedTabToContentType(ContentType tab)
         {
-            return arg switch
+            return tab switch
             {
                 ContentType.Entities => ContentType.Structure,
                 ContentType.Level => ContentType.Structure,
-                _ => arg
+                _ => tab
             };
         }
 
@@ -1763,14 +1763,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                 // need to merge groups in this case
                 List<GameObject> newGroup = new List<GameObject>();
-                foreach (var except in groupsToMerge)
+                foreach (var group in groupsToMerge)
                 {
                     // Each touched group is removed from WaypointGroups and its nodes are copied
                     // into one new group. The Contains check drops the node that was appended to
                     // several groups.
-                    WaypointGroups.Remove(except);
+                    WaypointGroups.Remove(group);
 
-                    foreach (var waypointNode in except)
+                    foreach (var waypointNode in group)
                     {
                         if (!newGroup.Contains(waypointNode))
                         {
@@ -1895,9 +1895,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             }
 
             // Runs after all merges are done, so each final group ends up with exactly one master.
-            foreach(var node in WaypointGroups)
+            foreach(var group in WaypointGroups)
             {
-                UpdateWaypointGroup(node);
+                UpdateWaypointGroup(group);
             }
         }
 
