@@ -468,17 +468,15 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             isInverted = true;
             isForwards = true;
             int amountOfElements = elements.Count;
-            amountOfElements++;
-            amountOfElements--;
             for (int i = 0; i < amountOfElements; i++)
             {
-                float chance = Random.Range(0, 100);
-                float chance2 = Random.Range(0, 100);
+                float enemyRoll = Random.Range(0, 100);
+                float collectableRoll = Random.Range(0, 100);
                 // Enemies and coins go only on empty placeholder cells. Each miss raises the
                 // chance by the frequency until a placement resets it.
                 if (elements[i] == 99998) //Empty placeholder
                 {
-                    if (chance < enemyChance)
+                    if (enemyRoll < enemyChance)
                     {
                         int[,] enemy = PickEnemy();
                         if (CheckForEnoughSpace(enemy, elementPositions[i]))
@@ -491,7 +489,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     else enemyChance += enemyFrequency;
 
 
-                    if (chance2 < collectableChance)
+                    if (collectableRoll < collectableChance)
                     {
                         if (!CheckForOverlap(elementPositions[i], 99998))
                         {
@@ -507,8 +505,6 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             //Decorations
             amountOfElements = elements.Count;
-            amountOfElements++;
-            amountOfElements--;
             for (int i = 0; i < amountOfElements; i++)
             {
                 // Decorations attach only to cells holding element 0. They are tried above first,
@@ -527,8 +523,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         }
                         else if (!CheckForOverlap(elementPositions[i] + Vector2.down, 99998))
                         {
-                            int cosmeticType2 = Random.Range(1, loader.LoadableBackgroundSprites.Length + 1);
-                            CreateSprite(cosmeticType2, elementPositions[i] + Vector2.down, true);
+                            int cosmeticType = Random.Range(1, loader.LoadableBackgroundSprites.Length + 1);
+                            CreateSprite(cosmeticType, elementPositions[i] + Vector2.down, true);
 
                             backgroundObjectChance = backgroundObjectFrequency;
                         }
@@ -671,7 +667,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         private void Test()
         {
             //Create array that represents the grid
-            var grid = new LevelData(this.grid)
+            var level = new LevelData(grid)
             {
                 ID = seed,
                 LevelName = RandomLevelName.GetRandomLevelName(seed),
@@ -686,7 +682,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             // Handing the data to the holder is what passes the finished level to the game. The
             // level's name and ID come from the seed.
-            lvlHolder.Level = grid;
+            lvlHolder.Level = level;
 
         }
 
@@ -1081,14 +1077,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
         private void DestroyObjectAtPosition(Vector2 position)
         {
-            List<GameObject> gmObject = spawnedObjects.Keys.ToList<GameObject>();
-            foreach (GameObject gm in gmObject)
+            List<GameObject> objects = spawnedObjects.Keys.ToList<GameObject>();
+            foreach (GameObject obj in objects)
             {
                 // Removes only the first non-player object found at the exact position.
-                if (gm.transform.position.Equals(position) && !gm.tag.Equals("Player"))
+                if (obj.transform.position.Equals(position) && !obj.tag.Equals("Player"))
                 {
-                    spawnedObjects.Remove(gm);
-                    Destroy(gm);
+                    spawnedObjects.Remove(obj);
+                    Destroy(obj);
                     break;
 
                 }
