@@ -474,7 +474,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 float collectableRoll = Random.Range(0, 100);
                 // Enemies and coins go only on empty placeholder cells. Each miss raises the
                 // chance by the frequency until a placement resets it.
-                if (elements[i] == 99998) //Empty placeholder
+                if (elements[i] == Consts.EMPTY) //Empty placeholder
                 {
                     if (enemyRoll < enemyChance)
                     {
@@ -491,7 +491,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                     if (collectableRoll < collectableChance)
                     {
-                        if (!CheckForOverlap(elementPositions[i], 99998))
+                        if (!CheckForOverlap(elementPositions[i], Consts.EMPTY))
                         {
                             spawnedObjects.Add(Create("5 Entity_Coin", elementPositions[i]),
                             new KeyValuePair<TriggerType, int>(TriggerType.PlaySound, 0));
@@ -514,14 +514,14 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     float chance = Random.Range(0, 100);
                     if (chance < backgroundObjectChance)
                     {
-                        if (!CheckForOverlap(elementPositions[i] + Vector2.up, 99998))
+                        if (!CheckForOverlap(elementPositions[i] + Vector2.up, Consts.EMPTY))
                         {
                             int cosmeticType = Random.Range(1, loader.LoadableBackgroundSprites.Length + 1);
                             CreateSprite(cosmeticType, elementPositions[i] + Vector2.up, false);
 
                             backgroundObjectChance = backgroundObjectFrequency;
                         }
-                        else if (!CheckForOverlap(elementPositions[i] + Vector2.down, 99998))
+                        else if (!CheckForOverlap(elementPositions[i] + Vector2.down, Consts.EMPTY))
                         {
                             int cosmeticType = Random.Range(1, loader.LoadableBackgroundSprites.Length + 1);
                             CreateSprite(cosmeticType, elementPositions[i] + Vector2.down, true);
@@ -962,13 +962,13 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                     // A 99998 is only recorded as a free slot for enemies and coins later on.
                     // Nothing is spawned for it here.
-                    if (matrix[i, j] == 99998)
+                    if (matrix[i, j] == Consts.EMPTY)
                     {
                         elements.Add(matrix[i, j]);
                         elementPositions.Add(pos);
                     }
 
-                    else if (matrix[i, j] != 99999)
+                    else if (matrix[i, j] != Consts.NULL)
                         spawnedObjects.Add(Create(matrix[i, j], pos),
                             new KeyValuePair<TriggerType, int>(TriggerType.None, 0));
                 }
@@ -989,7 +989,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         {
             // The -99999 and 99998 markers are only recorded as positions and return null. Callers
             // must not add that null to spawnedObjects.
-            if (objectIndex == -99999 || objectIndex == 99998)
+            if (objectIndex == -99999 || objectIndex == Consts.EMPTY)
             {
                 elements.Add(objectIndex);
                 elementPositions.Add(position);
@@ -1016,7 +1016,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             elements.Add(objectIndex);
             elementPositions.Add(position);
             SetTriggerType(result, triggerAction);
-            SetCosmeticType(result, 0);
+            SetCosmeticType(result, Consts.NOT_COSMETIC);
 
             // Objects 0 and 3 are never marked upside down.
             if (objectIndex != 0 && objectIndex != 3)
@@ -1039,7 +1039,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 elements.Add((int)Block.Blocks[objectName].GetBlockType());
                 elementPositions.Add(position);
                 SetTriggerType(result, triggerAction);
-                SetCosmeticType(result, 0);
+                SetCosmeticType(result, Consts.NOT_COSMETIC);
             }
             catch (KeyNotFoundException e)
             {
@@ -1168,7 +1168,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 for (int j = 0; j < xLength; j++)
                 {
-                    if (matrix[i, j] != 99999)
+                    if (matrix[i, j] != Consts.NULL)
                     {
 
                         int lookingDir = 5;
@@ -1238,7 +1238,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 for (int j = 0; j < xLength; j++)
                 {
-                    if (matrix[i, j] != 99999)
+                    if (matrix[i, j] != Consts.NULL)
                     {
                         int lookingDir = 5;
                         if (matrix[i, j] == 8 || matrix[i, j] == 6)
@@ -1423,9 +1423,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     if (element == 8 && elements[i] == -99999) return true;
                     // Apart from the cases above, a differing existing element blocks the cell
                     // unless it is the 99998 placeholder or the new element is -99999.
-                    if (element != elements[i] && elements[i] != 99998 && element != -99999) return true;
+                    if (element != elements[i] && elements[i] != Consts.EMPTY && element != -99999) return true;
                 }
-                else if (element != elements[i] && element != 99999) return true;
+                else if (element != elements[i] && element != Consts.NULL) return true;
             }
             return false;
         }
@@ -1459,7 +1459,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
         private int GetCosmeticType(GameObject obj)
         {
-            if (obj.GetComponent<SpriteRenderer>() == null) return 0;
+            if (obj.GetComponent<SpriteRenderer>() == null) return Consts.NOT_COSMETIC;
             // Green holds the cosmetic type written by SetCosmeticType and is truncated to an int
             // here.
             return (int)obj.GetComponent<SpriteRenderer>().color.g;
