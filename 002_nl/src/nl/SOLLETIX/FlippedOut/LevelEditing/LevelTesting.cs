@@ -29,7 +29,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// Holds only the UI children that were active when the test started, so panels already
         /// hidden before the test stay hidden afterwards.
         /// </summary>
-        private List<Transform> renableObjects = new List<Transform>();
+        private List<Transform> reenableObjects = new List<Transform>();
 
         // Use this for initialization
         private void Start()
@@ -74,11 +74,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
 
             Instantiate(backPrefab);
-            foreach(Transform child in renableObjects)
+            foreach(Transform child in reenableObjects)
             {
                 child.gameObject.SetActive(true);
             }
-            renableObjects.Clear();
+            reenableObjects.Clear();
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
 
@@ -101,7 +101,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     yield return new WaitForEndOfFrame();
                     --i;
                 }
-                SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, callBack =>
+                SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, response =>
                 {
                     SingletonBehaviour<LevelEditor>.Instance.TestLevel();
                 });
@@ -116,7 +116,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 if (child.gameObject.activeSelf)
                 {
-                    renableObjects.Add(child);
+                    reenableObjects.Add(child);
                     child.gameObject.SetActive(false);
                 }
             }

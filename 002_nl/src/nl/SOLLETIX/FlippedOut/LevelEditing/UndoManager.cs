@@ -264,12 +264,12 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             
             // Counts the objects present before restoring, to work out the net change for the test
             // session counters.
-            int objectsoriginallyInCell = 0;
+            int objectsOriginallyInCell = 0;
             foreach (LevelObject levelObject in cellToBeRestored.CellContent)
             {
                 if (levelObject != null)
                 {
-                    objectsoriginallyInCell++;
+                    objectsOriginallyInCell++;
                 }
             }
             
@@ -280,7 +280,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 if (levelObject != null)
                 {
                     grid.CreateLevelObject(levelObject, cellPosition);
-                    objectsoriginallyInCell--;
+                    objectsOriginallyInCell--;
                 }
             }
 
@@ -291,11 +291,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             // Example: 2 objects before and 1 restored leaves 1, so objectsAdded drops by 1.
             // Example: 0 before and 2 restored gives -2, so objectsRemoved drops by 2.
-            if (objectsoriginallyInCell > 0)
+            if (objectsOriginallyInCell > 0)
             {
-                SingletonBehaviour<LevelTesting>.Instance.Session.objectsAdded -= objectsoriginallyInCell;
+                SingletonBehaviour<LevelTesting>.Instance.Session.objectsAdded -= objectsOriginallyInCell;
             } else {
-                SingletonBehaviour<LevelTesting>.Instance.Session.objectsRemoved += objectsoriginallyInCell;
+                SingletonBehaviour<LevelTesting>.Instance.Session.objectsRemoved += objectsOriginallyInCell;
             }
         }
 
