@@ -195,7 +195,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             {
                 // save level, under the name set above (from the argument or the input field)
                 var saveData = LevelEditor.CurrentLevel;
-                SingletonBehaviour<LevelLoader>.Instance.SaveLevel(LevelEditor.CurrentLevel, callback => { });
+                SingletonBehaviour<LevelLoader>.Instance.SaveLevel(LevelEditor.CurrentLevel, response => { });
 
                 SingletonBehaviour<GameUIController>.Instance.UpdateLevelName(saveData.LevelName);
             }

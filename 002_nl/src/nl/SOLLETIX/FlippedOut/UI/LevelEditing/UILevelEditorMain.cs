@@ -254,16 +254,16 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
                 }
                 if (sr != null)
                 {
-                    Image temp = go.GetComponentInChildren<Image>();
-                    temp.sprite = Block.Blocks[keyCopy].GetEditorPreview();
+                    Image icon = go.GetComponentInChildren<Image>();
+                    icon.sprite = Block.Blocks[keyCopy].GetEditorPreview();
 
-                    temp.color = sr.color;
+                    icon.color = sr.color;
 
                     // When the block has no editor preview, the in-game sprite is used instead,
                     // tinted with the renderer color set above.
-                    if (temp.sprite == null)
+                    if (icon.sprite == null)
                     {
-                        temp.sprite = sr.sprite;
+                        icon.sprite = sr.sprite;
                     }
                 }
             }
@@ -407,12 +407,12 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             {
                 AnalyticsManager.LogScreenChange("Editor edit Level End Screen", "Level_Editor");
                 SingletonBehaviour<LevelTesting>.Instance.Session.levelOptionsApplied = true;
-                Scrollbar scrol = pn_warpSettings.transform.GetComponentInChildren<Scrollbar>();
-                if (scrol)
+                Scrollbar scrollbar = pn_warpSettings.transform.GetComponentInChildren<Scrollbar>();
+                if (scrollbar)
                 {
                     // Resets the settings scroll to its top (value 1) so the panel opens scrolled
                     // up next time.
-                    scrol.value = 1;
+                    scrollbar.value = 1;
                 }
             }
 
@@ -483,7 +483,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.LevelEditing
             cameraEditor.RedoBackgroundSize();
             AnalyticsManager.LogScreenChange("Editor Edit", "Level_Editor");
             // Testing starts only in the save callback, after the level has been saved.
-            SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, callBack =>
+            SingletonBehaviour<LevelEditor>.Instance.SaveLevel(null, response =>
             {
                 editor.TestLevel();
             });
