@@ -46,7 +46,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// </summary>
         [SerializeField]
         private float movementTimeOut = 0.5f;
-        private readonly List<int> lastSortingLayer = new List<int>();
+        private readonly List<int> savedSortingOrders = new List<int>();
 
         public static bool SavedLevel = false;
 
@@ -182,7 +182,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         /// <summary>
         /// Gets the sprite renderers of the selected object and its children.
         /// </summary>
-        private List<SpriteRenderer> selectedObjectSprite
+        private List<SpriteRenderer> selectedObjectRenderers
         {
             get
             {
@@ -202,7 +202,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             set
             {
                 // Assigning this property calls its own setter again without end.
-                selectedObjectSprite = value;
+                selectedObjectRenderers = value;
             }
         }
 
@@ -921,10 +921,10 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                     }
                                     LevelEditorAnimations.Select(selectedObject);
 
-                                    for (int i = 0; i < selectedObjectSprite.Count; i++)
+                                    for (int i = 0; i < selectedObjectRenderers.Count; i++)
                                     {
-                                        selectedObjectSprite[i].material.SetFloat("_Outline", 1);
-                                        lastSortingLayer.Add(selectedObjectSprite[i].sortingOrder);
+                                        selectedObjectRenderers[i].material.SetFloat("_Outline", 1);
+                                        savedSortingOrders.Add(selectedObjectRenderers[i].sortingOrder);
                                     }
                                     SingletonBehaviour<AudioManager>.Instance.PlayOneShotSelect();
                                     MovingSound = SingletonBehaviour<AudioManager>.Instance.PlayOneShotMoving();
@@ -1002,16 +1002,16 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                 continue;
                             }
 
-                            var renderers = (from Renderer rend in selectedObjectSprite select rend).ToList();
+                            var renderers = (from Renderer rend in selectedObjectRenderers select rend).ToList();
                             for (var c = 0; c < renderers.Count; c++)
                             {
                                 renderers[c].material.SetFloat("_Outline", 1);
-                                lastSortingLayer.Add(renderers[c].sortingOrder);
+                                savedSortingOrders.Add(renderers[c].sortingOrder);
                             }
 
                             // Only the first renderer is lifted to 99, so the dragged object draws
                             // above the other tiles.
-                            selectedObjectSprite[0].sortingOrder = 99;
+                            selectedObjectRenderers[0].sortingOrder = 99;
                             selectedObjects.Add(heldCell.CellContent[layerIndex]);
                             CurrentEditorMode = EditorMode.MovingObject;
                             editorUI.SetCurrentActiveIcon(EditorMode.MovingObject);
@@ -1033,7 +1033,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                             // Input.mousePosition also tracks the first touch on mobile.
                             selectedObject.transform.position = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-                            selectedObjectSprite[0].sortingOrder = 99;
+                            selectedObjectRenderers[0].sortingOrder = 99;
 
                             Cell target = Grid.GetCellAt(pos);
                             bool targetHasException = GetBlockTypeExceptions(target, selectedObject);
@@ -1048,9 +1048,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                                     targetColor = Color.red;
                                 }
                             }
-                            for (int i = 0; i < selectedObjectSprite.Count; i++)
+                            for (int i = 0; i < selectedObjectRenderers.Count; i++)
                             {
-                                selectedObjectSprite[i].material.SetColor("_OutlineColor", targetColor);
+                                selectedObjectRenderers[i].material.SetColor("_OutlineColor", targetColor);
                             }
                         }
                     }
@@ -1172,7 +1172,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     // Player and playtest-spawn entities are unique. Instead of placing a second
                     // copy, the existing one is selected and moved to the tapped cell.
                     selectedObjects.Add(Grid.GetCellAt(existing.transform.position).ContentOnBlockLayer);
-                    lastSortingLayer.AddRange(selectedObjectSprite.Select(r => r.sortingOrder));
+                    savedSortingOrders.AddRange(selectedObjectRenderers.Select(r => r.sortingOrder));
                     OnMoveObject(existing.transform.position, gridPosition);
                     // Clearing lastClick ends the gesture, so the following drag and release do
                     // nothing more for this touch.
@@ -1442,18 +1442,18 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     existingContentType = (ContentType)content;
                 }
 
-                for (int i = 0; i < selectedObjectSprite.Count; i++)
+                for (int i = 0; i < selectedObjectRenderers.Count; i++)
                 {
-                    selectedObjectSprite[i].material.SetFloat("_Outline", 0);
+                    selectedObjectRenderers[i].material.SetFloat("_Outline", 0);
                     // Restores the sorting order that was saved when the object was selected.
-                    // Indices assume lastSortingLayer was filled in the same object and renderer
+                    // Indices assume savedSortingOrders was filled in the same object and renderer
                     // order.
-                    selectedObjectSprite[i].sortingOrder = lastSortingLayer[i + sortingOrderOffset];
+                    selectedObjectRenderers[i].sortingOrder = savedSortingOrders[i + sortingOrderOffset];
                 }
-                // The running offset into lastSortingLayer grows by Count per object, as
-                // lastSortingLayer is filled once per renderer during selection. Example: two
+                // The running offset into savedSortingOrders grows by Count per object, as
+                // savedSortingOrders is filled once per renderer during selection. Example: two
                 // objects with 2 renderers each read indices 0,1 and then 2,3.
-                sortingOrderOffset += selectedObjectSprite.Count;
+                sortingOrderOffset += selectedObjectRenderers.Count;
 
                 Cell targetCell = Grid.GetCellAt(toPosition);
 
@@ -1538,7 +1538,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
             // These per-selection lists are cleared here. The next selection appends to them
             // afresh, so stale sorting orders are never reused.
-            lastSortingLayer.Clear();
+            savedSortingOrders.Clear();
             selectedObjects.Clear();
             SavedLevel = false;
             hasPlayed = false;
