@@ -287,7 +287,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
 
                 yield return new WaitForEndOfFrame(); //Set all the objects in the grid so they are visible
 
-                if (!isBackground) Test();
+                if (!isBackground) PassLevelToHolder();
             }
 
         }
@@ -664,7 +664,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             }
         }
 
-        private void Test()
+        private void PassLevelToHolder()
         {
             //Create array that represents the grid
             var level = new LevelData(grid)
