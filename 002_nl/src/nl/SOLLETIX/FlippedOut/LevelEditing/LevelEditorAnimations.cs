@@ -127,7 +127,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         {
             if (!scaleTracker.ContainsKey(obj))
             {
-                scaleTracker.Add(obj, new Vector3(obj.transform.localScale.x, obj.transform.localScale.y, obj.transform.localScale.z));
+                scaleTracker.Add(obj, obj.transform.localScale);
             }
         }
     }

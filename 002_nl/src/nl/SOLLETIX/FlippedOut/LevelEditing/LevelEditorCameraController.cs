@@ -242,10 +242,9 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             if (layer == null || background == null)
                 return;
 
-            float scale = layer.localScale.x;
             // Zoom becomes a base scale, with the min zoom value passed for 2 and the max for 1,
             // so zooming in enlarges the layers.
-            scale = CustomUtils.Remap(Camera.main.orthographicSize, zoomValMin, zoomValMax, 2f, 1f);
+            float scale = CustomUtils.Remap(Camera.main.orthographicSize, zoomValMin, zoomValMax, 2f, 1f);
             // Factor runs from 0 to 1, so further layers are scaled up to twice the base. For
             // example, base 1.5 with factor 0.5 gives 2.25.
             layer.localScale = scale * (factor + 1f) * Vector3.one;
