@@ -665,11 +665,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             // resizing lost it, and a goal is placed above it.
             undoManager.AddResizeAction();
             Grid.ResizeGrid(newWidth, newHeight);
-            PlatformerEntityManager targeted = FindObjectOfType<PlatformerEntityManager>();
+            PlatformerEntityManager player = FindObjectOfType<PlatformerEntityManager>();
 
             Cell start = null;
-            if (targeted) { 
-                start = Grid.GetCellAt(targeted.transform.position);
+            if (player) { 
+                start = Grid.GetCellAt(player.transform.position);
             }
 
             if (start == null) //start doesn't exist
@@ -679,8 +679,8 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             }
 
             // No ChestScript (after Clear) counts as a lost goal.
-            ChestScript targetedChest = FindObjectOfType<ChestScript>();
-            Cell chest = targetedChest ? Grid.GetCellAt(targetedChest.transform.position) : null;
+            ChestScript goal = FindObjectOfType<ChestScript>();
+            Cell chest = goal ? Grid.GetCellAt(goal.transform.position) : null;
             if (chest == null)
             {
                 Grid.GetCellAt(new Vector2(0, 1)).EmptyCell();
@@ -1120,11 +1120,11 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
         GameObject OnSelect(Vector2 gridPosition)
         {
             Cell cell = Grid.GetCellAt(gridPosition);
-            var t = currentContentType;
+            var contentType = currentContentType;
 
-            if (t == ContentType.Level)
+            if (contentType == ContentType.Level)
             {
-                t = ContentType.Structure;
+                contentType = ContentType.Structure;
             }
 
             if (cell == null)
@@ -1132,17 +1132,17 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 return null;
             }
 
-            if (cell.CellIsEmpty(t.GetLayer()))
+            if (cell.CellIsEmpty(contentType.GetLayer()))
             {
                 return null;
             }
 
-            if (cell.CellContent[(int)t.GetLayer()] == null)
+            if (cell.CellContent[(int)contentType.GetLayer()] == null)
             {
                 return null;
             }
 
-            return cell.CellContent[(int)t.GetLayer()].MyObject;
+            return cell.CellContent[(int)contentType.GetLayer()].MyObject;
         }
 
         /// <summary>
