@@ -104,7 +104,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Popups.Controller
         private static GameObject SpawnPopup(ref GameObject prefab, string path)
         {
             if(!prefab)
-                prefab = (GameObject)Resources.Load<GameObject>(path);
+                prefab = Resources.Load<GameObject>(path);
             return GameObject.Instantiate(prefab);
         }
 
