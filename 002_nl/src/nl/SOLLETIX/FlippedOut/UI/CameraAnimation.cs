@@ -182,7 +182,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
             else
             {
                 AutoLogIn = false;
-                StartCoroutine(InitialAnimaiton());
+                StartCoroutine(InitialAnimation());
             }
         }
 
@@ -226,7 +226,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
         }
 
         // Initial camera animation coroutine.
-        IEnumerator InitialAnimaiton()
+        IEnumerator InitialAnimation()
         {
 
             Vector3 ePos = transform.position;
@@ -317,9 +317,9 @@ namespace nl.SOLLETIX.FlippedOut.UI
             for (i = 0; i < HomeElements.Length; i++)
             {
 
-                Vector3 temp = HomeElements[i].transform.position;
-                HomeElements[i].transform.position = temp + new Vector3(0, buttonTranslationAmount, 0);
-                LeanTween.move(HomeElements[i], temp, animationTime * 2f).setEase(LeanTweenType.easeInOutSine);
+                Vector3 originalPos = HomeElements[i].transform.position;
+                HomeElements[i].transform.position = originalPos + new Vector3(0, buttonTranslationAmount, 0);
+                LeanTween.move(HomeElements[i], originalPos, animationTime * 2f).setEase(LeanTweenType.easeInOutSine);
             }
 
             for (i = 0; i < ProfileArea.Length; i++)
