@@ -584,7 +584,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 				// The logout button is flipped after a delay instead of straight away.
 				if (i == (int)UIElements.LOGOUT)
 				{
-					StartCoroutine(LogoutInteractablity(interactive));
+					StartCoroutine(LogoutInteractivity(interactive));
 					continue;
 				}
 
@@ -598,7 +598,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.Home
 			}
         }
 
-        private IEnumerator LogoutInteractablity(bool a_isInteractive)
+        private IEnumerator LogoutInteractivity(bool a_isInteractive)
         {
             // Waits 0.25 s, half of the button animation.
             yield return new WaitForSeconds(0.25f);//wait half of the animation out
