@@ -276,7 +276,7 @@ namespace nl.SOLLETIX.FlippedOut.API
                 urlParameters += WWW.EscapeURL(parameters[i]);
                 if(i != parameters.Length - 1){
                     // The %20 separator is added between terms only, never after the last one.
-                    urlParameters += urlSearchSeperator;
+                    urlParameters += urlSearchSeparator;
                 }
             }
 
@@ -461,9 +461,9 @@ namespace nl.SOLLETIX.FlippedOut.API
         /// <summary>
         /// A wrapper that forwards only the terminal states of PushLevel.
         /// </summary>
-        public void UploadLevel(LevelData levelName, Action<CallBackResponse<bool>> callback)
+        public void UploadLevel(LevelData level, Action<CallBackResponse<bool>> callback)
         {
-            PushLevel(levelName, response =>
+            PushLevel(level, response =>
             {
                 if (response.HasSucceeded)
                     callback(new CallBackResponse<bool>(true));
@@ -642,21 +642,21 @@ namespace nl.SOLLETIX.FlippedOut.API
         {
             // lastRequest starts null and is only set by a request that was sent; without one
             // the code is -1.
-            var questRequest = lastRequest;
+            var request = lastRequest;
             int errorCode = -1;
             // Error as precise as possible.
-            if (questRequest != null && questRequest.responseHeaders != null)
+            if (request != null && request.responseHeaders != null)
             {
                 // Because && binds tighter than ||, this returns 503 whenever the device reports
                 // no internet, whatever the headers say. Otherwise it takes an empty header set
                 // plus an error about an unresolvable host.
-                if (questRequest.responseHeaders.Count.Equals(0) && questRequest.error != string.Empty && questRequest.error.Contains("Cannot resolve destination host") || Application.internetReachability == NetworkReachability.NotReachable)
+                if (request.responseHeaders.Count.Equals(0) && request.error != string.Empty && request.error.Contains("Cannot resolve destination host") || Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     return 503;
                 }
 
 
-                if (!questRequest.responseHeaders.ContainsKey("STATUS"))
+                if (!request.responseHeaders.ContainsKey("STATUS"))
                 {
                     Debug.LogError("response headers has no STATUS.");
                 }
@@ -664,7 +664,7 @@ namespace nl.SOLLETIX.FlippedOut.API
                 {
                     // STATUS holds the raw status line. For example "HTTP/1.1 404 Not Found"
                     // yields 404.
-                    errorCode = ParseResponseCode(questRequest.responseHeaders["STATUS"]);
+                    errorCode = ParseResponseCode(request.responseHeaders["STATUS"]);
                 }
 
 
@@ -840,7 +840,7 @@ namespace nl.SOLLETIX.FlippedOut.API
         private const string urlUpdate = "update/";
         private const string urlSearch = "&search=";
         private const string urlSort = "&sort=";
-        private const string urlSearchSeperator = "%20";
+        private const string urlSearchSeparator = "%20";
         private const string urlHighscorePage = "/highscores?page=";
 
         #endregion
