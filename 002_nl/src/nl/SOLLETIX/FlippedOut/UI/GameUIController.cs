@@ -272,9 +272,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 			}
 			else
 			{
-				string nameString = levelName;
-				nameString = nameString.ToUpper();
-				txt_PauseLevelName.text = nameString;
+				txt_PauseLevelName.text = levelName.ToUpper();
 			}
 		}
 
@@ -563,9 +561,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 					nextButton.gameObject.SetActive(false);
 					btn_Upload.gameObject.SetActive(true);
 
-					string finishLevelName = levelName;
-					finishLevelName = finishLevelName.ToUpper();
-					txt_FinishLevelName.text = finishLevelName;
+					txt_FinishLevelName.text = levelName.ToUpper();
 
 					Scene scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 
@@ -916,8 +912,7 @@ namespace nl.SOLLETIX.FlippedOut.UI
 							
 						// This reuses the flag taken when the request was made, so the wheel that
 						// was shown is the one that gets hidden.
-						bool b = loadingWheel;
-						DisplayLoadingWheel(false, b);
+						DisplayLoadingWheel(false, loadingWheel);
 					}
 					else if (response.HasFailed)
 					{
