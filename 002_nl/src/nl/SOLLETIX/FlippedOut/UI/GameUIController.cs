@@ -974,14 +974,14 @@ namespace nl.SOLLETIX.FlippedOut.UI
 
 		}
 
-		private void AttachAnchorToClosestCorner(RectTransform transform, Vector2 newPos)
+		private void AttachAnchorToClosestCorner(RectTransform rectTransform, Vector2 newPos)
 		{
 			// The anchor snaps to the corner on the side of each coordinate's sign: negative x
 			// anchors left and negative y anchors bottom. The position is then set relative to
 			// that corner.
 			Vector2 anchor = new Vector2(newPos.x < 0 ? 0 : 1, newPos.y < 0 ? 0 : 1);
-			transform.anchorMax = transform.anchorMin = anchor;
-			transform.localPosition = newPos;
+			rectTransform.anchorMax = rectTransform.anchorMin = anchor;
+			rectTransform.localPosition = newPos;
 		}
 
 		private void ClearTriggerListeners()
