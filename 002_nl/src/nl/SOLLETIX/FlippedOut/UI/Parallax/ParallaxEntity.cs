@@ -79,8 +79,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.Parallax
         {
             // Integer division centres the grid. With size 3, indices 0, 1 and 2 map to offsets
             // -1, 0 and 1 entity widths and heights.
-            Vector2Int center = new Vector2Int(-totalSize.x / 2, -totalSize.y / 2) + index;
-            RectTransform.anchoredPosition = (Vector2)center * RectTransform.sizeDelta;
+            Vector2Int offset = new Vector2Int(-totalSize.x / 2, -totalSize.y / 2) + index;
+            RectTransform.anchoredPosition = (Vector2)offset * RectTransform.sizeDelta;
         }
     }
 }

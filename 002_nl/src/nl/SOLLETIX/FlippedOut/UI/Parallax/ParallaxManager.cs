@@ -133,15 +133,15 @@ namespace nl.SOLLETIX.FlippedOut.UI.Parallax
             {
                 if (pair.Value.Value != null)
                 {
-                    ParallaxEntity[,] previousBackgroundRectTransformArray = pair.Value.Value;
-                    int xLength = previousBackgroundRectTransformArray.GetLength(0);
-                    int yLength = previousBackgroundRectTransformArray.GetLength(1);
+                    ParallaxEntity[,] previousEntities = pair.Value.Value;
+                    int xLength = previousEntities.GetLength(0);
+                    int yLength = previousEntities.GetLength(1);
 
                     for (int x = 0; x < xLength; x++)
                     {
                         for (int y = 0; y < yLength; y++)
                         {
-                            ParallaxEntity element = previousBackgroundRectTransformArray[x, y];
+                            ParallaxEntity element = previousEntities[x, y];
                             Destroy(element.gameObject);
                         }
                     }
