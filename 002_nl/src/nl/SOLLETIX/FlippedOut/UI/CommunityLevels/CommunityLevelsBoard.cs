@@ -90,12 +90,11 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 				{
 					foreach (LevelInfoData level in response.Data)
 					{
-						LevelInfoData levelInfo = level;
 						// Community rows show the creator; their play button opens the overview.
-						list.AddElement(levelInfo, new object[]
+						list.AddElement(level, new object[]
 						{
 							LevelElementType.OTHER,
-							new Action[] { () => ShowLevel(levelInfo) }
+							new Action[] { () => ShowLevel(level) }
 						});
 					}
 					if (response.Data.Length == 0)

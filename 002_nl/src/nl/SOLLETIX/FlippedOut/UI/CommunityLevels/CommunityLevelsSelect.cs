@@ -129,8 +129,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 			highscorePageNumber = page;
 			// The loading object is only shown when no high scores are on screen yet, so loading
 			// later pages does not cover the list.
-			var loadFlag = list.ElementCount == 0;
-			DisplayLoadingWheel(true, loadFlag);
+			var listEmpty = list.ElementCount == 0;
+			DisplayLoadingWheel(true, listEmpty);
 			if (page == 1) { lastRank = 1; }
 			int view = viewCount;
 
@@ -166,7 +166,7 @@ namespace nl.SOLLETIX.FlippedOut.UI.CommunityLevels
 				else if (response.HasFailed)
 				{
 					inRequest = false;
-					DisplayLoadingWheel(false, loadFlag);
+					DisplayLoadingWheel(false, listEmpty);
 					Popup.ShowErrorPopup("Network Error", "Error loading highscores.\nPlease Check your connection.", "OK", () => { Back(); });
 				}
 			});
