@@ -26,8 +26,8 @@ namespace nl.SOLLETIX.FlippedOut.UI.Profile
 
             for (int i = 0; i < CurrentUserInfo.user.Following.Count; i++)
             {
-                UserElement userInfo = Instantiate(pn_UserElement);
-                userInfo.transform.SetParent(followingContent);
+                UserElement userElement = Instantiate(pn_UserElement);
+                userElement.transform.SetParent(followingContent);
             }
         }
 
