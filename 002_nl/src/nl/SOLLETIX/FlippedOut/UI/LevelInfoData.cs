@@ -23,17 +23,16 @@ namespace nl.SOLLETIX.FlippedOut.UI
             LevelInfoData data = new LevelInfoData();
             // ToJson writes the id with surrounding quotes when it is a string, so they are
             // stripped; the name and creator are read as the strings they are.
-            string id = jsonData["id"].ToJson().Replace("\"", string.Empty);
-            data.ID = id;
+            data.ID = jsonData["id"].ToJson().Replace("\"", string.Empty);
             data.Name = (string)jsonData["name"];
             data.CreatedBy = (string)jsonData["creator"];
             data.PlayCount = (int)jsonData["playCount"];
             data.Likes = (int)jsonData["likes"];
-            int complCount = (int)jsonData["completionCount"];
+            int completionCount = (int)jsonData["completionCount"];
             // Zero plays leaves the rate at its default 0 and avoids dividing by zero. Example: 3
             // completions out of 12 plays gives 25.
             if (data.PlayCount != 0)
-                data.CompletionRate = (float)complCount / ((float)data.PlayCount) * 100f;
+                data.CompletionRate = (float)completionCount / ((float)data.PlayCount) * 100f;
 
             return data;
         }
