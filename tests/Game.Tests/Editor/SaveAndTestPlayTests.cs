@@ -60,6 +60,19 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
+        public void AMasterWaypointSavedRightAfterItsPlacementIsSavedOnItsCell()
+        {
+            OpenEditor();
+            Pick("btn_Modify", Waypoint);
+            Tap(18, 3);
+            Tap(17, 3);
+            Click("btn_Decorate");
+            Editor.SaveLevel();
+            Assert.Equal(new[] { new Vector2(18, 3) }, LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID)).Masters);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void TheEditorsNameNeedsTwoCharacters()
         {
             OpenEditor();

@@ -263,14 +263,15 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             }
 
             var waypoints = new List<Vector2>();
-            // Only master waypoints' positions are stored, one per group.
+            // Only master waypoints' cells are stored, one per group. A waypoint's drawn position
+            // is off its cell while its placement animation runs.
             foreach (var group in WaypointGroups)
             {
                 foreach (var go in group)
                 {
                     if (go.GetComponent<Waypoint>().IsMaster)
                     {
-                        waypoints.Add(go.transform.position);
+                        waypoints.Add(Grid.GetAllObjects().First(o => o.Key.MyObject == go).Value);
                     }
                 }
             }
