@@ -2,6 +2,7 @@ using System.Linq;
 using nl.SOLLETIX.FlippedOut.Game;
 using nl.SOLLETIX.FlippedOut.General;
 using nl.SOLLETIX.FlippedOut.LevelEditing;
+using nl.SOLLETIX.FlippedOut.LevelObjects;
 using nl.SOLLETIX.FlippedOut.Scenes;
 using nl.SOLLETIX.FlippedOut.UI;
 using nl.SOLLETIX.FlippedOut.UI.Home;
@@ -60,15 +61,17 @@ namespace Game.Tests.Editor
         }
 
         [Fact]
-        public void AMasterWaypointSavedRightAfterItsPlacementIsSavedOnItsCell()
+        public void AMasterWaypointRightAfterItsPlacementIsSavedAndTestPlayedOnItsCell()
         {
-            OpenEditor();
+            OpenEditor(Starter((Solid, 18, 3)));
             Pick("btn_Modify", Waypoint);
             Tap(18, 3);
             Tap(17, 3);
             Click("btn_Decorate");
             Editor.SaveLevel();
             Assert.Equal(new[] { new Vector2(18, 3) }, LevelData.FromJSON(SavedFile(LevelEditor.CurrentLevel.ID)).Masters);
+            StartTestPlay();
+            Assert.NotNull(Object.FindObjectOfType<MovingObject>());
             Assert.Empty(Errors);
         }
 

@@ -347,7 +347,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                         {
                             if (go.GetComponent<Waypoint>().IsMaster)
                             {
-                                waypoints.Add(go.transform.position);
+                                waypoints.Add(Grid.GetAllObjects().First(o => o.Key.MyObject == go).Value);
                             }
                         }
                     }
