@@ -262,9 +262,22 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                 level.AreLevelLimitsDisplayed = editorUI.AreLevelLimitsDisplayed;
             }
 
+            level.Masters = GetMasterWaypointCells();
+
+            // The level is flagged as saved before the loader finishes. A failed save still leaves
+            // SavedLevel true.
+            SavedLevel = true;
+
+            SingletonBehaviour<LevelLoader>.Instance.SaveLevel(level, callback);
+        }
+
+        /// <summary>
+        /// The cells of the master waypoints, one per group. A waypoint's drawn position is off its
+        /// cell while its placement animation runs, so the cell is taken from the grid.
+        /// </summary>
+        private Vector2[] GetMasterWaypointCells()
+        {
             var waypoints = new List<Vector2>();
-            // Only master waypoints' cells are stored, one per group. A waypoint's drawn position
-            // is off its cell while its placement animation runs.
             foreach (var group in WaypointGroups)
             {
                 foreach (var go in group)
@@ -275,13 +288,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
                     }
                 }
             }
-            level.Masters = waypoints.ToArray();
-
-            // The level is flagged as saved before the loader finishes. A failed save still leaves
-            // SavedLevel true.
-            SavedLevel = true;
-
-            SingletonBehaviour<LevelLoader>.Instance.SaveLevel(level, callback);
+            return waypoints.ToArray();
         }
 
         /// <summary>
@@ -340,18 +347,7 @@ namespace nl.SOLLETIX.FlippedOut.LevelEditing
             {
                 try
                 {
-                    var waypoints = new List<Vector2>();
-                    foreach (var group in WaypointGroups)
-                    {
-                        foreach (var go in group)
-                        {
-                            if (go.GetComponent<Waypoint>().IsMaster)
-                            {
-                                waypoints.Add(Grid.GetAllObjects().First(o => o.Key.MyObject == go).Value);
-                            }
-                        }
-                    }
-                    CurrentLevel.Masters = waypoints.ToArray();
+                    CurrentLevel.Masters = GetMasterWaypointCells();
                     var data = new LevelData(Grid)
                     {
                         ID = CurrentLevel.ID,
